@@ -1,0 +1,7 @@
+public class GuildDissolveRequestParams
+{
+	/// <summary>
+	/// Only the guild id is sent for dissolving.
+	/// </summary>
+	public long gid;		// ギルドID.
+}

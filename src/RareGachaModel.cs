@@ -1,0 +1,7 @@
+/// <summary>
+/// Gacha entry holding only timed bonuses.
+/// </summary>
+public sealed class RareGachaModel
+{
+	public GachaBonusModel[] bonuses;
+}

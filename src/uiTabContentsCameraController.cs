@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UITabContentsCameraController : MonoBehaviour
+{
+
+    private tk2dCustomCamera tk2dCamera;
+
+    public UITabContentsCameraController(){
+    }
+
+}
