@@ -55,19 +55,19 @@ public class AlphaAnimationController : MonoBehaviour
         }
     }
 
-    public void StartAppear(float time, System.Action whenEnd)
+    public void StartAppear(float time, System.Action whenEnd = null)
     {
         SetAlpha(0.0f);
         StartCoroutine(SpriteAppearProduction(time, whenEnd));
     }
 
-    public void StartAppear(System.Action whenEnd)
+    public void StartAppear(System.Action whenEnd = null)
     {
         SetAlpha(0.0f);
         StartAppear(SpriteAppearProductionTime, whenEnd);
     }
 
-    public void StartDisappear(float time, System.Action whenEnd)
+    public void StartDisappear(float time, System.Action whenEnd = null)
     {
         // Coroutines cannot start on an inactive object, so a hidden object skips the fade and
         // whenEnd is never called.
@@ -77,7 +77,7 @@ public class AlphaAnimationController : MonoBehaviour
         }
     }
 
-    public void StartDisappear(System.Action whenEnd)
+    public void StartDisappear(System.Action whenEnd = null)
     {
         StartDisappear(SpriteDisappearProductionTime, whenEnd);
     }

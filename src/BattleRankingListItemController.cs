@@ -133,7 +133,7 @@ public class BattleRankingListItemController : MonoBehaviour
 		rankingUserModel = model;
 
 		// ユニット
-		UnitModel unit = UnitModel.GetUnitModel(model.lMid, 0, 1, 1);
+		UnitModel unit = UnitModel.GetUnitModel(model.lMid, 0, 1, 1, 0, 0, 0);
 		unitCell.Setup(unit);
 
 		int rank = rankingUserModel.rank;

@@ -39,7 +39,7 @@ public class BuildManager : MonoBehaviour {
     	get {
     		// In production the Android values are returned on every platform; the iOS fields are
     		// not read here.
-    		if(WWWManager.Instance.environment == WWWManager.Environment.Prod) {
+    		if(WWWManager.Instance.environment == WWWManager.ServerEnvironment.Distribution) {
     			return distAndBundleVersion;
     		} else {
     			return devBundleVersion;
@@ -48,7 +48,7 @@ public class BuildManager : MonoBehaviour {
     }
     public int ClientVersion {
     	get {
-    		if(WWWManager.Instance.environment == WWWManager.Environment.Prod) {
+    		if(WWWManager.Instance.environment == WWWManager.ServerEnvironment.Distribution) {
     			return distAndClientVersion;
     		} else {
     			return devClientVersion;

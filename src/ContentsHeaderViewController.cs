@@ -59,7 +59,7 @@ public class ContentsHeaderViewController : MonoBehaviour
     private float intervalTime = 2f;
     private float btnAnimationTime = 0.2f;
 
-    public void Build(IContentsHeaderView target, ChangeType type)
+    public void Build(IContentsHeaderView target = null, ChangeType type = ChangeType.None)
     {
         this.target = target;
         this.type = type;

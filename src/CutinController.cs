@@ -69,7 +69,7 @@ public class CutinController : MonoBehaviour
 	/// Reuses the same easing coroutine, moving from the current position by the given offset
 	/// instead.
 	/// </summary>
-	public void StartCutout(Vector3 _toPos, float duration, System.Action whenEnd)
+	public void StartCutout(Vector3 _toPos, float duration, System.Action whenEnd = null)
 	{
 		if (gameObject.activeSelf == false)
 		{

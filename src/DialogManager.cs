@@ -269,7 +269,7 @@ public class DialogManager : MonoBehaviour
 		return target;
 	}
 
-	public void ShowLoadingDialog(string message, bool isMask)
+	public void ShowLoadingDialog(string message, bool isMask = false)
 	{
 		// The loading dialog obeys the same one-at-a-time rule and becomes targetDialog itself, so
 		// other dialogs are refused while it is showing.
@@ -283,7 +283,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, null, isMask);
 	}
 
-	public void ShowSimpleDialog(string explain, string okLabel, System.Action whenEnd, bool isMask)
+	public void ShowSimpleDialog(string explain, string okLabel = null, System.Action whenEnd = null, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -291,7 +291,7 @@ public class DialogManager : MonoBehaviour
 		
 		var go = GameObject.Instantiate(this.GetDialog(eDialogType.Simple)) as GameObject;
 		var ctr = go.GetComponent<SimpleDialogController>();
-		ctr.Setup(explain, okLabel);
+		ctr.Setup(explain, okLabel ?? StringUtility.YES);
 		this.Show(ctr, (int index) => {
 			// Hide() has to come before the += because Hide resets hideCallback. Appended
 			// afterwards, whenEnd runs after the dialog has finished hiding.
@@ -302,7 +302,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 
-	public void ShowDialog(string title, string explain, string button1Label, System.Action whenEnd, bool isMask, int errorCode = 0)
+	public void ShowDialog(string title, string explain, string button1Label, System.Action whenEnd, bool isMask = true, int errorCode = 0)
 	{
 		if (targetDialog != null) {
 			return;
@@ -311,7 +311,7 @@ public class DialogManager : MonoBehaviour
 		this.ShowDialogExec(title, explain, button1Label, whenEnd, isMask, errorCode);
 	}
 	
-	public void ShowWWWDialog(string title, string explain, string button1Label, System.Action whenEnd, bool isMask, WWW_ERROR_CODE errorCode = WWW_ERROR_CODE.None)
+	public void ShowWWWDialog(string title, string explain, string button1Label, System.Action whenEnd, bool isMask, WWW_ERROR_CODE errorCode = WWW_ERROR_CODE.Normal)
 	{
 		if (targetDialog != null) {
 			return;
@@ -355,7 +355,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, null, isMask);
 	}
 	
-	public void ShowYesNoDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, System.Action whenNo, bool isMask, int errorCode = 0)
+	public void ShowYesNoDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, System.Action whenNo = null, bool isMask = true, int errorCode = 0)
 	{
 		if (targetDialog != null) {
 			return;
@@ -364,7 +364,7 @@ public class DialogManager : MonoBehaviour
 		this.ShowYesNoDialogExec(title, explain, yesLabel, noLabel, whenYes, whenNo, isMask, errorCode);
 	}
 
-	public void ShowYesNoWWWDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, System.Action whenNo, bool isMask, WWW_ERROR_CODE errorCode = WWW_ERROR_CODE.None)
+	public void ShowYesNoWWWDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, System.Action whenNo, bool isMask, WWW_ERROR_CODE errorCode = WWW_ERROR_CODE.Normal)
 	{
 		if (targetDialog != null) {
 			return;
@@ -409,7 +409,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, null, isMask);
 	}
 	
-	public void Show3ButtonDialog(string title, string explain, string button1, string button2, string button3, bool button1Enabled, bool button2Enabled, bool button3Enabled, System.Action whenEnd1, System.Action whenEnd2, System.Action whenEnd3, bool isMask, int errorCode = 0)
+	public void Show3ButtonDialog(string title, string explain, string button1, string button2, string button3, bool button1Enabled, bool button2Enabled, bool button3Enabled, System.Action whenEnd1, System.Action whenEnd2, System.Action whenEnd3, bool isMask = true, int errorCode = 0)
 	{
 		if (targetDialog != null) {
 			return;
@@ -418,7 +418,7 @@ public class DialogManager : MonoBehaviour
 		this.Show3ButtonDialogExec(title, explain, button1, button2, button3, button1Enabled, button2Enabled, button3Enabled, whenEnd1, whenEnd2, whenEnd3, isMask, errorCode);
 	}
 	
-	public void Show3ButtonWWWDialog(string title, string explain, string button1, string button2, string button3, bool button1Enabled, bool button2Enabled, bool button3Enabled, System.Action whenEnd1, System.Action whenEnd2, System.Action whenEnd3, bool isMask, WWW_ERROR_CODE errorCode = WWW_ERROR_CODE.None)
+	public void Show3ButtonWWWDialog(string title, string explain, string button1, string button2, string button3, bool button1Enabled, bool button2Enabled, bool button3Enabled, System.Action whenEnd1, System.Action whenEnd2, System.Action whenEnd3, bool isMask, WWW_ERROR_CODE errorCode = WWW_ERROR_CODE.Normal)
 	{
 		if (targetDialog != null) {
 			return;
@@ -471,7 +471,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, null, isMask);
 	}
 
-	public void ShowRetryDialog(string title, string explain, WWW_ERROR_CODE errorCode, System.Action whenRetry, bool isMask)
+	public void ShowRetryDialog(string title, string explain, WWW_ERROR_CODE errorCode, System.Action whenRetry, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -492,7 +492,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 
-	public void ShowRetryDialog(string title, string explain, WWW_ERROR_CODE errorCode, System.Action whenRetry, System.Action whenCanceled, bool isMask)
+	public void ShowRetryDialog(string title, string explain, WWW_ERROR_CODE errorCode, System.Action whenRetry, System.Action whenCanceled, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -657,7 +657,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, null, isMask);
 	}
 
-	public void ShowExplainAttrDialog(System.Action whenEnd, bool isMask)
+	public void ShowExplainAttrDialog(System.Action whenEnd, bool isMask = false)
 	{
 		if (targetDialog != null) {
 			return;
@@ -682,7 +682,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, callback, isMask);
 	}
 	
-	public void ShowOptionDialog(ClickedButtonAtIndex callback, bool isMask)
+	public void ShowOptionDialog(ClickedButtonAtIndex callback = null, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -693,7 +693,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, callback, isMask);
 	}
 
-	public void ShowUnitBoxLimitDialog(int over, UnitBoxLimitType type, bool isMask)
+	public void ShowUnitBoxLimitDialog(int over, UnitBoxLimitType type, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -745,7 +745,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 
-	public void ShowGuildJoinDialog(GuildListModel model, System.Action whenJoined, bool isMask)
+	public void ShowGuildJoinDialog(GuildListModel model, System.Action whenJoined, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -796,7 +796,7 @@ public class DialogManager : MonoBehaviour
 	}
 
 	// 入力画面
-	public void ShowInputIdDialog(string title, string explain, string yesLabel, string noLabel, System.Action<string> whenSubmit, System.Action whenCanceled, bool isMask)
+	public void ShowInputIdDialog(string title, string explain, string yesLabel, string noLabel, System.Action<string> whenSubmit, System.Action whenCanceled = null, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -823,14 +823,14 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, null, true);
 	}
 	
-	public void ShowMenuDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, bool isMask)
+	public void ShowMenuDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, bool isMask = true)
 	{
 		this.ShowYesNoDialog(title, explain, yesLabel, noLabel, whenYes, null, isMask);
 	}
 	
-	public void ShowOkDialog(string title, string explain, string okLabel, System.Action whenYes, bool isMask)
+	public void ShowOkDialog(string title, string explain, string okLabel = null, System.Action whenYes = null, bool isMask = true)
 	{
-		this.ShowDialog(title, explain, okLabel, whenYes, isMask);
+		this.ShowDialog(title, explain, okLabel ?? StringUtility.YES, whenYes, isMask);
 	}
 	
 	public void ShowTopNewsDialog(string news, System.Action whenEnd, bool isMask)
@@ -883,7 +883,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, null, isMask);
 	}
 	
-	public void ShowUserNameDialog(string title, string explain, string yesLabel, string noLabel, System.Action<string> whenSubmit, bool isMask)
+	public void ShowUserNameDialog(string title, string explain, string yesLabel, string noLabel, System.Action<string> whenSubmit, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -934,7 +934,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 	
-	public void ShowGuildRecruitDialog(GuildSimpleMemberListModel model, System.Action whenAccepted, bool isMask)
+	public void ShowGuildRecruitDialog(GuildSimpleMemberListModel model, System.Action whenAccepted, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -968,7 +968,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 	
-	public void ShowPurchaseDialog(System.Action under16, System.Action under20, System.Action over20, System.Action whenCanceled, bool isMask)
+	public void ShowPurchaseDialog(System.Action under16, System.Action under20, System.Action over20, System.Action whenCanceled = null, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -1004,7 +1004,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 
-	public void ShowWelcomeBonusDialog(System.Action whenEnd, bool isMask)
+	public void ShowWelcomeBonusDialog(System.Action whenEnd, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -1019,7 +1019,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 	
-	public void ShowLoginBonusDialog(System.Action whenEnd, bool isMask)
+	public void ShowLoginBonusDialog(System.Action whenEnd, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -1034,7 +1034,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 
-	public void ShowTotalLoginBonusDialog(LoginItemModel current, LoginItemModel next, System.Action whenEnd, bool isMask)
+	public void ShowTotalLoginBonusDialog(LoginItemModel current, LoginItemModel next, System.Action whenEnd, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -1215,7 +1215,7 @@ public class DialogManager : MonoBehaviour
 	}
 
 	// 並び替え
-	public void ShowSortDialog(System.Action whenEnd, bool isMask)
+	public void ShowSortDialog(System.Action whenEnd, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -1240,7 +1240,7 @@ public class DialogManager : MonoBehaviour
 		this.Show(ctr, null, isMask);
 	}
 
-	public void ShowLoginBonusRewardDialog(int itemType, int itemCount, string title, string explan, string button, System.Action whenEnd, bool isMask)
+	public void ShowLoginBonusRewardDialog(int itemType, int itemCount, string title, string explan, string button, System.Action whenEnd, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;

@@ -111,7 +111,7 @@ public class DungeonMapViewController : MonoBehaviour
     //====================================================================================
     // 処理
     //====================================================================================
-    public void OnZoom(Vector2 targetPos,bool animated)
+    public void OnZoom(Vector2 targetPos,bool animated = true)
     {
         // Stops any running zoom-out. Both animations share zoomAnimationTimer and addVector.
         if(isZoomOutAnimation)
@@ -142,7 +142,7 @@ public class DungeonMapViewController : MonoBehaviour
         }
     }
 
-    public void OffZoom(bool animated)
+    public void OffZoom(bool animated = true)
     {
         if(isZoomInAnimation)
         {

@@ -136,7 +136,7 @@ public class FloorMasterModel : MasterModel
 public class AreaMasterModel
 {
 	public int		bgm;		// エリア中のbgm.
-	public AI_TYPE	ai;			// エリア戦闘中のモンスター同士のAI傾向.
+	public WaveManager.EnemyWaveDate.AI_TYPE	ai;			// エリア戦闘中のモンスター同士のAI傾向.
 	public int		turn;		// モンスターAPIで使用する移動先の配列要素数.
 	public FieldObjModel		objects;	// エリアのフィールドオブジェクト.
 	public EnemyModel[]			units;		// エリア内に存在する敵情報.

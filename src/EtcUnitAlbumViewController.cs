@@ -73,7 +73,7 @@ public class EtcUnitAlbumViewController : UIViewController, IContentsHeaderView 
 		// on the first Initialize.
 		foreach(UnitMasterModel model in MasterManager.Instance.UnitList) {
 			// boss 除外
-			if (model.size != UnitMasterModel.Size.normal) {
+			if (model.size != GameUtility.Size.Normal) {
 				continue;
 			}
 			GameObject unitObj = CreateUnit(model);
@@ -199,7 +199,7 @@ public class EtcUnitAlbumViewController : UIViewController, IContentsHeaderView 
 			GameUtility.BookStatus stat = UserManager.Instance.GetBookStatus(model.id);
 			// Unknown units show a placeholder without master data, so tapping them opens no
 			// detail (unitMasterModel stays unset).
-			if (stat == GameUtility.BookStatus.Unknown) {
+			if (stat == GameUtility.BookStatus.None) {
 				controller.SetupUnknown();
 			}
 			else {

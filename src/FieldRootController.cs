@@ -197,7 +197,7 @@ public class FieldRootController : GameMainSubController
             for (int row = 0; row < GameUtility.FIELD_ROW; row++)
             {
                 GameUtility.FieldObject id = (GameUtility.FieldObject)prevFieldObjectList[col, row];
-                if (id == GameUtility.FieldObject.NONE) continue;
+                if (id == GameUtility.FieldObject.None) continue;
 
                 GameObject field = GetField(col, row);
                 FieldController fieldController = field.GetComponent<FieldController>();

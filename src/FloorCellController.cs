@@ -144,7 +144,7 @@ public class FloorCellController : MonoBehaviour
 		System.DateTime dt = WWWManager.Instance.Now;
 		BonusModel bm = MasterManager.Instance.GetBonus(dungeon.id, dt);
 		if (bm != null && bm.type == GameUtility.BonusType.Stamina) {
-			if (dungeon.dwDay == GameUtility.DayOfWeek.None) {
+			if (dungeon.dwDay == GameUtility.Week.All) {
 				if (bm.BeginAt < dt && bm.EndAt > dt) {
 					isRate = true;
 				}

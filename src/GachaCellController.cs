@@ -21,8 +21,8 @@ public class GachaCellController : MonoBehaviour
         get
         {
             // Only an exact NormalGachaMasterModel counts as Normal. Every other model type,
-            // including subclasses, is treated as Shop.
-            return (model.GetType() == typeof(NormalGachaMasterModel)) ? GameUtility.GachaType.Normal : GameUtility.GachaType.Shop;
+            // including subclasses, is treated as Special.
+            return (model.GetType() == typeof(NormalGachaMasterModel)) ? GameUtility.GachaType.Normal : GameUtility.GachaType.Special;
         }
     }
 

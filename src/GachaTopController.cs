@@ -704,7 +704,7 @@ public class GachaTopController : UIViewController
 		// The loading dialog is hidden before either the cutin or the retry dialog is shown.
 		DialogManager.Instance.Hide(()=> {
 			// アセットバンドル取得成功
-			if (WWW_ERROR_CODE.NO_ERROR == errorCode) {
+			if (WWW_ERROR_CODE.Normal == errorCode) {
 				// ロード終了
 				this.CreateGachaMachineView();
 			} else {

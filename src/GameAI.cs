@@ -74,13 +74,13 @@ public abstract class GameAI
     /// <returns>true : 移動可能 false : 移動不可</returns>
     protected bool IsInMoveArea(int col, int row, bool[,] moveRange, GameUtility.Size size)
     {
-        // A non-Single unit covers a 2x2 block anchored at (col,row), spreading one column and one
+        // A non-Normal unit covers a 2x2 block anchored at (col,row), spreading one column and one
         // row in the positive direction.
         int[,] offset = new int[,] { { 0, 0 }, { 0, 1 }, { 1, 0 }, { 1, 1 } };
 
         switch (size)
         {
-            case GameUtility.Size.Single:
+            case GameUtility.Size.Normal:
                 if (!moveRange[col, row])
                 {
                     return false;
@@ -189,7 +189,7 @@ public abstract class GameAI
     {
         switch (size)
         {
-            case GameUtility.Size.Single:
+            case GameUtility.Size.Normal:
                 AIUnit from0 = units[fCol, fRow];
                 units[fCol, fRow] = null;
                 units[tCol, tRow] = from0;
@@ -874,7 +874,7 @@ public sealed class GameAIKillUnit : GameAI
                     AIUnit target = units[aCol, aRow];
                     // Enemies marked End in their status bits have already acted and add no
                     // damage.
-                    if (target == null || target.unit.Stand != GameUtility.UnitStand.Enemy || (target.unit.Status & (int)GameUtility.Status.End) > 0)
+                    if (target == null || target.unit.Stand != GameUtility.UnitStand.Enemy || (target.unit.Status & (int)UnitStatus.END) > 0)
                     {
                         continue;
                     }

@@ -264,16 +264,16 @@ public class GameAIController : GameMainSubController {
 		}
 
 		foreach ( GameAI ai in aiList ) {
-			GameAIResult[] result = null;
+			GameAIResult[] current = null;
 			// Until some strategy returns results, every strategy is given the raw seeds.
 			if ( results == null ) {
-				result = ai.DoAction( seeds, aiUnits, fieldItems );
+				current = ai.DoAction( seeds, aiUnits, fieldItems );
 			}
 			else {
-				result = ai.DoAction( results, aiUnits, fieldItems );
+				current = ai.DoAction( results, aiUnits, fieldItems );
 			}
-			if ( result == null && results != null ) break;
-			results = result;
+			if ( current == null && results != null ) break;
+			results = current;
 		}
 
 		if ( results == null ) {

@@ -456,7 +456,7 @@ public class GameMainController : MonoBehaviour, IGameTutorial, IGameMain, WWWMa
     private bool StartArea() {
         bool flag = false;
         if (IsBattle) {
-            aiController.Build(AI_TYPE.Combo);
+            aiController.Build(WaveManager.EnemyWaveDate.AI_TYPE.Combo);
         } else {
             aiController.Build(GamePlayManager.Instance.Area.ai);
         }
@@ -2295,7 +2295,7 @@ public class GameMainController : MonoBehaviour, IGameTutorial, IGameMain, WWWMa
         attempt = delegate(bool retry) {
             DialogManager.Instance.ShowLoadingDialog(StringUtility.COMMUNICATING, false);
             GuildManager.Instance.RequestGuildSearch(
-                GuildManager.SearchType.GuildName,
+                (int)GameUtility.GuildSearchType.GuildId,
                 _gid.ToString(),
                 delegate(GuildSearchResultModel res) {
                     DialogManager.Instance.Hide(
@@ -2567,7 +2567,7 @@ public class GameMainController : MonoBehaviour, IGameTutorial, IGameMain, WWWMa
     }
 
     private void FadeOutCallBack() {
-        SceneManager.Instance.GoToMenu(IsBattle ? GameUtility.TabType.Battle : GameUtility.TabType.Beginner, null);
+        SceneManager.Instance.GoToMenu(IsBattle ? GameUtility.TabType.Battle : GameUtility.TabType.Home, null);
     }
 
     private bool isContinueRequestRetry = false;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Game;
-using Constant;
+using static Constant;
 using Game.Info;
 
 /// <summary>
@@ -325,7 +325,7 @@ public class GameMenuViewController : MonoBehaviour, IGameOverlayView, WWWManage
 	
 	private void QuitCallBack()
 	{
-		if(rCode == WWW_RESULT.ERROR)
+		if(rCode != WWW_RESULT.Success)
 		{
 			DialogManager.Instance.ShowRetryDialog(
 				StringUtility.ERROR_COMMUNICATION_TITLE,

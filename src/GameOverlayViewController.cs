@@ -3,7 +3,7 @@ using UnityEngine;
 using Game.Battle;
 
 using System;
-using Constant;
+using static Constant;
 using Game;
 using Message;
 

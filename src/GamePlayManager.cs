@@ -199,7 +199,7 @@ public class GamePlayManager : MonoBehaviour, WWWOperationDelegate {
 		set { currentTurn = value; }
 	}
 
-	private GameUtility.UnitStand resumeCurrentTurn = GameUtility.UnitStand.NONE;
+	private GameUtility.UnitStand resumeCurrentTurn = GameUtility.UnitStand.None;
 
 	/** enemy first turn */
 	private bool isEnemyFirstTurn = true;

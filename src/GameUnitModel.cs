@@ -431,7 +431,7 @@ public sealed class GameUnitModel {
 	/// must be set before this is called.
 	/// </summary>
 	public void SetRge (int[,] mrge) {
-		if (this.Stand == GameUtility.UnitStand.Ally) {
+		if (this.Stand == GameUtility.UnitStand.Player) {
 			this.mvRge = mrge;
 		} else {
 			// move a range
@@ -636,7 +636,7 @@ public sealed class GameUnitModel {
 	public void Continue () {
 		// Only allies are revived with full HP and cleared status effects. Leader buffs and skill
 		// points are left as they are.
-		if (this.Stand == GameUtility.UnitStand.Ally) {
+		if (this.Stand == GameUtility.UnitStand.Player) {
 			Hp = MaxHp;
 			Dead = false;
 			Status = 0;
@@ -684,20 +684,20 @@ public sealed class GameUnitModel {
 		atk = model.Atk;
 		// Guild buffs for attack, HP and critical go to allies only; enemies keep the master
 		// values, and their critical stays 0.
-		if (this.Stand == GameUtility.UnitStand.Ally) {
+		if (this.Stand == GameUtility.UnitStand.Player) {
 			atk += GuildManager.Instance.GetBuff(GameUtility.NurtureType.Atk); 
 		}
 
 		// バフデバフの判定
 		hp = maxHp = model.Hp;
-		if (this.Stand == GameUtility.UnitStand.Ally) {
+		if (this.Stand == GameUtility.UnitStand.Player) {
 			int upHp = GuildManager.Instance.GetBuff(GameUtility.NurtureType.HP);
 			// Both hp and maxHp are raised, so a buffed ally starts at full health.
 			hp += upHp; 
 			maxHp += upHp; 
 
 		}
-		if (this.Stand == GameUtility.UnitStand.Ally) {
+		if (this.Stand == GameUtility.UnitStand.Player) {
 			critical = GuildManager.Instance.GetBuff(GameUtility.NurtureType.Crit);
 		}
 		// Kept as-is so RevertRge can rebuild the range later.

@@ -1243,7 +1243,7 @@ public class GuildManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDeleg
 	public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode) {
 		// Only failures go out here; success is reported per operation through WWWSuccess, so this
 		// does nothing for SUCCESS.
-		if (rCode != WWW_RESULT.SUCCESS) {
+		if (rCode != WWW_RESULT.Success) {
 			if (whenFailed != null) {
 				// Same order as the success path: clear first, then invoke, so a retry or
 				// follow-up request made inside the failure handler keeps its freshly assigned

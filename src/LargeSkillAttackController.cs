@@ -117,7 +117,7 @@ public class LargeSkillAttackController : SkillController
             } else {
                 this.unitRoot.AttackKnockBackAction(defender.Uid,
                                                     dir,
-                                                    this.model.prm4 == 1 ? GameUtility.KnockBackType.Knock : GameUtility.KnockBackType.Lift,
+                                                    this.model.prm4 == 1 ? GameUtility.KnockBackType.Blow : GameUtility.KnockBackType.Once,
                                                     dmg,
                                                     GameUtility.DamageType.Val,
                                                     1,

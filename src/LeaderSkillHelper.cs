@@ -123,7 +123,7 @@ public class LeaderSkillHelper {
 		GameUnitModel[] targets = getTargetUnits(lSkill.target, units);
 
 		// タイプに応じた処理
-		if (lSkill.sType == GameUtility.LeaderSkillType.Ever) {
+		if (lSkill.sType == LeaderSkillType.Ever) {
 			SetBuff(targets, lSkill);
 		} else {
 			SetStaticBuff (targets, lSkill, stand);
@@ -161,7 +161,7 @@ public class LeaderSkillHelper {
 		LeaderSkillMasterModel lSkill = MasterManager.Instance.GetLeaderSkill (targetUnit.LSkill);
 		
 		// 永続タイプで死んでいる場合は発動させない
-		if (lSkill.sType == GameUtility.LeaderSkillType.Ever
+		if (lSkill.sType == LeaderSkillType.Ever
 		    && targetUnit.Dead == true) {
 			return null;
 		}
@@ -194,7 +194,7 @@ public class LeaderSkillHelper {
 		}
 
 		if ((target & 1) > 0
-		    && unit.Attr == GameUtility.Attr.Empty) {
+		    && unit.Attr == GameUtility.Attr.Fire) {
 			return true;
 		}
 		if ((target & 2) > 0

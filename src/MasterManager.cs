@@ -285,7 +285,7 @@ public class MasterManager : MonoBehaviour, WWWOperationDelegate
 
 	public List<GachaMasterModel> GetGachaList( GameUtility.GachaType type )
 	{
-		return type == GameUtility.GachaType.None ? GachaList : SpecialGachaList;
+		return type == GameUtility.GachaType.Normal ? GachaList : SpecialGachaList;
 	}
 	/// <summary>
 	/// Normal gacha ids take precedence over special ones when both lists hold the same id.

@@ -15,7 +15,7 @@ public class MenuItemDescription
 	public System.Func<int> notify;
 	public System.Func<bool> icon;
 
-	public MenuItemDescription(System.Func<string> _title, System.Action _onTouch, System.Func<int> _notify)
+	public MenuItemDescription(System.Func<string> _title, System.Action _onTouch, System.Func<int> _notify = null)
 	{
 		title = _title;
 		onTouch = _onTouch;

@@ -689,7 +689,7 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 		// This is the second stage. Only the callback that matches the result runs, and all three
 		// slots are cleared first, so the callback can start a new request without its own
 		// handlers being wiped afterwards.
-		if (rCode == WWW_RESULT.SUCCESS)
+		if (rCode == WWW_RESULT.Success)
 		{
 			if (successCallback != null)
 			{
@@ -2776,7 +2776,7 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 	}
 
 	/// <summary>メールをチェックする。</summary>
-	public void CheckMail(Action whenEnd, bool needLoadingDialog, bool cacheClear, float timeout = 0.0f)
+	public void CheckMail(Action whenEnd, bool needLoadingDialog = true, bool cacheClear = true, float timeout = 0.0f)
 	{
 		UserModel user = UserManager.Instance.User;
 		Action attempt = null;
@@ -2862,7 +2862,7 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 	}
 
 	/// <summary>対戦チケットチュートリアル判定。</summary>
-	public void CheckBattleTicketTutorial(Action whenEnd)
+	public void CheckBattleTicketTutorial(Action whenEnd = null)
 	{
 		if (! IsExtTutorialCrear(GameUtility.ExtTutorialFlag.BattleTicket) && 0 < UserManager.Instance.User.VsTicket)
 		{
@@ -3116,7 +3116,7 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 	}
 
 	/// <summary>Iの入り方チュートリアル</summary>
-	public void CheckSlateListTutorial(Action whenEnd)
+	public void CheckSlateListTutorial(Action whenEnd = null)
 	{
 		if (! IsExtTutorialCrear(GameUtility.ExtTutorialFlag.SlateList))
 		{
@@ -3243,7 +3243,7 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 		}
 		
 		// どちらのソート条件も番号順ではない場合、番号順とUID順を追加する。
-		if (sortType != GameUtility.SortType.Number && sortType2 != GameUtility.SortType.Number)
+		if (sortType != GameUtility.SortType.Uid && sortType2 != GameUtility.SortType.Uid)
 		{
 			builder.Append(new GameUtility.NumberSorter());
 			builder.Append(new GameUtility.UidSorter());

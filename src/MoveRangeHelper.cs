@@ -90,7 +90,7 @@ public class MoveRangeHelper
 	/// </summary>
 	private void SetMoveRangeSelf( UnitController unit, int col, int row, int len, bool show, bool rewite )
 	{
-		if( unit.Size == GameUtility.Size.Small )
+		if( unit.Size == GameUtility.Size.Normal )
 		{
 			if( rewite ){ currentMoveRange[ col, row ] = true; }
 			if( show ){}
@@ -118,7 +118,7 @@ public class MoveRangeHelper
 			int n_col = col - cnt;
 			int n_row = row - cnt;
 
-			if( unit.Size == GameUtility.Size.Small )
+			if( unit.Size == GameUtility.Size.Normal )
 			{
 				if( !SetMoveRangeExec( unit, n_col, n_row, show, rewite ) )
 				{
@@ -142,7 +142,7 @@ public class MoveRangeHelper
 			int n_col = col - cnt;
 			int n_row = row;
 
-			if( unit.Size == GameUtility.Size.Small )
+			if( unit.Size == GameUtility.Size.Normal )
 			{
 				if( !SetMoveRangeExec( unit, n_col, n_row, show, rewite ) )
 				{
@@ -166,7 +166,7 @@ public class MoveRangeHelper
 			int n_col = col - cnt;
 			int n_row = row + cnt;
 
-			if( unit.Size == GameUtility.Size.Small )
+			if( unit.Size == GameUtility.Size.Normal )
 			{
 				if( !SetMoveRangeExec( unit, n_col, n_row, show, rewite ) )
 				{
@@ -190,7 +190,7 @@ public class MoveRangeHelper
 			int n_col = col;
 			int n_row = row - cnt;
 
-			if( unit.Size == GameUtility.Size.Small )
+			if( unit.Size == GameUtility.Size.Normal )
 			{
 				if( !SetMoveRangeExec( unit, n_col, n_row, show, rewite ) )
 				{
@@ -214,7 +214,7 @@ public class MoveRangeHelper
 			int n_col = col;
 			int n_row = row + cnt;
 
-			if( unit.Size == GameUtility.Size.Small )
+			if( unit.Size == GameUtility.Size.Normal )
 			{
 				if( !SetMoveRangeExec( unit, n_col, n_row, show, rewite ) )
 				{
@@ -238,7 +238,7 @@ public class MoveRangeHelper
 			int n_col = col + cnt;
 			int n_row = row - cnt;
 
-			if( unit.Size == GameUtility.Size.Small )
+			if( unit.Size == GameUtility.Size.Normal )
 			{
 				if( !SetMoveRangeExec( unit, n_col, n_row, show, rewite ) )
 				{
@@ -262,7 +262,7 @@ public class MoveRangeHelper
 			int n_col = col + cnt;
 			int n_row = row;
 
-			if( unit.Size == GameUtility.Size.Small )
+			if( unit.Size == GameUtility.Size.Normal )
 			{
 				if( !SetMoveRangeExec( unit, n_col, n_row, show, rewite ) )
 				{
@@ -286,7 +286,7 @@ public class MoveRangeHelper
 			int n_col = col + cnt;
 			int n_row = row + cnt;
 
-			if( unit.Size == GameUtility.Size.Small )
+			if( unit.Size == GameUtility.Size.Normal )
 			{
 				if( !SetMoveRangeExec( unit, n_col, n_row, show, rewite ) )
 				{

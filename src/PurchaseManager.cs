@@ -774,7 +774,7 @@ public class PurchaseManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDe
     /// <summary>
     ///  インベントリが取得できていなければ取得する
     /// </summary>
-    public void InitializeInventoryIfNeeded(Action whenEnd, Action<WWW_ERROR_CODE> whenApiFailed, Action whenIncompletePurchaseFound)
+    public void InitializeInventoryIfNeeded(Action whenEnd, Action<WWW_ERROR_CODE> whenApiFailed, Action whenIncompletePurchaseFound = null)
     {
         if (HasInventoryInitialized())
         {
@@ -828,7 +828,7 @@ public class PurchaseManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDe
     {
         // Each callback is copied and all three slots are cleared before it runs. The callback can
         // then install new callbacks for the next request without them being wiped afterwards.
-        if (WWW_RESULT.SUCCESS == rCode)
+        if (WWW_RESULT.Success == rCode)
         {
 
             if (null != whenCompleted)

@@ -63,7 +63,7 @@ public class ScaleController : MonoBehaviour {
 	/// <param name="_toScale">To scale.</param>
 	/// <param name="duration">Duration.</param>
 	/// <param name="whenEnd">When end.</param>
-	public void StartScaling(Vector3 _fromScale, Vector3 _toScale, float duration, System.Action whenEnd)
+	public void StartScaling(Vector3 _fromScale, Vector3 _toScale, float duration, System.Action whenEnd = null)
 	{
 		//Init
 		if (!this.gameObject.activeSelf) this.gameObject.SetActive(true);

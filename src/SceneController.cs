@@ -46,7 +46,7 @@ public abstract class SceneController : MonoBehaviour
         stopMusic = _stopMusic;
     }
 
-    public virtual void DownLoadData(Action<SceneResult, WWW_ERROR_CODE> m, bool retry)
+    public virtual void DownLoadData(Action<SceneResult, WWW_ERROR_CODE> m, bool retry = false)
     {
         m(SceneResult.Success, WWW_ERROR_CODE.Normal);
     }

@@ -360,7 +360,7 @@ public class SceneManager : MonoBehaviour
     ///  <param name="errorCode"></param>
     void DidDownloadAssetBundle(WWW_RESULT res, WWW_ERROR_CODE errorCode)
     {
-        if (res == WWW_RESULT.SUCCESS)	//ダウンロード成功
+        if (res == WWW_RESULT.Success)	//ダウンロード成功
         {
             if (nextScene == null) //分岐が必要な場合
             {

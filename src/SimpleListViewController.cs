@@ -101,7 +101,7 @@ public class SimpleListViewController : MonoBehaviour {
 	/// Starts the appear.
 	/// </summary>
 	/// <param name="whenEnd">When end.</param>
-	public void StartAppear(System.Action whenEnd)
+	public void StartAppear(System.Action whenEnd = null)
 	{
 		// whenEnd always runs, either after the animation or straight away.
 		if (alphaAnimation != null) alphaAnimation.StartAppear(whenEnd);
@@ -112,7 +112,7 @@ public class SimpleListViewController : MonoBehaviour {
 	/// Starts the disappear.
 	/// </summary>
 	/// <param name="whenEnd">When end.</param>
-	public void StartDisappear(System.Action whenEnd)
+	public void StartDisappear(System.Action whenEnd = null)
 	{
 		if (alphaAnimation != null) alphaAnimation.StartDisappear(whenEnd);
 		else if (whenEnd != null) whenEnd();

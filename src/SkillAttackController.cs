@@ -115,7 +115,7 @@ public class SkillAttackController : SkillController
             defData.defender.ReceiveAttack(dmg, GameUtility.DamageType.Val, 1, 0, unit.Attr, unit.Sub1Attr, unit.Sub1AttrLv, unit.Sub2Attr, unit.Sub2AttrLv, GameUtility.AttackType.Skill, defData.dir, false, GameManager.Instance.CriticalRate, defData.index);
         }else
         {
-            unitRoot.AttackKnockBackAction(defData.defender.Uid, defData.dir, (model.prm3 == 1) ? GameUtility.KnockBackType.Pierce : GameUtility.KnockBackType.Weak, dmg, GameUtility.DamageType.Val, 1, 0, unit.Attr, unit.Sub1Attr, unit.Sub1AttrLv, unit.Sub2Attr, unit.Sub2AttrLv, GameUtility.AttackType.Skill, false, GameManager.Instance.CriticalRate, defData.index, null);
+            unitRoot.AttackKnockBackAction(defData.defender.Uid, defData.dir, (model.prm3 == 1) ? GameUtility.KnockBackType.Blow : GameUtility.KnockBackType.Once, dmg, GameUtility.DamageType.Val, 1, 0, unit.Attr, unit.Sub1Attr, unit.Sub1AttrLv, unit.Sub2Attr, unit.Sub2AttrLv, GameUtility.AttackType.Skill, false, GameManager.Instance.CriticalRate, defData.index, null);
         }
 
     }

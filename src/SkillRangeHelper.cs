@@ -117,7 +117,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4Self( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col, row );
 		}
@@ -136,7 +136,7 @@ public class SkillRangeHelper
 	/// </summary>
 	private void ShowSkillRange4TL( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col - 1, row - 1 );
 		}
@@ -148,7 +148,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4T( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col - 1, row );
 		}
@@ -161,7 +161,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4TR( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col - 1, row + 1 );
 		}
@@ -173,7 +173,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4L( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col    , row - 1 );
 		}
@@ -186,7 +186,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4R( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col    , row + 1 );
 		}
@@ -199,7 +199,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4LB( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col + 1, row - 1 );
 		}
@@ -211,7 +211,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4B( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col + 1, row     );
 		}
@@ -224,7 +224,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4RB( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			fieldRoot.ShowSkillRange( col + 1, row + 1 );
 		}
@@ -241,7 +241,7 @@ public class SkillRangeHelper
 	{
 		for( int cnt = 0; cnt < GameUtility.FIELD_COL; cnt++ )
 		{
-			if( size == GameUtility.Size.Small )
+			if( size == GameUtility.Size.Normal )
 			{
 				if( cnt == col ) continue;
 
@@ -262,7 +262,7 @@ public class SkillRangeHelper
 	{
 		for( int cnt = 0; cnt < GameUtility.FIELD_ROW; cnt++ )
 		{
-			if( size == GameUtility.Size.Small )
+			if( size == GameUtility.Size.Normal )
 			{
 				if( cnt == row ) continue;
 
@@ -321,7 +321,7 @@ public class SkillRangeHelper
 	/// </summary>
 	private void ShowSkillRange4CR( int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size )
 	{
-		if( size == GameUtility.Size.Small )
+		if( size == GameUtility.Size.Normal )
 		{
 			for( int cnt = 0; ; )
 			{

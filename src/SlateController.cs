@@ -213,7 +213,7 @@ public class SlateController: MonoBehaviour, IAnimationReceiver {
 	/// </summary>
 	public void Get(GameUtility.UnitStand stand) {
 
-		if ( stand == GameUtility.UnitStand.PLAYER ) {
+		if ( stand == GameUtility.UnitStand.Player ) {
 			slate.Play ( animName + "out1" );
 			isPlayerGetAnim = true;
 		}

@@ -128,7 +128,7 @@ public class TutorialViewController : MonoBehaviour, WWWManagerDelegate, WWWOper
 	
 	private void SetUserInfoComplite(WWW_RESULT rCode, WWW_ERROR_CODE errorCode)
 	{
-		if (rCode == WWW_RESULT.OK) {
+		if (rCode == WWW_RESULT.Success) {
 			LoadData(false);
 		} else if (errorCode == WWW_ERROR_CODE.AddedUserData) {
 			WWWManager.Instance.Clear();
@@ -140,7 +140,7 @@ public class TutorialViewController : MonoBehaviour, WWWManagerDelegate, WWWOper
 	
 	private void LoadDataComplite(WWW_RESULT rCode, WWW_ERROR_CODE errorCode)
 	{
-		if (rCode == WWW_RESULT.OK) {
+		if (rCode == WWW_RESULT.Success) {
 			UserManager.Instance.SetUpUserModel();
 			// The scene change waits until the loading dialog has closed.
 			DialogManager.Instance.Hide(() => {

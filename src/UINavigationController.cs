@@ -75,7 +75,7 @@ public class UINavigationController : MonoBehaviour
 			m();
 	}
 
-	public	void PushViewController(UIViewController ctl, Vector3 pos, bool animated, NavigationHandler m=null)
+	public	void PushViewController(UIViewController ctl, Vector3 pos = default(Vector3), bool animated = true, NavigationHandler m=null)
 	{
 		PushViewController(ctl, 0, pos, animated, m);
 	}
@@ -116,7 +116,7 @@ public class UINavigationController : MonoBehaviour
 
 	}
 	
-	public	void PopViewController(bool animated, int popCount=1)
+	public	void PopViewController(bool animated = true, int popCount=1)
 	{
 		// The root is never popped; popCount also stops early so at least one screen remains.
 		if (viewStack.Count < 2)
@@ -136,7 +136,7 @@ public class UINavigationController : MonoBehaviour
 		beforeViewController.Hide( animated, PopBeforeViewHideCallback );
 	}
 	
-	public	void PopToRootViewController(bool animated)
+	public	void PopToRootViewController(bool animated = true)
 	{
 		if (viewStack.Count < 2)
 			return;
@@ -148,7 +148,7 @@ public class UINavigationController : MonoBehaviour
 		beforeViewController.Hide( animated, PopBeforeViewHideCallback );
 	}
 	
-	public	void ChangeRootViewController(UIViewController ctl, Vector3 pos, bool animated)
+	public	void ChangeRootViewController(UIViewController ctl, Vector3 pos, bool animated = true)
 	{
 		if (viewStack.Count < 1)
 			return;

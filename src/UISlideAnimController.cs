@@ -171,7 +171,7 @@ public class UISlideAnimController : MonoBehaviour
 		}
 	}
 
-	public void Hide(bool animated, UISlideAnimHandler m)
+	public void Hide(bool animated = false, UISlideAnimHandler m = null)
 	{
 		hidedCallBack = m;
 		if (isHideAnimation) {
@@ -202,7 +202,7 @@ public class UISlideAnimController : MonoBehaviour
 		}
 	}
 
-	public void Hide(int index, bool animated, UISlideAnimHandler m)
+	public void Hide(int index, bool animated = false, UISlideAnimHandler m = null)
 	{
 		hidedCallBack = m;
 		if (isHideAnimation) {

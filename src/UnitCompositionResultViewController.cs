@@ -236,14 +236,14 @@ public class UnitCompositionResultViewController : MonoBehaviour, IAnimationRece
 	
 	private void CreateLevelup () {		
 		AnimationController ctrl = levelupAnimObj.GetComponent<AnimationController>();
-		ctrl.Play("levelup", delegate(AnimationController animCtrl) {
+		ctrl.Play("levelup", delegate() {
 			levelupAnimObj.SetActive(false);
 		});
 	}
 	
 	private void CreateSkillLevelup (Action whenEnd) {		
 		AnimationController ctrl = levelupAnimObj.GetComponent<AnimationController>();
-		ctrl.Play("skilllevelup", delegate(AnimationController animCtrl) {
+		ctrl.Play("skilllevelup", delegate() {
 			levelupAnimObj.SetActive(false);
 			
 			if (whenEnd != null) {
@@ -309,7 +309,7 @@ public class UnitCompositionResultViewController : MonoBehaviour, IAnimationRece
 		// plays "success01". Bonus values above 3 would give a negative digit.
 		string animName = string.Format("success0{0}", 3 - (int)result.bonus);
 
-		success.PlayToDisable(animName, new AnimationController.AnimationHandler(delegate(AnimationController ctrl) {
+		success.PlayToDisable(animName, new AnimationController.AnimationHandler(delegate() {
 			unitPropertyObj.SetActive(true);
 			
 			CreateUnitAnim();

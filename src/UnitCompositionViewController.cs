@@ -502,7 +502,7 @@ public class UnitCompositionViewController : UIViewController {
 
 	private void LoadedAssetBundle(WWW_ERROR_CODE errorCode) {
 		DialogManager.Instance.Hide(() => {
-			if(errorCode == WWW_ERROR_CODE.Ok) {
+			if(errorCode == WWW_ERROR_CODE.Normal) {
 				CreateResultView();
 			} else {
 				// リトライダイアログ

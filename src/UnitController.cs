@@ -484,7 +484,7 @@ public class UnitController : FactoryProductController {
     public int[,] GetAtkRange(int index) {
         // A large unit covers 2x2 cells. Index 0 to 3 picks the corner cell and keeps only the
         // range entries that touch it. Any other index returns null.
-        if (Size == GameUtility.Size.Small) {
+        if (Size == GameUtility.Size.Normal) {
             return model.AtkRge;
         }
         if (index == 0) {
@@ -783,7 +783,7 @@ public class UnitController : FactoryProductController {
 
     public float DeadAnimationTime {
         get {
-            return Size == GameUtility.Size.Small ? 0.6f : 2.0f;
+            return Size == GameUtility.Size.Normal ? 0.6f : 2.0f;
         }
     }
     private float ComboDelayTime {
@@ -940,7 +940,7 @@ public class UnitController : FactoryProductController {
         strongIcon = obj.GetComponent<AnimationController>();
         obj.transform.parent = StrongObject.transform;
         obj.transform.localPosition = Vector3.zero;
-        obj.transform.localScale = Size == GameUtility.Size.Small ? Vector3.one * 0.8f : Vector3.one;
+        obj.transform.localScale = Size == GameUtility.Size.Normal ? Vector3.one * 0.8f : Vector3.one;
         isShowStrongIcon = true;
         strongIcon.Play("icon_strong_in");
         strongIcon.PushAnim("icon_strong_idle");
@@ -1425,8 +1425,8 @@ public class UnitController : FactoryProductController {
     // アイテム落とす処理
     private void DropItemAction() {
         if (!model.HasAward()) return;
-        float setX = Size == GameUtility.Size.Small ? gameObject.transform.localPosition.x : gameObject.transform.localPosition.x + (GameUtility.FIELD_SIZE + GameUtility.FIELD_OFFSET) * 0.5f;
-        float setY = Size == GameUtility.Size.Small ? gameObject.transform.localPosition.y : gameObject.transform.localPosition.y - (GameUtility.FIELD_SIZE + GameUtility.FIELD_OFFSET) * 0.5f;
+        float setX = Size == GameUtility.Size.Normal ? gameObject.transform.localPosition.x : gameObject.transform.localPosition.x + (GameUtility.FIELD_SIZE + GameUtility.FIELD_OFFSET) * 0.5f;
+        float setY = Size == GameUtility.Size.Normal ? gameObject.transform.localPosition.y : gameObject.transform.localPosition.y - (GameUtility.FIELD_SIZE + GameUtility.FIELD_OFFSET) * 0.5f;
         unitRoot.AddDropItem(GetDropItem(), new Vector2(setX, setY), model.ANum);
     }
     private GameUtility.DropItem GetDropItem() {
@@ -1945,8 +1945,8 @@ public class UnitController : FactoryProductController {
             }
             else {
                 // 攻撃される毎にダメージ出力が遅れ、攻撃地点へ、広がる
-                addPos = new Vector3(Size == GameUtility.Size.Small ? UnityEngine.Random.Range(-30f, 30f) : UnityEngine.Random.Range(-60f, 60f),
-                                      Size == GameUtility.Size.Small ? UnityEngine.Random.Range(-30f, 10f) : UnityEngine.Random.Range(-60f, 40f), -20);
+                addPos = new Vector3(Size == GameUtility.Size.Normal ? UnityEngine.Random.Range(-30f, 30f) : UnityEngine.Random.Range(-60f, 60f),
+                                      Size == GameUtility.Size.Normal ? UnityEngine.Random.Range(-30f, 10f) : UnityEngine.Random.Range(-60f, 40f), -20);
                 float cWait = 0;
                 if (attr != GameUtility.Attr.None && attackType != GameUtility.AttackType.Skill) {
                     GameObject obj = null;
@@ -2044,7 +2044,7 @@ public class UnitController : FactoryProductController {
         if (comboNum > 0) {
             if(comboNum == 1) {
                 GameObject comboObj = GameFactory.Instance.CreateGameText(GameText.Combo, comboNum);
-                SetText(comboObj, Size == GameUtility.Size.Small ? new Vector3(0, 100, 0) : new Vector3(0, 200, 0), 0, layer5);
+                SetText(comboObj, Size == GameUtility.Size.Normal ? new Vector3(0, 100, 0) : new Vector3(0, 200, 0), 0, layer5);
                 comboText = comboObj.GetComponent<ComboTextController>();
             }
             comboText.SetCombo(comboNum);
@@ -2440,9 +2440,9 @@ public class UnitController : FactoryProductController {
 
     private Vector3 GetLocalPosition(int index = 0) {
         // Index 1 to 4 points to the four quadrant centres of a large unit, half a cell from its
-        // origin. Small units, or index 0, use the origin.
+        // origin. Normal units, or index 0, use the origin.
         Vector3 pos = gameObject.transform.localPosition + Root.transform.localPosition;
-        if(Size == GameUtility.Size.Small || index == 0) {
+        if(Size == GameUtility.Size.Normal || index == 0) {
             return pos;
         }
         float offset = (GameUtility.FIELD_SIZE + GameUtility.FIELD_OFFSET) / 2f;
@@ -2503,7 +2503,7 @@ public class UnitController : FactoryProductController {
     public void GetFieldItem(int id) {
         if (id == 0) return;
         FieldItemMasterModel fItem = MasterManager.Instance.GetFieldItem(id);
-        // For recovery items, Add heals a flat amount and Mul heals a percent of max HP. A Cleric
+        // For recovery items, Add heals a flat amount and Mul heals a percent of max HP. An FItemALL unit
         // heals every ally instead of only itself.
         if(fItem.aim == FieldItemAim.Recovery) {
             GameUtility.DamageType type = GameUtility.DamageType.Val;
@@ -2515,7 +2515,7 @@ public class UnitController : FactoryProductController {
                 type = GameUtility.DamageType.MaxHpPercent;
                 break;
             }
-            if ((Ability & GameUtility.Ability.Cleric) > 0) {
+            if ((Ability & GameUtility.Ability.FItemALL) > 0) {
                 List<UnitController> units = Stand == GameUtility.UnitStand.Player ? unitRoot.GetPlayerUnits() : unitRoot.GetEnemyUnits();
                 foreach(UnitController unit in units) {
                     unit.ReceiveRecovery(fItem.val, type);

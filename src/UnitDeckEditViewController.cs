@@ -623,7 +623,7 @@ public class UnitDeckEditViewController : UIViewController
         mScrollController.SortWithoutFirst(MenuManager.Instance.GetUnitDeckEditItemSorter());
 
         // update slot
-        foreach (var cell in mScrollController.CellArray) {
+        foreach (GameObject cell in mScrollController.CellArray) {
             UnitDeckEditItemController ctrl = cell.GetComponent<UnitDeckEditItemController>();
             if (ctrl.IsRemoveItem) {
                 continue;
@@ -742,7 +742,7 @@ public class UnitDeckEditViewController : UIViewController
         }
 
         int maxCost = UserManager.Instance.User.CostMax;
-        foreach (var cell in mScrollController.CellArray) {
+        foreach (GameObject cell in mScrollController.CellArray) {
             UnitDeckEditItemController ctrl = cell.GetComponent<UnitDeckEditItemController>();
             if (ctrl.IsRemoveItem) {
                 continue;

@@ -602,7 +602,7 @@ public class UnitDetailViewDelegate
 		parent = parent_;
 	}
 
-	public void Open(UnitModel model, Action _whenClosed)
+	public void Open(UnitModel model, Action _whenClosed = null)
 	{
 		lock (this) {
             if (unitDetailView != null) return;
@@ -615,7 +615,7 @@ public class UnitDetailViewDelegate
 		}
 	}
 
-	public void OpenMaster(UnitMasterModel model, Action _whenClosed)
+	public void OpenMaster(UnitMasterModel model, Action _whenClosed = null)
 	{
 		lock (this) {
 			if (unitDetailView != null) return;

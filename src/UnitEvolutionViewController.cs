@@ -636,7 +636,7 @@ public class UnitEvolutionViewController : UIViewController
 		// overlay or the retry dialog.
 		DialogManager.Instance.Hide(() => {
 		                            
-			if(errorCode == WWW_ERROR_CODE.SUCCESS)
+			if(errorCode == WWW_ERROR_CODE.Normal)
 			{
 				this.CreateResultView();
 			}

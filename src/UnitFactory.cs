@@ -275,7 +275,7 @@ public class UnitFactory : AbstractFactory, WWWOperationDelegate
 	
 	private IEnumerator AssetBundleLoad(AssetBundle asset, int id, int version, GameUtility.AssetBundleType type,AssetBundleLoadCallBack callBack)
 	{
-		if(type == GameUtility.AssetBundleType.Unit1){
+		if(type == GameUtility.AssetBundleType.Unit){
 			// A repeat download of an already processed id only runs the callback, so the cache
 			// and pool are not filled twice.
 			if(CachedKey(id)){

@@ -1087,9 +1087,9 @@ public class UnitRootController : GameMainSubController {
     GameUtility.Number2 searchIndex = new GameUtility.Number2(currentIndex.col, currentIndex.row);
     int cnt = 0;
     while (true) {
-      // A Normal knock-back looks one cell only; any other kType keeps going until the board edge
+      // A Once knock-back looks one cell only; any other kType keeps going until the board edge
       // or a field object that blocks it.
-      if (kType == GameUtility.KnockBackType.Normal && cnt > 0) {
+      if (kType == GameUtility.KnockBackType.Once && cnt > 0) {
         break;
       }
       var n = this.GetNextIndex(searchIndex.col, searchIndex.row, dir);

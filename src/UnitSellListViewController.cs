@@ -118,7 +118,7 @@ public class UnitSellListViewController : UIViewController
 
 		// CellArray still holds every remaining cell; sold cells were already removed from it in
 		// Refresh, so they are not released twice.
-		foreach (var cell in mScrollController.CellArray)
+		foreach (GameObject cell in mScrollController.CellArray)
 		{
 			DestroyCell(cell);
 		}
@@ -396,7 +396,7 @@ public class UnitSellListViewController : UIViewController
 		sortButton.spriteId = sortButton.GetSpriteIdByName(GameUtility.GetSortSpriteName(sortType));
 
 		mScrollController.Sort(Sorter);
-		foreach (var obj in mScrollController.CellArray) OnModified(obj);
+		foreach (GameObject obj in mScrollController.CellArray) OnModified(obj);
 	}
 
 	void OnModified(GameObject obj)

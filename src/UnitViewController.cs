@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using GameUtility;
+using static GameUtility;
 /// <summary>
 /// Drives one unit card on the battle screen: show/hide fades, skill countdown, tap-to-fire,
 /// leader-skill badge, death greying and critical-hit shake. All animations are timer-driven from
@@ -339,7 +339,7 @@ public class UnitViewController : UITouchController
 			SkillPoint = model.SkillPoint;
 		
 		bool isStaticLeaderSkill = false;
-		if(model.Stand == UnitStand.Left)
+		if(model.Stand == UnitStand.Player)
 			isStaticLeaderSkill = GamePlayManager.Instance.Player.IsStaticLeaderSkill;
 		else
 			isStaticLeaderSkill = GamePlayManager.Instance.Enemy.IsStaticLeaderSkill;
@@ -474,7 +474,7 @@ public class UnitViewController : UITouchController
 			// stand, above otherwise) and settles while fading in.
 			var t = Mathf.Sin((90f*showAnimationTimer)/showAnimationTime*MathUtil.Deg2Rad);
 			var pos = (1f-t)*100f;
-			if(Stand == UnitStand.Left)
+			if(Stand == UnitStand.Player)
 				pos *=-1f;
 			
 			gameObject.transform.localPosition = new Vector3(defaultPosition.x, defaultPosition.y+pos , defaultPosition.z);

@@ -11,7 +11,7 @@ public class UserManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 {
 	private const string TAG = "UserManager";
 	
-	private bool[] verUp = new bool[(int)MasterDataType.MAX];
+	private bool[] verUp = new bool[(int)MasterDataType.Num];
 	
 	/* ユーザモデル */
 	private UserModel user;
@@ -47,37 +47,37 @@ public class UserManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 		}
 		else {
 			// 要求をキュー登録
-			if (verUp[(int)MasterDataType.DungeonN]) {
+			if (verUp[(int)MasterDataType.NDungeon]) {
 				MasterManager.Instance.SetDungeonOperation(GameUtility.DungeonType.Normal);
 			}
-			if (verUp[(int)MasterDataType.DungeonS]) {
+			if (verUp[(int)MasterDataType.SDungeon]) {
 				MasterManager.Instance.SetDungeonOperation(GameUtility.DungeonType.Special);	
 			}
-			if (verUp[(int)MasterDataType.DungeonG]) {
+			if (verUp[(int)MasterDataType.GDungeon]) {
 				MasterManager.Instance.SetDungeonOperation(GameUtility.DungeonType.Guerrilla);	
 			}
-			if (verUp[(int)MasterDataType.Field_Item]) {
+			if (verUp[(int)MasterDataType.FItem]) {
 				MasterManager.Instance.SetOperation<WWWFieldItemOperation>();	
 			}
 			if (verUp[(int)MasterDataType.Unit]) {
 				MasterManager.Instance.SetOperation<WWWUnitOperation>();	
 			}
-			if (verUp[(int)MasterDataType.LUnit_Opt]) {
+			if (verUp[(int)MasterDataType.LUnitOpt]) {
 				MasterManager.Instance.SetOperation<WWWLUnitOptOperation>();
 			}
 			if (verUp[(int)MasterDataType.Skill]) {
 				MasterManager.Instance.SetOperation<WWWSkillOperation>();
 			}
-			if (verUp[(int)MasterDataType.LSkill]) {
+			if (verUp[(int)MasterDataType.LeaderSkill]) {
 				MasterManager.Instance.SetOperation<WWWLeaderSkillOperation>();
 			}
-			if (verUp[(int)MasterDataType.LS_Skill]) {
+			if (verUp[(int)MasterDataType.LargeSkill]) {
 				MasterManager.Instance.SetOperation<WWWLargeSkillOperation>();
 			}
-			if (verUp[(int)MasterDataType.Slate_Reward]) {
+			if (verUp[(int)MasterDataType.SlateReward]) {
 				MasterManager.Instance.SetOperation<WWWSlateRewardOperation>();
 			}
-			if (verUp[(int)MasterDataType.AssetBundle]) {
+			if (verUp[(int)MasterDataType.Asset]) {
 				MasterManager.Instance.SetOperation<WWWAssetBundleMasterOperation>();
 			}
 			// Bonus data is queued on every partial reload, even when no listed type changed, so
@@ -243,7 +243,7 @@ public class UserManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 	
 	private void LoadUserDataComplite(WWW_RESULT rCode, WWW_ERROR_CODE errorCode)
 	{
-		if (rCode == WWW_RESULT.SUCCESS) {
+		if (rCode == WWW_RESULT.Success) {
 			// マスターデータバージョンチェック
 			UpdateMasterData();
 			// マスターデータリロード
@@ -273,7 +273,7 @@ public class UserManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 	
 	private void LoadMasterDataComplite(WWW_RESULT rCode, WWW_ERROR_CODE errorCode)
 	{
-		if (rCode == WWW_RESULT.SUCCESS) {
+		if (rCode == WWW_RESULT.Success) {
 			DialogManager.Instance.Hide(reloadDataEnd);
 		}
 		else {
@@ -454,7 +454,7 @@ public class UserManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 	
 	private void CheckUpdateMasterData(LoadUserModel loadData)
 	{
-		for (int i = 0; i < (int)MasterDataType.MAX; i++) {
+		for (int i = 0; i < (int)MasterDataType.Num; i++) {
 			int clientVer = MasterManager.Instance.GetVersion((MasterDataType)i);
 			// A client version of 0 counts as "never loaded" and always forces a reload; otherwise
 			// only a strictly newer server version does. For example, server 5 against client 5

@@ -564,7 +564,7 @@ public class UIScrollViewController : UITouchController
     /// Cancels inertia and any bounce first; the animated path locks input until the top animation
     /// finishes.
     /// </summary>
-    public void Top(bool animated)
+    public void Top(bool animated = true)
     {
         Stop();
 

@@ -1,0 +1,215 @@
+// Stand-in for the Unity engine: GameObject (components, activation, tags, Find).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		[NonSerialized] internal readonly List<Component> components = new List<Component>();
+		[NonSerialized] internal bool activeSelfField = true;
+		[NonSerialized] internal bool activeCache;   // active in hierarchy, as last announced to the components
+		[NonSerialized] Transform transformField;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, true) { }
+		public GameObject(string name, params Type[] components) : this(name, true)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+		internal GameObject(string name, bool live)
+		{
+			this.name = name;
+			transformField = (Transform)CreateComponent(typeof(Transform));
+			activeCache = live;
+			Engine.objects.Add(this);
+		}
+
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public bool isStatic { get; set; }
+		public GameObject gameObject { get { return this; } }
+		public Transform transform { get { return transformField; } }
+		public bool activeSelf { get { return activeSelfField; } }
+		public bool activeInHierarchy { get { return activeCache && !destroyed; } }
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+		public void SetActive(bool value)
+		{
+			if (activeSelfField == value) return;
+			activeSelfField = value;
+			RefreshActive();
+		}
+		public void SetActiveRecursively(bool state)
+		{
+			foreach (Transform t in transform.children.ToArray()) t.gameObject.SetActiveRecursively(state);
+			SetActive(state);
+		}
+
+		// Announces a change of activeInHierarchy to the components (Awake, OnEnable, OnDisable) and the children.
+		internal void RefreshActive()
+		{
+			if (destroyed) return;
+			Transform p = transformField.parentField;
+			bool now = activeSelfField && (p == null || p.gameObject.activeCache);
+			if (now == activeCache) return;
+			activeCache = now;
+			foreach (Component c in components.ToArray()) {
+				var mb = c as MonoBehaviour;
+				if (mb == null || mb.destroyed || activeCache != now) continue;
+				if (now) {
+					if (!mb.awoken) mb.DoAwake();
+					else if (mb.enabledField) Engine.Send(mb, mb.messages.OnEnable);
+				} else {
+					if (mb.awoken && mb.enabledField) Engine.Send(mb, mb.messages.OnDisable);
+					Engine.StopCoroutines(mb, null);
+				}
+			}
+			foreach (Transform child in transformField.children.ToArray()) child.gameObject.RefreshActive();
+		}
+
+		internal Component CreateComponent(Type type)
+		{
+			var c = (Component)Activator.CreateInstance(type, true);
+			c.gameObjectField = this;
+			components.Add(c);
+			var mb = c as MonoBehaviour;
+			if (mb != null) Engine.behaviours.Add(mb);
+			return c;
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type componentType)
+		{
+			if (componentType == typeof(Transform)) return transformField;
+			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type t in r.types) if (t != null && GetComponent(t) == null) AddComponent(t);
+			Component c = CreateComponent(componentType);
+			var mb = c as MonoBehaviour;
+			if (mb != null && activeInHierarchy) mb.DoAwake();
+			return c;
+		}
+		public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
+
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+			return null;
+		}
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
+			return null;
+		}
+		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
+		public Component[] GetComponents(Type type)
+		{
+			return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+		}
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
+		public Component GetComponentInChildren(Type type)
+		{
+			if (!activeInHierarchy) return null;
+			Component c = GetComponent(type);
+			if (c != null) return c;
+			foreach (Transform child in transformField.children) {
+				c = child.gameObject.GetComponentInChildren(type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c);
+		}
+		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			var found = new List<Component>();
+			CollectInChildren(type, includeInactive, found);
+			return found.ToArray();
+		}
+		void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+		{
+			if (!includeInactive && !activeInHierarchy) return;
+			found.AddRange(GetComponents(type));
+			foreach (Transform child in transformField.children) child.gameObject.CollectInChildren(type, includeInactive, found);
+		}
+		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+		public Component GetComponentInParent(Type type)
+		{
+			for (Transform t = transformField; t != null; t = t.parentField) {
+				Component c = t.gameObject.activeInHierarchy ? t.gameObject.GetComponent(type) : null;
+				if (c != null) return c;
+			}
+			return null;
+		}
+
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			if (activeInHierarchy)
+				foreach (Component c in components.ToArray())
+					if (c is MonoBehaviour && !c.destroyed) received |= Engine.SendMessage((MonoBehaviour)c, methodName, value);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			for (Transform t = transformField; t != null; t = t.parentField) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+		}
+		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+			foreach (Transform child in transformField.children.ToArray()) child.gameObject.BroadcastMessage(methodName, parameter, options);
+		}
+
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
+		// "/A/B" starts at a root object; "A/B" or "Name" may start anywhere. Only active objects are found.
+		public static GameObject Find(string name)
+		{
+			bool rooted = name.StartsWith("/");
+			string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+			foreach (GameObject go in Engine.objects.ToArray()) {
+				if (go.destroyed || go.name != parts[0] || (rooted && go.transform.parentField != null)) continue;
+				Transform t = parts.Length > 1 ? go.transform.Find(parts[1]) : go.transform;
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
+		public static GameObject FindWithTag(string tag)
+		{
+			GameObject[] all = FindGameObjectsWithTag(tag);
+			return all.Length > 0 ? all[0] : null;
+		}
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			return Engine.objects.FindAll(go => go.activeInHierarchy && go.tag == tag).ToArray();
+		}
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			var go = new GameObject(type.ToString());
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<BoxCollider>();
+			return go;
+		}
+	}
+
+	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+}
