@@ -6,7 +6,7 @@ public class BuildManager : MonoBehaviour {
 	
 	private const string TAG = "BuildManager";
 	
-	public LanguageType languageType;
+	public Constant.LanguageType languageType;
 	
 	private string[] languages = {"ja", "en"};
 	

@@ -24,7 +24,7 @@ public class CompositeResultModel
 	public int sub1Attr;		//付加属性1の属性ID
 	public int sub2Attr;		//付加属性2の属性ID
 	public long coin;			//消費コイン数
-	public CompositeBonus bonus;//昇級演出
+	public GameUtility.SynBonusType bonus;//昇級演出
 }
 
 public class CompositeCalculator

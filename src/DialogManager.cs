@@ -856,7 +856,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 	
-	public void ShowMailDialog(MailModel mail, System.Action whenEnd, bool isMask)
+	public void ShowMailDialog(MailModel mail, System.Action whenEnd, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -951,7 +951,7 @@ public class DialogManager : MonoBehaviour
 		}, isMask);
 	}
 	
-	public void ShowGuildMemberDialog(GuildMemberModel model, string title, string explain, string yesLabel, string noLabel, System.Action whenYes, bool isMask)
+	public void ShowGuildMemberDialog(GuildMemberModel model, string title, string explain, string yesLabel, string noLabel, System.Action whenYes, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;

@@ -461,7 +461,7 @@ public class GachaPanelController : MonoBehaviour
 
         this.effectPlaying = true;
 
-        GameObject fxKnot = MenuFactory.Instance.CreateEffect(MenuEffect.GachaTouch);
+        GameObject fxKnot = MenuFactory.Instance.CreateEffect(OldHomeConst.MenuEffect.GachaTouch);
         fxKnot.transform.parent = this.gameObject.transform;
         GameUtility.ChangeLayersRecursively(fxKnot, this.gameObject.layer);
 

@@ -145,7 +145,7 @@ public class GachaViewController : MonoBehaviour, IOverlayView
         if (gachaId != GameUtility.GachaId.NormalAndroid)
         {
             // 告知ガチャ用のエフェクトを表示するかどうか
-            GameObject circle = MenuFactory.Instance.CreateEffect(isNotice ? MenuEffect.GachaCircleNotice : MenuEffect.GachaCircle);
+            GameObject circle = MenuFactory.Instance.CreateEffect(isNotice ? OldHomeConst.MenuEffect.GachaMS02 : OldHomeConst.MenuEffect.GachaMS01);
             circle.transform.parent = CircleAnchor.transform;
             circle.transform.localPosition = Vector3.zero;
             circleEffect = circle.GetComponent<EffectController>();
@@ -299,7 +299,7 @@ public class GachaViewController : MonoBehaviour, IOverlayView
 
     private void PlayLightEffect()
     {
-        GameObject lightObj = MenuFactory.Instance.CreateEffect(MenuEffect.GachaLight);
+        GameObject lightObj = MenuFactory.Instance.CreateEffect(OldHomeConst.MenuEffect.GachaLight);
         lightObj.transform.parent = pawnStartPositions[0].transform;
         lightObj.transform.localPosition = Vector3.zero;
         EffectController effCtl = lightObj.GetComponent<EffectController>();

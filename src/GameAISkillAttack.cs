@@ -1,3 +1,6 @@
+using SkillKind = Skill.SkillKind;
+using SkillType = Skill.SkillType;
+
 public class GameAISkillAttack : GameAISkill
 {
     public GameAISkillAttack() { }
@@ -32,7 +35,7 @@ public class GameAISkillAttack : GameAISkill
                 if (unitController.SkillPoint > 0) return false;
 
                 // 스킬이 공격 스킬이 아닙니다.
-                if (unitController.SKind != SkillKind.Attack) return false;
+                if (unitController.SKind != SkillKind.Atk) return false;
 
                 // 체인 체크
                 if(isChain)

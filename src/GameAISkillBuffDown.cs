@@ -1,3 +1,6 @@
+using SkillKind = Skill.SkillKind;
+using SkillType = Skill.SkillType;
+
 /// <summary>
 /// Same gate as the attack check but for BuffDown skills; targets are player units.
 /// </summary>

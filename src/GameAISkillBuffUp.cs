@@ -1,3 +1,6 @@
+using SkillKind = Skill.SkillKind;
+using SkillType = Skill.SkillType;
+
 /// <summary>
 /// Same gate for BuffUp skills; targets are the caster's own side (Enemy stand), which includes the
 /// caster when the range has the self bit.

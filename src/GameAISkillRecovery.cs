@@ -1,3 +1,6 @@
+using SkillKind = Skill.SkillKind;
+using SkillType = Skill.SkillType;
+
 /// <summary>
 /// Thresholds are HP percentages; the tests run in order leader, team average, self, then lowest,
 /// and any one below its threshold triggers the heal.

@@ -3,6 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+using SkillType = Skill.SkillType;
+
 public class GameMainController : MonoBehaviour, IGameTutorial, IGameMain, WWWManagerDelegate {
     private static readonly string TAG = "GameMainController";
 

@@ -505,7 +505,7 @@ public class GamePlayManager : MonoBehaviour, WWWOperationDelegate {
 	#region Area
 
 	private string hash;
-	private DungeonBonusType bType;
+	private GameUtility.BonusType bType;
 	private int bArgs;
 
 	public BreakDungeonModel BreakModel {
@@ -579,7 +579,7 @@ public class GamePlayManager : MonoBehaviour, WWWOperationDelegate {
 		var coin = _coin;
 		// The dungeon bonus applies first, then the leader bonus, and each step truncates.
 		// Example: 10 coins with bArgs 150 gives 15; a leader bonus of 120 then gives 18.
-		if (bType == DungeonBonusType.Coin) { coin = (int)(coin * (bArgs / 100f)); }
+		if (bType == GameUtility.BonusType.Coin) { coin = (int)(coin * (bArgs / 100f)); }
 		// A leader bonus of 100 or less leaves the value unchanged. InitBreak resets every leader
 		// bonus to 100.
 		if (leaderSkillCoinBonus > 100) { 
@@ -632,7 +632,7 @@ public class GamePlayManager : MonoBehaviour, WWWOperationDelegate {
 	}
 	private int GetExp(int _exp) {
 		var exp = _exp;
-		if (bType == DungeonBonusType.Exp) { exp = (int)(exp * (bArgs / 100f)); }
+		if (bType == GameUtility.BonusType.Exp) { exp = (int)(exp * (bArgs / 100f)); }
 		if (leaderSkillExpBonus > 100) {
 			exp = (int)(exp * (leaderSkillExpBonus / 100f));
 			// Unlike coins and tickets, exp has no display path, so every AddTotalExp with an

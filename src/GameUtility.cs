@@ -6,6 +6,8 @@ using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
 
+using LeaderSkillType = LeaderSkill.LeaderSkillType;
+
 public static class GameUtility
 {
 	public struct ST_POINT //点情報

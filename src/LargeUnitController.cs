@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
+using SkillType = Skill.SkillType;
+
 /// <summary>
 /// A large unit that grows in over several pulses and then announces its name. It switches attack
 /// form (range, skill and message) according to option rows in its master data.

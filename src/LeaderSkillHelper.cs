@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+using LeaderSkillType = LeaderSkill.LeaderSkillType;
+
 /// <summary>
 /// Applies team-leader skills to the player's team and to each enemy area's team; built only
 /// through Build.
@@ -115,7 +117,7 @@ public class LeaderSkillHelper {
 	}
 	
 	/// <summary>
-	/// Ever skills buff each target unit; all other types go to the team-wide bonus path.
+	/// Dynamic skills buff each target unit; all other types go to the team-wide bonus path.
 	/// </summary>
 	private void DoSet(GameUnitModel[] units, LeaderSkillMasterModel lSkill, GameUtility.UnitStand stand)
 	{
@@ -123,7 +125,7 @@ public class LeaderSkillHelper {
 		GameUnitModel[] targets = getTargetUnits(lSkill.target, units);
 
 		// タイプに応じた処理
-		if (lSkill.sType == LeaderSkillType.Ever) {
+		if (lSkill.sType == LeaderSkillType.Dynamic) {
 			SetBuff(targets, lSkill);
 		} else {
 			SetStaticBuff (targets, lSkill, stand);
@@ -161,7 +163,7 @@ public class LeaderSkillHelper {
 		LeaderSkillMasterModel lSkill = MasterManager.Instance.GetLeaderSkill (targetUnit.LSkill);
 		
 		// 永続タイプで死んでいる場合は発動させない
-		if (lSkill.sType == LeaderSkillType.Ever
+		if (lSkill.sType == LeaderSkillType.Dynamic
 		    && targetUnit.Dead == true) {
 			return null;
 		}

@@ -702,7 +702,7 @@ public class MenuFactory : AbstractFactory
 	}
 
 	// エフェクト
-	public UnityEngine.GameObject CreateEffect( MenuEffect kind ) {
+	public UnityEngine.GameObject CreateEffect( OldHomeConst.MenuEffect kind ) {
 		UnityEngine.GameObject go = null;
 
 		int index = (int)kind;

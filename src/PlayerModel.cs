@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 
+using SkillType = Skill.SkillType;
+
 public sealed class PlayerModel
 {
 	public PlayerModel(GameUtility.UnitStand stand)

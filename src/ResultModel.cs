@@ -17,7 +17,7 @@ public class BreakDungeonModel
 	/// seventeen a timestamp in thirty-minute steps.
 	/// </summary>
 	public string				hash;			// ハッシュ値 (退場命令(前半3桁)＋TimeStamp30分単位(17桁))
-	public DungeonBonusType		bType;			// ボーナス付与種別 （0=Non, 1=スタミナ継続付与）.
+	public GameUtility.BonusType		bType;			// ボーナス付与種別 （0=Non, 1=スタミナ継続付与）.
 	/// <summary>
 	/// Read according to bType; unused when bType is Non.
 	/// </summary>

@@ -2,6 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections;
 
+using SkillKind = Skill.SkillKind;
+using SkillType = Skill.SkillType;
+
 /// <summary>
 /// スキル制御コントローラー
 /// </summary>

@@ -1,5 +1,7 @@
 using UnityEngine;
 
+using SkillKind = Skill.SkillKind;
+
 /// <summary>
 /// Paints skill target cells for units; directions are mirrored for the non-player side so that
 /// each side's forward faces the other.

@@ -281,6 +281,17 @@ public class UISlideAnimController : MonoBehaviour
 			container.SetAlpha(alpha);
 		}
 	}
+
+	/// <summary>
+	/// Sets the rows, each taken at the position it shows at; the row Show and Hide index them.
+	/// </summary>
+	public void SetCell<T>(T cells) where T : IEnumerable
+	{
+		containers.Clear();
+		foreach (GameObject obj in cells) {
+			containers.Add(new Container(obj, moveLength));
+		}
+	}
 	
 	/// <summary>
 	/// A single panel slid between its start position and one moveLength to the right, with no

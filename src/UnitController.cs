@@ -3,6 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+using SkillKind = Skill.SkillKind;
+using SkillType = Skill.SkillType;
+
 public class UnitController : FactoryProductController {
     public GameObject Root;
     public GameObject SpriteRoot;

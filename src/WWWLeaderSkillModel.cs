@@ -1,6 +1,8 @@
 using UnityEngine;
 using System;
 
+using LeaderSkillType = LeaderSkill.LeaderSkillType;
+
 [System.Serializable]
 public class WWWLeaderSkillModel : WWWModel
 {

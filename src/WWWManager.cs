@@ -360,7 +360,7 @@ public class WWWManager : MonoBehaviour, WWWOperationDelegate
 			return false;
 
 		//	domeシーンの時だけ動作させる
-		if (SceneManager.Instance.Scene != SceneState.Home)
+		if (SceneManager.Instance.Scene != SceneName.Menu)
 			return false;
 
 		//	ユーザーデータリロードまでの時間超えたか

@@ -1,6 +1,9 @@
 using UnityEngine;
 using System;
 
+using SkillKind = Skill.SkillKind;
+using SkillType = Skill.SkillType;
+
 [System.Serializable]
 public class WWWSkillModel : WWWModel
 {

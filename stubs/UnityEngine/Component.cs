@@ -308,6 +308,7 @@ namespace UnityEngine
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
+	// No particles are drawn: a system plays from Play() until Stop(), or for its duration unless it loops.
 	public class ParticleSystem : Component
 	{
 		public bool loop = true;
@@ -316,20 +317,36 @@ namespace UnityEngine
 		public float startDelay, startLifetime = 5f, startSpeed = 5f, startSize = 1f, playbackSpeed = 1f, emissionRate = 10f;
 		public Color startColor = Color.white;
 		public bool enableEmission = true;
-		public bool isPlaying { get; private set; }
+		[NonSerialized] bool playing;
+		[NonSerialized] float playStart;
+		public bool isPlaying { get { return playing && (loop || Time.time - playStart < duration); } }
 		public bool isStopped { get { return !isPlaying; } }
 		public bool isPaused { get { return false; } }
 		public int particleCount { get { return 0; } }
-		public void Play() { isPlaying = true; }
-		public void Play(bool withChildren) { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Stop(bool withChildren) { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
+		public void Play() { Play(true); }
+		public void Play(bool withChildren)
+		{
+			playing = true;
+			playStart = Time.time;
+			if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Play(false);
+		}
+		public void Stop() { Stop(true); }
+		public void Stop(bool withChildren)
+		{
+			playing = false;
+			if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this) p.Stop(false);
+		}
+		public void Pause() { playing = false; }
 		public void Clear() { }
 		public void Simulate(float t) { }
 		public void Emit(int count) { }
-		public bool IsAlive() { return isPlaying; }
-		public bool IsAlive(bool withChildren) { return isPlaying; }
+		public bool IsAlive() { return IsAlive(true); }
+		public bool IsAlive(bool withChildren)
+		{
+			if (isPlaying) return true;
+			if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this && p.isPlaying) return true;
+			return false;
+		}
 	}
 
 	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; }

@@ -273,8 +273,9 @@ namespace UnityEngine
 		// Stops the coroutines of a behaviour that match (all when match is null).
 		internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
 		{
-			foreach (Coroutine c in coroutines.ToArray())
-				if (c.owner == (object)owner && (match == null || match(c))) Finish(c);
+			List<Coroutine> stopped = coroutines.FindAll(c => c.owner == (object)owner && (match == null || match(c)));
+			foreach (Coroutine c in stopped) { c.done = true; coroutines.Remove(c); }
+			foreach (Coroutine c in stopped) if (c.onDone != null) c.onDone();
 		}
 
 		internal static void ScheduleDestroy(Object obj, float delay)

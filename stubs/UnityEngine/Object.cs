@@ -117,7 +117,7 @@ namespace UnityEngine
 		{
 			for (Type type = src.GetType(); type != null && type != typeof(Object) && type != typeof(object); type = type.BaseType) {
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
 					if (!Serializable(f.FieldType)) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, depth));
 				}

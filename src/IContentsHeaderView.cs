@@ -1,0 +1,12 @@
+/// <summary>
+/// Contents header view.
+/// コンテンツヘッダーのボタンを受け取るビュー
+/// </summary>
+public interface IContentsHeaderView
+{
+	// Change button
+	void ChangeMessage();
+
+	// Top button
+	void TopMessage();
+}
