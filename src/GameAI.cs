@@ -872,9 +872,9 @@ public sealed class GameAIKillUnit : GameAI
                     }
 
                     AIUnit target = units[aCol, aRow];
-                    // Enemies marked End in their status bits have already acted and add no
-                    // damage.
-                    if (target == null || target.unit.Stand != GameUtility.UnitStand.Enemy || (target.unit.Status & (int)UnitStatus.END) > 0)
+                    // Paralysed enemies cannot attack and add no damage, as in the other AI
+                    // searches.
+                    if (target == null || target.unit.Stand != GameUtility.UnitStand.Enemy || (target.unit.Status & (int)BuffType.Paralysis) > 0)
                     {
                         continue;
                     }

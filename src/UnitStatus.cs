@@ -9,6 +9,5 @@
 public static class UnitStatus
 {
 	public const int HIDE			= 1 << 20;	// 非表示
-	public const int END			= 1 << 21;	// 行動済み
 	public const int FORCE_LARGE	= 1 << 22;	// 強制ラージ化
 }
