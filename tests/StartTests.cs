@@ -1,0 +1,29 @@
+// Job 1: the start. The host's first scene boots and SceneManager takes the Title scene to CreateScene.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void FirstSceneBootsTitleToCreateScene()
+	{
+		var log = new StringWriter();
+		TextWriter stdout = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			World.Boot();
+			// The title's contents prefab is an engine asset that is not shipped: the scene stops there.
+			World.Wait(() => log.ToString().Contains("TitleSceneController.CreateScene"));
+		}
+		finally
+		{
+			Console.SetOut(stdout);
+		}
+		Assert.Equal(SceneName.Title, SceneManager.Instance.Scene);
+		Assert.NotNull(GameObject.Find("/ManagerCollection"));
+		Assert.NotNull(GameObject.Find("/Initializer"));
+	}
+}
