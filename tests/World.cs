@@ -41,6 +41,64 @@ public static class World
 		for (int i = 0; i < frames; i++) EngineLoop.Tick();
 	}
 
+	/// <summary>
+	/// A new player signed in on a fresh device, as the title does it: register, log in, the first
+	/// attribute set (tutorial done), then the user and master data loaded by UserManager.
+	/// </summary>
+	public static int SignIn(GameUtility.Attr attr = GameUtility.Attr.Fire)
+	{
+		Boot();
+		WWWManager m = WWWManager.Instance;
+		Assert.Equal(WWW_ERROR_CODE.Normal, Send(WWWManager.GetOperation<WWWRegisterOperation>(Call.None)));
+		Assert.Equal(WWW_ERROR_CODE.Normal, Run(d => m.StartLogin(d)));
+		var info = WWWManager.GetOperation<WWWSetUserInfoOperation>(Call.None);
+		info.Build(attr);
+		Assert.Equal(WWW_ERROR_CODE.Normal, Send(info));
+		Assert.Equal(WWW_ERROR_CODE.Normal, Run(d => m.StartLogin(d)));
+		LoadUser();
+		return m.Uid;
+	}
+
+	/// <summary>User data, then the master data it finds outdated, through UserManager.</summary>
+	public static void LoadUser()
+	{
+		UserManager.Instance.SetOperation();
+		WWWManager.Instance.StartOperations(UserManager.Instance);
+		Wait(() => !WWWManager.Instance.IsLoading);
+		UserManager.Instance.SetUpUserModel();
+		Assert.NotNull(UserManager.Instance.User);
+	}
+
+	/// <summary>Queues the operations on WWWManager and runs them to the end; returns the error code.</summary>
+	public static WWW_ERROR_CODE Send(params WWWOperation[] ops)
+	{
+		return Run(d =>
+		{
+			foreach (WWWOperation op in ops) WWWManager.Instance.SetOperation(op);
+			WWWManager.Instance.StartOperations(d);
+		});
+	}
+
+	public static WWW_ERROR_CODE Run(Action<WWWManagerDelegate> start)
+	{
+		var call = new Call();
+		start(call);
+		Wait(() => call.Done);
+		return call.Result == WWW_RESULT.Success ? WWW_ERROR_CODE.Normal : call.Code;
+	}
+
+	public sealed class Call : WWWManagerDelegate, WWWOperationDelegate
+	{
+		public static readonly Call None = new Call();
+		public bool Done;
+		public WWW_RESULT Result;
+		public WWW_ERROR_CODE Code;
+		public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode) { Result = rCode; Code = errorCode; Done = true; }
+		public void WWWSuccess(WWWOperation op) { }
+		public void WWWFailed(WWWOperation op) { }
+		public void WWWCancel(WWWOperation op) { }
+	}
+
 	/// <summary>Runs frames until done() holds; fails the test after the timeout.</summary>
 	public static void Wait(Func<bool> done, float seconds = 20f)
 	{
