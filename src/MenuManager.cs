@@ -1456,9 +1456,9 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 									Action<UserGetMailsResultModel> _whenSuccess, Action<WWW_ERROR_CODE> _whenFailed, Action whenStart,
 									float timeout, bool retry)
 	{
-		// The cache is keyed by the request's start time. A repeat request with the same time
-		// inside the cache window gets the stored result.
-		if (cacheRequestUserGetMails.IsValid(parameters.GetTime()))
+		// The cache is keyed by the request's start time and page size. A repeat request with the
+		// same ones inside the cache window gets the stored result.
+		if (cacheRequestUserGetMails.IsValid(parameters.GetTime() + "/" + parameters.limit))
 		{
 			if (_whenSuccess != null)
 			{
@@ -1475,7 +1475,7 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 			UserGetMailsResultModel result = (UserGetMailsResultModel)op.GetVals();
 
 			// The expiry is CACHE_TIME_MAIL minutes after the current server time.
-			cacheRequestUserGetMails.Set(parameters.GetTime(), result, WWWManager.Instance.Now.AddMinutes((double)GameUtility.CACHE_TIME_MAIL));
+			cacheRequestUserGetMails.Set(parameters.GetTime() + "/" + parameters.limit, result, WWWManager.Instance.Now.AddMinutes((double)GameUtility.CACHE_TIME_MAIL));
 
 			if (_whenSuccess != null)
 			{

@@ -24,6 +24,8 @@ public static class World
 	public static void Boot(bool keepSave = false)
 	{
 		EngineLoop.Reset();
+		// A new start of the program: the device id that the process keeps is read again.
+		typeof(WWWSessionOperation).GetField("uuid", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		if (!keepSave)
 		{
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
@@ -43,7 +45,7 @@ public static class World
 
 	/// <summary>
 	/// A new player signed in on a fresh device, as the title does it: register, log in, the first
-	/// attribute set (tutorial done), then the user and master data loaded by UserManager.
+	/// attribute set, the tutorial marked done on the server, then the user and master data loaded by UserManager.
 	/// </summary>
 	public static int SignIn(GameUtility.Attr attr = GameUtility.Attr.Fire)
 	{
@@ -54,6 +56,11 @@ public static class World
 		var info = WWWManager.GetOperation<WWWSetUserInfoOperation>(Call.None);
 		info.Build(attr);
 		Assert.Equal(WWW_ERROR_CODE.Normal, Send(info));
+		// A player past the tutorial.
+		lock (Server.Lock)
+		{
+			Server.Users[m.Uid].Tutorial = (int)GameUtility.TutorialState.Finish;
+		}
 		Assert.Equal(WWW_ERROR_CODE.Normal, Run(d => m.StartLogin(d)));
 		LoadUser();
 		return m.Uid;
@@ -97,6 +104,42 @@ public static class World
 		public void WWWSuccess(WWWOperation op) { }
 		public void WWWFailed(WWWOperation op) { }
 		public void WWWCancel(WWWOperation op) { }
+	}
+
+	/// <summary>
+	/// Dialogs are prefabs, which are not shipped. This puts a dialog on screen that the player
+	/// dismisses at once: DialogManager refuses new dialogs while it is up, and its Hide runs the
+	/// caller's follow-up straight away, so the flows behind the dialogs go on.
+	/// </summary>
+	public static void DismissDialogs()
+	{
+		var dialog = new GameObject("PassDialog").AddComponent<PassDialog>();
+		Field("targetDialog").SetValue(DialogManager.Instance, dialog);
+	}
+
+	static System.Reflection.FieldInfo Field(string name)
+	{
+		return typeof(DialogManager).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+	}
+
+	public sealed class PassDialog : UIDialogViewController
+	{
+		public override void Show() { }
+		public override void Hide()
+		{
+			var hidden = (Action)Field("hideCallback").GetValue(DialogManager.Instance);
+			Field("hideCallback").SetValue(DialogManager.Instance, null);
+			if (hidden != null) hidden();
+		}
+	}
+
+	/// <summary>The scene SceneManager is taking the game to.</summary>
+	public static SceneController NextScene
+	{
+		get
+		{
+			return (SceneController)typeof(SceneManager).GetField("nextScene", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(SceneManager.Instance);
+		}
 	}
 
 	/// <summary>Runs frames until done() holds; fails the test after the timeout.</summary>

@@ -1,0 +1,77 @@
+// Job 2: sign-in through the title (TitleController): first start, a returning player, a cut-off run.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TitleTests
+{
+	static TitleController Title()
+	{
+		World.DismissDialogs();
+		var title = new GameObject("TitleContents").AddComponent<TitleController>();
+		title.instructionObj = new GameObject("Instruction");
+		title.SetUp(false);
+		return title;
+	}
+
+	[Fact]
+	public void FirstStartAgreesRegistersLogsInAndGoesToTheTutorial()
+	{
+		World.Boot();
+		TitleController title = Title();
+		title.OnTouchStart();
+		Assert.Null(World.NextScene);
+		title.OnAgreed();
+		World.Wait(() => World.NextScene is TutorialSceneController);
+
+		int uid = SaveManager.Instance.LoadUid();
+		Assert.True(uid > 0);
+		Assert.Equal(uid, WWWManager.Instance.Uid);
+		lock (World.Server.Lock)
+		{
+			Assert.Equal(SaveManager.Instance.LoadUUID(), World.Server.Users[uid].Duid);
+		}
+	}
+
+	[Fact]
+	public void ReturningPlayerLogsInLoadsDataAndGoesToTheMenu()
+	{
+		int uid = World.SignIn();
+		World.Boot(keepSave: true);
+		Title().OnTouchStart();
+		World.Wait(() => World.NextScene is MenuSceneController);
+
+		Assert.Equal(uid, WWWManager.Instance.Uid);
+		Assert.Equal(GameUtility.TabType.Home, SceneManager.Instance.GoToMenuTab);
+		Assert.NotEmpty(UserManager.Instance.User.Units);
+	}
+
+	[Fact]
+	public void ReturningPlayerInTheTutorialGoesBackToIt()
+	{
+		World.Boot();
+		Title().OnAgreed();
+		World.Wait(() => World.NextScene is TutorialSceneController);
+		World.Boot(keepSave: true);
+		Title().OnTouchStart();
+		World.Wait(() => World.NextScene is TutorialSceneController);
+		Assert.False(GameManager.Instance.IsFinishTutorial(GameUtility.TutorialState.DeckEditStart));
+	}
+
+	[Fact]
+	public void CutOffRunIsResumedInTheGame()
+	{
+		int uid = World.SignIn();
+		GamePlayManager.Instance.BreakDungeon(1000001, 2000001);
+		lock (World.Server.Lock)
+		{
+			World.Server.Users[uid].Run = new GameServerStandIn.Run { Dung = 1000001, Floor = 2000001, Hash = "cut" };
+		}
+		World.Boot(keepSave: true);
+		Title().OnTouchStart();
+		World.Wait(() => World.NextScene is GameSceneController);
+
+		Assert.True(GamePlayManager.Instance.IsReBreak);
+		Assert.Equal("cut", GamePlayManager.Instance.ResumeHash);
+	}
+}
