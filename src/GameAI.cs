@@ -777,10 +777,10 @@ public sealed class GameAIKillUnit : GameAI
 
                     int number = Search(dummy);
 
-                    // これ以下の値になるならこの処理を中止する
+                    // A move that defeats no one is skipped; the other cells are still tried.
                     if (number < 1)
                     {
-                        break;
+                        continue;
                     }
 
                     // Any count that is not higher is added to the list, including lower counts
@@ -812,10 +812,10 @@ public sealed class GameAIKillUnit : GameAI
 
             int number = Search(dummy);
 
-            // これ以下の値になるならこの処理を中止する
+            // A move that defeats no one is skipped; the other moves are still tried.
             if (number < 1)
             {
-                break;
+                continue;
             }
 
             if (answer.IsEmpty || number > answer.count)

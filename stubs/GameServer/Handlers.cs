@@ -23,7 +23,12 @@ public sealed partial class GameServer
 			if (r.F.ContainsKey("tutorial")) r.U.Tutorial = r.I("tutorial");
 			return null;
 		});
-		On("recoverData", r => null);
+		On("recoverData", r => {
+			// The device lost its resume data: the cut-off run or fight named by its hash is given up.
+			if (r.U.Run != null && r.U.Run.Hash == r.S("dHash")) { r.U.Run = null; r.U.ContHash = null; }
+			if (r.U.Fight != null && r.U.Fight.Hash == r.S("bHash")) r.U.Fight = null;
+			return null;
+		});
 		On("getSecretCode", r => new JsonObject { ["sCode"] = r.U.SecretCode ??= Code(10) });
 		On("recoverSta", RecoverStamina);
 		On("extMonsterBox", r => {
@@ -337,7 +342,7 @@ public sealed partial class GameServer
 
 	/// <summary>Clears the running floor: experience and coin from its enemies (expUp and coinUp times their
 	/// level, with the dungeon's bonus), the slates picked up, on the first clear a stone and the floor's
-	/// drops; the next floor (or the next dungeon's first) is unlocked.</summary>
+	/// drops; the next floor (or the next dungeon's first) is unlocked; the enemies met enter the book as Checked (1).</summary>
 	JsonNode ClearDungeon(Req r)
 	{
 		var u = r.U;
@@ -358,6 +363,7 @@ public sealed partial class GameServer
 		if (!fs.Cleared && data["floorDrops"][fid.ToString()] is JsonArray drops)
 			foreach (var mid in drops) units.Add(NewUnit(u, (int)mid));
 		fs.Cleared = true;
+		foreach (var e in enemies) u.Books.TryAdd(I(e, "id"), 1);
 
 		int oldLv = u.Lv;
 		u.Exp += gainExp;

@@ -1,0 +1,239 @@
+// Job 5: a dungeon floor broken, cleared, quit and continued for a stone, and the rules these rest on.
+using System;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+public class DungeonTests
+{
+	static GamePlayManager Play { get { return GamePlayManager.Instance; } }
+	static UserManager Um { get { return UserManager.Instance; } }
+
+	/// <summary>A new player, with the guild user the title loads with the user data (TitleController.LoginComplite).</summary>
+	internal static int SignIn()
+	{
+		// The device id is cached in a static for the process; a fresh device starts without it.
+		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		int uid = World.SignIn();
+		LoadGuildUser();
+		return uid;
+	}
+
+	internal static void LoadGuildUser()
+	{
+		bool done = false;
+		GuildManager.Instance.RequestGuildUser(r => done = true, e => done = true, null, true, false);
+		World.Wait(() => done);
+		Assert.NotNull(GuildManager.Instance.User);
+	}
+
+	internal static GameSceneController Scene
+	{
+		get { return SceneManager.Instance.scenes[(int)SceneName.Game].GetComponent<GameSceneController>(); }
+	}
+
+	internal static void Break(int dung, int floor)
+	{
+		Play.BreakDungeon(dung, floor);
+		LoadGameScene();
+	}
+
+	/// <summary>The break (or re-break) as the game scene sends it; the scene's WWWSuccess sets the run.</summary>
+	internal static void LoadGameScene()
+	{
+		var result = (SceneResult.Failed, WWW_ERROR_CODE.Normal);
+		bool done = false;
+		Scene.DownLoadData((r, e) => { result = (r, e); done = true; }, false);
+		World.Wait(() => done);
+		Assert.Equal((SceneResult.Success, WWW_ERROR_CODE.Normal), result);
+	}
+
+	/// <summary>What GameMainController.Start does once the board is set: the first resume snapshot (no unit views here).</summary>
+	internal static void InPlay()
+	{
+		Play.ResumeSave(new GameObject("UnitRoot").AddComponent<UnitRootController>(), null, false);
+	}
+
+	internal static void OnServer(int uid, Action<User> act)
+	{
+		lock (World.Server.Lock) act(World.Server.Users[uid]);
+	}
+
+	[Fact]
+	public void BreakBuildsBothSidesFromDeckAndFloorAndSpendsStamina()
+	{
+		int uid = SignIn();
+		OnServer(uid, u => {
+			u.Units.Add(new Unit { Muid = u.NextMuid++, Mid = 3000002 });
+			u.Units.Add(new Unit { Muid = u.NextMuid++, Mid = 3000005 });
+			u.Dungeons[1000001][2000002] = new FloorState();
+		});
+		World.LoadUser();
+		UnitModel[] units = Um.User.Units;
+		DeckModel deck = Um.User.Deck;
+		deck.SetDeck(deck.ActiveDeckIndex, 0, units[2].Uid);
+		deck.SetDeck(deck.ActiveDeckIndex, 1, 0);
+		deck.SetDeck(deck.ActiveDeckIndex, 2, units[0].Uid);
+		int stamina = Um.GetStamina();
+
+		Break(1000001, 2000002);
+
+		GameUnitModel[] players = Play.Player.Units(0);
+		Assert.Equal(new[] { units[2].Uid, units[0].Uid }, players.Select(p => p.Uid));
+		Assert.Equal(new[] { true, false }, players.Select(p => p.Leader));
+		AreaMasterModel[] areas = Play.FloorModel.areas;
+		Assert.Equal(2, Play.AreaNum);
+		for (int i = 0; i < areas.Length; i++)
+			Assert.Equal(areas[i].units.Select(e => e.id), Play.Enemy.Units(i).Select(e => e.Id));
+		Assert.Equal(stamina - 2, Um.GetStamina());
+		OnServer(uid, u => Assert.Equal(u.Run.Hash, Play.Hash));
+	}
+
+	[Fact]
+	public void ClearGivesRewardsAndTheFloorAsTheNextReadShows()
+	{
+		SignIn();
+		long coin = Um.User.Coin;
+		int stone = Um.MStone;
+		Break(1000001, 2000001);
+		InPlay();
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
+		// GameMainController.GoToMenu
+		Play.SaveResult();
+
+		ResultModel result = Play.ResultData;
+		Assert.True(result.gainCoin > 0 && result.gainMstone > 0 && result.units.Length > 0);
+		Assert.Equal(coin + result.gainCoin, Um.User.Coin);
+		Assert.Equal(stone + result.gainMstone, Um.MStone);
+		Assert.True(Um.GetDungeon(1000001).GetFloor(2000001).Cleared);
+		Assert.All(result.units, x => Assert.Equal(GameUtility.BookStatus.Geted, Um.GetBookStatus(x.mid)));
+		Assert.All(result.units, x => Assert.True(x.IsNew && Um.User.GetUnit(x.muid) != null));
+
+		World.LoadUser();
+		Assert.Equal(coin + result.gainCoin, Um.User.Coin);
+		Assert.Equal(stone + result.gainMstone, Um.MStone);
+		Assert.True(Um.GetDungeon(1000001).GetFloor(2000001).Cleared);
+		Assert.All(result.units, x => Assert.NotNull(Um.User.GetUnit(x.muid)));
+	}
+
+	[Fact]
+	public void QuitEndsTheRunWithoutClearingTheFloor()
+	{
+		SignIn();
+		Break(1000001, 2000001);
+		InPlay();
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.QuitRequest(d)));
+
+		World.LoadUser();
+		Assert.Equal("", Um.DHash);
+		Assert.False(Um.GetDungeon(1000001).GetFloor(2000001).Cleared);
+	}
+
+	[Fact]
+	public void ContinueForAStoneRevivesThePartyAndTakesTheStone()
+	{
+		SignIn();
+		int stone = Um.MStone;
+		Break(1000001, 2000001);
+		InPlay();
+		GameUnitModel leader = Play.Player.Units(0)[0];
+		leader.Hp = 0;
+		leader.Dead = true;
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.StartContinue(d)));
+		// GameMainController.ContinueCallBack → DoContinue(true), then DidContinue → UnitRootController.Continue
+		Um.ConsumeStone(1);
+		Play.Continue();
+
+		Assert.Equal(stone - 1, Um.MStone);
+		Assert.False(leader.Dead);
+		Assert.Equal(leader.MaxHp, leader.Hp);
+		World.LoadUser();
+		Assert.Equal(stone - 1, Um.MStone);
+	}
+
+	[Fact]
+	public void BreakWithoutEnoughStaminaBringsTheServersCodeAndSpendsNothing()
+	{
+		int uid = SignIn();
+		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(6 * 21));
+		World.LoadUser();
+		int stamina = Um.GetStamina();
+		Play.BreakDungeon(1000001, 2000001);
+
+		// GameSceneController.DownLoadData's request; its failure path opens a retry dialog (a prefab).
+		var code = World.Send(WWWManager.GetOperation<WWWBreakDungeonOperation>(Scene).Build());
+
+		Assert.Equal(WWW_ERROR_CODE.FailedDecStamina, code);
+		Assert.Null(Play.Player);
+		Assert.Equal(stamina, Um.GetStamina());
+	}
+
+	[Fact]
+	public void ContinueWithoutAStoneIsRefusedAndCannotBeRestoredFree()
+	{
+		int uid = SignIn();
+		OnServer(uid, u => u.Mstone = 0);
+		World.LoadUser();
+		Break(1000001, 2000001);
+		InPlay();
+
+		Assert.Equal(WWW_ERROR_CODE.Exception, World.Run(d => Play.StartContinue(d)));
+
+		World.LoadUser();
+		Assert.Equal(0, Um.MStone);
+		// GameMainController.IsDidContinue restores a continue only when these two match.
+		Assert.NotEqual(SaveManager.Instance.LoadContinueHash(), Um.CDHash);
+	}
+
+	[Theory]
+	[InlineData(2000001, 1000001, 2000002)]
+	[InlineData(2000003, 1000002, 2000004)]
+	public void ClearedFloorUnlocksTheNextOne(int floor, int nextDung, int nextFloor)
+	{
+		int uid = SignIn();
+		OnServer(uid, u => {
+			foreach (int f in new[] { 2000001, 2000002, 2000003 }.Where(f => f < floor))
+				u.Dungeons[1000001][f] = new FloorState { Breaked = true, Cleared = true };
+			u.Dungeons[1000001][floor] = new FloorState();
+		});
+		World.LoadUser();
+		Break(1000001, floor);
+		InPlay();
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
+		Play.SaveResult();
+
+		Assert.Equal(nextDung, Um.GetShowNormalDungeons()[0]);
+		Assert.Equal(nextFloor, Um.GetShowNormalFloors(nextDung)[0]);
+		World.LoadUser();
+		Assert.Equal(nextDung, Um.GetShowNormalDungeons()[0]);
+		Assert.Equal(nextFloor, Um.GetShowNormalFloors(nextDung)[0]);
+	}
+
+	/// <summary>Floor 2000001 gives 10 exp; level 2 needs 40, level 3 120 (the server's table).</summary>
+	[Theory]
+	[InlineData(0, 1, 0, 40, 20)]
+	[InlineData(35, 2, 40, 120, 22)]
+	public void ClearSetsLevelAndRefillsStaminaOnlyOnLevelUp(int exp, int lv, int nowLvExp, int nextLvExp, int stamina)
+	{
+		int uid = SignIn();
+		OnServer(uid, u => u.Exp = exp);
+		World.LoadUser();
+		Break(1000001, 2000001);
+		InPlay();
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
+		Play.SaveResult();
+
+		Assert.Equal((lv, exp + 10, nowLvExp, nextLvExp), (Um.User.Lv, Um.User.Exp, Um.User.NowLvExp, Um.User.NextLvExp));
+		Assert.Equal(stamina, Um.GetStamina());
+		World.LoadUser();
+		Assert.Equal((lv, exp + 10, nowLvExp, nextLvExp), (Um.User.Lv, Um.User.Exp, Um.User.NowLvExp, Um.User.NextLvExp));
+		Assert.Equal(stamina, Um.GetStamina());
+	}
+}

@@ -1,0 +1,164 @@
+// Job 16: mail and gift bonuses, and the login bonus on a new login count.
+using System;
+using System.Linq;
+using GameServerStandIn;
+using Xunit;
+
+public class MailTests
+{
+	static WWW_ERROR_CODE Reply(Action<Action, Action<WWW_ERROR_CODE>> request)
+	{
+		bool done = false;
+		WWW_ERROR_CODE code = WWW_ERROR_CODE.Normal;
+		request(() => done = true, e => { code = e; done = true; });
+		World.Wait(() => done);
+		return code;
+	}
+
+	static void OnServer(int uid, Action<User> change)
+	{
+		lock (World.Server.Lock) change(World.Server.Users[uid]);
+	}
+
+	/// <summary>The menu's start (MenuSceneController → MenuManager.OnInitialize), then the mail check without its loading dialog.</summary>
+	static MenuManager CheckMail()
+	{
+		MenuManager mm = MenuManager.Instance;
+		mm.OnInitialize();
+		bool done = false;
+		mm.CheckMail(() => done = true, false);
+		World.Wait(() => done);
+		return mm;
+	}
+
+	static UserMailModel Mail(int type) => MenuManager.Instance.Mails.Values.Single(m => m.mail.type == type).mail;
+
+	[Fact]
+	public void AMailBonusAndTheReviewGiftAreReceived()
+	{
+		int uid = World.SignIn();
+		MenuManager mm = CheckMail();
+		UserMailModel welcome = Mail(5);
+		Assert.Equal((800, 5, 0), (welcome.bonusId, welcome.cnt, welcome.offered));
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestBonusReceive(welcome.id, r => ok(), fail, false)));
+		Assert.Equal(15, UserManager.Instance.User.Mstone);
+		Assert.Equal(1, mm.Mails[welcome.id].mail.offered);
+		Assert.Equal(1, SaveManager.Instance.LoadMail(welcome.id).mail.offered);
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestReceiveGift(r => ok(), fail, false)));
+		Assert.Equal(20, UserManager.Instance.User.Mstone);
+		Assert.Equal(1, UserManager.Instance.User.Reviews & 1);
+		lock (World.Server.Lock) Assert.Equal(20, World.Server.Users[uid].Mstone);
+	}
+
+	[Fact]
+	public void ALoginBonusIsDueOnANewLoginCountOnceAndArrivesByMail()
+	{
+		int uid = World.SignIn();
+		MenuManager mm = MenuManager.Instance;
+		mm.OnInitialize();
+		Assert.Equal(1, UserManager.Instance.User.LgCnt);
+		Assert.Equal(0, mm.LoginDays);
+
+		// Due: the count is saved, and the bonus dialog opens (passed over here: dialogs are prefabs, not shipped).
+		World.DismissDialogs();
+		mm.CheckLoginBonus(null);
+		Assert.Equal(1, SaveManager.Instance.LoadLoginDays());
+		bool? shown = null;
+		mm.CheckLoginBonus(b => shown = b);
+		Assert.False(shown);
+
+		// The next day: the login counts up, and that day's bonus arrives by mail.
+		OnServer(uid, u => u.LastLogin = u.LastLogin.AddDays(-1));
+		World.Boot(keepSave: true);
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
+		World.LoadUser();
+		mm = CheckMail();
+		Assert.Equal(2, UserManager.Instance.User.LgCnt);
+		Assert.Equal(1, mm.LoginDays);
+		World.DismissDialogs();
+		mm.CheckLoginBonus(null);
+		Assert.Equal(2, SaveManager.Instance.LoadLoginDays());
+
+		UserMailModel bonus = mm.Mails.Values.Select(m => m.mail).Where(m => m.type == 7).OrderBy(m => m.id).Last();
+		Assert.Equal((400, 100), (bonus.bonusId, bonus.cnt));
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestBonusReceive(bonus.id, r => ok(), fail, false)));
+		Assert.Equal(700, UserManager.Instance.User.Point);
+	}
+
+	[Theory]
+	[InlineData(1, WWW_ERROR_CODE.MailBonusAlreadyReceived)]
+	[InlineData(2, WWW_ERROR_CODE.MailBonusAlreadyExpired)]
+	public void AMailTheServerNoLongerOffersIsMarkedSoAndGivesNothing(int offered, WWW_ERROR_CODE refused)
+	{
+		int uid = World.SignIn();
+		MenuManager mm = CheckMail();
+		int id = Mail(5).id;
+		OnServer(uid, u => u.Mails.Single(m => m.Id == id).Offered = offered);
+
+		Assert.Equal(refused, Reply((ok, fail) => mm.RequestBonusReceive(id, r => ok(), fail, false)));
+		Assert.Equal(offered, mm.Mails[id].mail.offered);
+		Assert.Equal(offered, SaveManager.Instance.LoadMail(id).mail.offered);
+		Assert.Equal(10, UserManager.Instance.User.Mstone);
+	}
+
+	[Theory]
+	[InlineData(3000010, true)]
+	[InlineData(3000001, false)]
+	public void AUnitGiftJoinsTheBoxGetedAndNewOnlyIfNotGetedBefore(int mid, bool isNew)
+	{
+		int uid = World.SignIn(GameUtility.Attr.Fire);
+		OnServer(uid, u => u.Mails.Add(new Mail { Id = 900001, Type = 5, BonusId = mid, Cnt = 1, Title = "t", Msg = "m", CreatedAt = DateTime.Now }));
+		MenuManager mm = CheckMail();
+
+		BonusReceiveResultModel got = null;
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestBonusReceive(900001, r => { got = r; ok(); }, fail, false)));
+		AddUnitModel unit = Assert.Single(got.units);
+		Assert.Equal(isNew, unit.IsNew);
+		Assert.Equal(mid, UserManager.Instance.User.GetUnit(unit.muid).Id);
+		Assert.Equal(GameUtility.BookStatus.Geted, UserManager.Instance.GetBookStatus(mid));
+		Assert.True(mm.NewUnitContains(unit.muid));
+	}
+
+	[Fact]
+	public void TheReviewGiftIsGivenOnce()
+	{
+		World.SignIn();
+		MenuManager mm = MenuManager.Instance;
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestReceiveGift(r => ok(), fail, false)));
+		Assert.Equal(WWW_ERROR_CODE.ReviewBonusAlreadyReceived, Reply((ok, fail) => mm.RequestReceiveGift(r => ok(), fail, false)));
+		Assert.Equal(15, UserManager.Instance.User.Mstone);
+	}
+
+	[Fact]
+	public void MailsAndTheirStateAreKeptAfterRestart()
+	{
+		World.SignIn();
+		MenuManager mm = CheckMail();
+		int id = Mail(5).id;
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestBonusReceive(id, r => ok(), fail, false)));
+		int[] ids = mm.Mails.Keys.OrderBy(x => x).ToArray();
+
+		World.Boot(keepSave: true);
+		World.LoadUser();
+		MenuManager.Instance.OnInitialize();
+		Assert.Equal(ids, MenuManager.Instance.Mails.Keys.OrderBy(x => x));
+		Assert.Equal(1, MenuManager.Instance.Mails[id].mail.offered);
+	}
+
+	[Fact]
+	public void AFullMailBoxIsFetchedPageByPageAndKeepsTheNewestHundred()
+	{
+		int uid = World.SignIn();
+		DateTime now = DateTime.Now;
+		// 101 mails sent in the same second: a page that ends where it began is widened to reach the rest.
+		OnServer(uid, u => u.Mails.AddRange(Enumerable.Range(0, 101).Select(i =>
+			new Mail { Id = 900000 + i, Type = 5, BonusId = 500, Cnt = 1, Title = "t", Msg = "m", CreatedAt = now })));
+		MenuManager mm = CheckMail();
+
+		Assert.Equal(GameUtility.MAIL_NUM_MAX, mm.Mails.Count);
+		Assert.Equal(Enumerable.Range(900001, 100), mm.Mails.Keys.OrderBy(x => x));
+		Assert.Equal(Enumerable.Range(900001, 100), SaveManager.Instance.LoadMailIndex().OrderBy(x => x));
+	}
+}

@@ -1,0 +1,190 @@
+// Job 8: PvP — opponents, fight (one area of the foe's deck, ticket spent), finish (points, class), ranking, rewards.
+using System;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+public class PvpTests
+{
+	const int Sora = 3;
+
+	/// <summary>World.SignIn on a device not seen before (the device id that WWWSessionOperation keeps for the
+	/// process is dropped), with the guild user that the title loads along with the user data.</summary>
+	static int SignIn()
+	{
+		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		int uid = World.SignIn();
+		Assert.Equal(WWW_ERROR_CODE.Normal, Ask<GuildUserResultModel>((ok, no) => GuildManager.Instance.RequestGuildUser(ok, no, null, true, false)).Item2);
+		return uid;
+	}
+
+	static (T, WWW_ERROR_CODE) Ask<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request)
+	{
+		T got = default;
+		WWW_ERROR_CODE? code = null;
+		request(r => { got = r; code = WWW_ERROR_CODE.Normal; }, e => code = e);
+		World.Wait(() => code != null);
+		return (got, code.Value);
+	}
+
+	/// <summary>As the matching list does: the bet, GamePlayManager.BreakBattle, then the game scene's download.</summary>
+	static void Fight(int foe, int bet)
+	{
+		MenuManager.Instance.VsTicketBet = bet;
+		GamePlayManager.Instance.BreakBattle(foe, "foe", 1);
+		LoadGameScene();
+	}
+
+	static void LoadGameScene()
+	{
+		var scene = SceneManager.Instance.scenes[(int)SceneName.Game].GetComponent<GameSceneController>();
+		(SceneResult, WWW_ERROR_CODE)? res = null;
+		scene.DownLoadData((r, e) => res = (r, e), false);
+		World.Wait(() => res != null);
+		Assert.Equal((SceneResult.Success, WWW_ERROR_CODE.Normal), res);
+		// What GameMainController.Start does once the board is set: the first resume snapshot (no unit views here).
+		GamePlayManager.Instance.ResumeSave(new UnityEngine.GameObject("UnitRoot").AddComponent<UnitRootController>(), null, false);
+	}
+
+	[Fact]
+	public void Opponents_AreOtherPlayersWithTheirLeader()
+	{
+		int uid = SignIn();
+		// The list holds the ten players nearest in battle points: this one is level with Sora.
+		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = World.Server.Users[Sora].RgeBPoint;
+		var (res, code) = Ask<BattleGetUsersResultModel>((ok, no) => MenuManager.Instance.RequestBattleGetUsers(ok, no, false));
+		Assert.Equal(WWW_ERROR_CODE.Normal, code);
+		Assert.DoesNotContain(res.users, x => x.id == uid);
+		var sora = Assert.Single(res.users, x => x.id == Sora);
+		Assert.Equal("Sora", sora.name);
+		Assert.Equal(3000014, sora.lMid);
+	}
+
+	[Fact]
+	public void Fight_BuildsOneAreaOfTheFoesDeckAndSpendsTheBet()
+	{
+		int uid = SignIn();
+		int tickets = UserManager.Instance.User.VsTicket;
+		Fight(Sora, 2);
+		var gpm = GamePlayManager.Instance;
+		Assert.True(gpm.IsBattle);
+		Assert.Equal(1, gpm.AreaNum);
+		var foe = gpm.Enemy.Units(0);
+		Assert.Equal(new[] { 3000014, 3000015, 3000012 }, foe.Select(x => x.Id));
+		Assert.True(foe[0].Leader);
+		Assert.Equal(UserManager.Instance.User.Deck.ActiveDeck[0], gpm.Player.Units(0)[0].Uid);
+		Assert.Equal(tickets - 2, UserManager.Instance.User.VsTicket);
+		lock (World.Server.Lock)
+		{
+			Assert.Equal(tickets - 2, World.Server.Users[uid].BTicket);
+			Assert.Equal(gpm.Hash, World.Server.Users[uid].Fight.Hash);
+		}
+	}
+
+	[Fact]
+	public void Fight_ResumedAfterACutSpendsNoTicket()
+	{
+		int uid = SignIn();
+		Fight(Sora, 1);
+		int tickets = UserManager.Instance.User.VsTicket;
+		// The app is cut off in the fight; the next start logs in, loads the user and re-breaks with its bHash.
+		World.Boot(keepSave: true);
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
+		World.LoadUser();
+		Ask<GuildUserResultModel>((ok, no) => GuildManager.Instance.RequestGuildUser(ok, no, null, true, false));
+		var gpm = GamePlayManager.Instance;
+		Assert.True(gpm.ReBreak(UserManager.Instance.BHash, 0, 0));
+		LoadGameScene();
+		Assert.True(gpm.IsBattle);
+		Assert.Equal(Sora, gpm.Buid);
+		Assert.Equal(new[] { 3000014, 3000015, 3000012 }, gpm.Enemy.Units(0).Select(x => x.Id));
+		Assert.Equal(tickets, UserManager.Instance.User.VsTicket);
+		lock (World.Server.Lock) Assert.Equal(tickets, World.Server.Users[uid].BTicket);
+	}
+
+	[Fact]
+	public void Fight_BetAboveTicketsIsRefusedAndSpendsNothing()
+	{
+		int uid = SignIn();
+		int tickets = UserManager.Instance.User.VsTicket;
+		MenuManager.Instance.VsTicketBet = tickets + 1;
+		GamePlayManager.Instance.BreakBattle(Sora, "foe", 1);
+		var op = WWWManager.GetOperation<WWWBattleFightOperation>(World.Call.None).Build(tickets + 1);
+		Assert.Equal(WWW_ERROR_CODE.BattleLackOfVsTicket, World.Send(op));
+		Assert.Equal(tickets, UserManager.Instance.User.VsTicket);
+		lock (World.Server.Lock) Assert.Equal(tickets, World.Server.Users[uid].BTicket);
+	}
+
+	[Theory]
+	[InlineData(GameUtility.BattleResult.Win, true)]
+	[InlineData(GameUtility.BattleResult.Lose, false)]
+	[InlineData(GameUtility.BattleResult.GiveUp, false)]
+	public void Finish_SavesPointsAndClassFromTheReply(GameUtility.BattleResult result, bool classUp)
+	{
+		int uid = SignIn();
+		// Five battle points short of class 2: any win reaches it, a loss (one point) does not.
+		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = 95;
+		Fight(Sora, 1);
+		var gpm = GamePlayManager.Instance;
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d =>
+		{
+			if (result == GameUtility.BattleResult.Win) gpm.ClearRequest(d);
+			else if (result == GameUtility.BattleResult.Lose) gpm.BattleFailedRequest(d);
+			else gpm.BattleGiveUpRequest(d);
+		}));
+		gpm.SaveBattleResult();
+
+		var guildUser = GuildManager.Instance.User;
+		lock (World.Server.Lock)
+		{
+			var u = World.Server.Users[uid];
+			Assert.Null(u.Fight);
+			Assert.Equal(u.Point, UserManager.Instance.User.Point);
+			Assert.Equal(u.RgeBPoint, guildUser.rgeBPoint);
+			Assert.Equal(u.AvblBPoint, guildUser.avblBPoint);
+			Assert.Equal(u.BClass, guildUser.bClass);
+			Assert.Equal(u.RgeBPoint - 95, gpm.BattleResultData.upBPoint);
+		}
+		Assert.Equal(result == GameUtility.BattleResult.Win, gpm.BattleResultData.upPoint > 0);
+		Assert.Equal(result == GameUtility.BattleResult.GiveUp, gpm.BattleResultData.upBPoint == 0);
+		Assert.Equal(classUp, gpm.IsClassUp());
+		Assert.Equal(classUp, GameManager.Instance.HasBattleBonus);
+		Assert.Equal(classUp ? 2 : 1, guildUser.bClass);
+	}
+
+	[Fact]
+	public void Ranking_PageHoldsThePlayerInBattlePointOrder()
+	{
+		int uid = SignIn();
+		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = 200;
+		var (res, code) = Ask<BattleGetRankingResultModel>((ok, no) => MenuManager.Instance.RequestBattleGetRanking(0, ok, no, false));
+		Assert.Equal(WWW_ERROR_CODE.Normal, code);
+		var me = Assert.Single(res.ranking, x => x.id == uid);
+		Assert.Equal(200, me.rgeBPoint);
+		Assert.Equal(res.ranking.OrderByDescending(x => x.rgeBPoint).Select(x => x.id), res.ranking.Select(x => x.id));
+		Assert.Equal(Enumerable.Range(res.ranking[0].rank, res.ranking.Length), res.ranking.Select(x => x.rank));
+	}
+
+	[Fact]
+	public void Rewards_BattleAndClassTablesAreReadAndKeptForAMinute()
+	{
+		SignIn();
+		var mm = MenuManager.Instance;
+		var (battle, code) = Ask<BattleRewardResultModel>((ok, no) => mm.RequestBattleGetReward(ok, no, false));
+		Assert.Equal(WWW_ERROR_CODE.Normal, code);
+		Assert.Equal((1, 30, 2, 1000), (battle.rewards[0].minLv, battle.rewards[0].maxLv, battle.rewards[0].re1Type, battle.rewards[0].re1Cnt));
+		var (cls, code2) = Ask<ClassRewardResultModel>((ok, no) => mm.RequestClassGetReward(ok, no, false));
+		Assert.Equal(WWW_ERROR_CODE.Normal, code2);
+		Assert.Equal((2, 100, 3, 100), (cls.rewards[0].cls, cls.rewards[0].bPoint, cls.rewards[0].re1Type, cls.rewards[0].re1Cnt));
+		Assert.Equal(3000012, cls.rewards[1].re1Id);
+
+		// Asked again within the minute, both answer at once with the same result and no request.
+		BattleRewardResultModel again = null;
+		ClassRewardResultModel clsAgain = null;
+		mm.RequestBattleGetReward(r => again = r, null, false);
+		mm.RequestClassGetReward(r => clsAgain = r, null, false);
+		Assert.Same(battle, again);
+		Assert.Same(cls, clsAgain);
+		Assert.False(WWWManager.Instance.IsLoading);
+	}
+}

@@ -1,0 +1,114 @@
+// Job 21: a dungeon run cut off in play and resumed after the program restarts, and the rules it rests on.
+using System.Linq;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+public class ResumeTests
+{
+	static GamePlayManager Play { get { return GamePlayManager.Instance; } }
+	static UserManager Um { get { return UserManager.Instance; } }
+
+	/// <summary>The app quits in play: GameResumeController (on the game scene) saves the run to disk.</summary>
+	static void CutOff()
+	{
+		new GameObject("GameResume").AddComponent<GameResumeController>();
+		Application.Quit();
+	}
+
+	/// <summary>The program starts again on the same device; the title logs in, loads the data and
+	/// resumes a run left on the server (TitleController.LoadDataEnd → ReBreak → GoToGame → the re-break).</summary>
+	static void Restart()
+	{
+		World.Boot(keepSave: true);
+		World.DismissDialogs();
+		var title = new GameObject("TitleContents").AddComponent<TitleController>();
+		title.instructionObj = new GameObject("Instruction");
+		title.SetUp(false);
+		title.OnTouchStart();
+	}
+
+	[Fact]
+	public void RunCutOffInPlayIsRebuiltAfterRestart()
+	{
+		int uid = DungeonTests.SignIn();
+		DungeonTests.OnServer(uid, u => u.Dungeons[1000001][2000002] = new FloorState());
+		World.LoadUser();
+		DungeonTests.Break(1000001, 2000002);
+		string hash = Play.Hash;
+		int[] enemies = Play.Enemy.Units(1).Select(e => e.Id).ToArray();
+		// In play: the second area reached, a coin picked up, the leader hurt, the turn's snapshot taken.
+		Play.AreaIndex = 1;
+		Play.AddUnitCoin(30);
+		GameUnitModel leader = Play.Player.Units(0)[0];
+		leader.Hp -= 50;
+		DungeonTests.InPlay();
+		CutOff();
+
+		Restart();
+		World.Wait(() => Play.Player != null);
+
+		Assert.True(Play.IsResume);
+		Assert.Equal(hash, Play.Hash);
+		Assert.Equal((1, 30), (Play.AreaIndex, Play.TotalCoin));
+		GameUnitModel resumed = Play.Player.Units(0)[0];
+		Assert.Equal((leader.Uid, leader.Hp, true), (resumed.Uid, resumed.Hp, resumed.Leader));
+		Assert.Equal(enemies, Play.Enemy.Units(1).Select(e => e.Id));
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
+	}
+
+	[Fact]
+	public void RunCutOffBeforeItsFirstSaveStartsAgainFromTheDeck()
+	{
+		DungeonTests.SignIn();
+		DungeonTests.Break(1000001, 2000001);
+		string hash = Play.Hash;
+		Play.Player.Units(0)[0].Hp -= 50;
+
+		// Killed without a pause or quit: nothing but the ids of the break is on disk.
+		Restart();
+		World.Wait(() => Play.Player != null);
+
+		Assert.False(Play.IsResume);
+		Assert.Equal(hash, Play.Hash);
+		GameUnitModel leader = Play.Player.Units(0)[0];
+		Assert.Equal(leader.MaxHp, leader.Hp);
+	}
+
+	[Fact]
+	public void DeviceWithoutTheRunsDataGivesTheRunBack()
+	{
+		DungeonTests.SignIn();
+		DungeonTests.Break(1000001, 2000001);
+		DungeonTests.InPlay();
+		CutOff();
+
+		// The device keeps its id but lost the run's data: the title gives the run back (RecoverData) and opens the menu.
+		SaveManager.Instance.DeleteResume();
+		Restart();
+		World.Wait(() => World.NextScene is MenuSceneController);
+
+		Assert.Null(Play.Player);
+		World.LoadUser();
+		Assert.Equal("", Um.DHash);
+	}
+
+	[Fact]
+	public void PaidContinueCutOffBeforeItIsAppliedIsKnownAfterRestart()
+	{
+		DungeonTests.SignIn();
+		int stone = Um.MStone;
+		DungeonTests.Break(1000001, 2000001);
+		DungeonTests.InPlay();
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.StartContinue(d)));
+		CutOff();
+
+		Restart();
+		World.Wait(() => Play.Player != null);
+
+		// GameMainController.IsDidContinue applies the continue again, without a stone, when these match.
+		Assert.NotEqual("", Um.CDHash);
+		Assert.Equal(SaveManager.Instance.LoadContinueHash(), Um.CDHash);
+		Assert.Equal(stone - 1, Um.MStone);
+	}
+}

@@ -1,0 +1,163 @@
+// Job 15: the shop: stamina recovery, box extension, and stone purchases that the billing stand-in answers unpaid.
+using System;
+using System.Collections.Generic;
+using GameServerStandIn;
+using Xunit;
+
+public class ShopTests
+{
+	static WWW_ERROR_CODE Reply(Action<Action, Action<WWW_ERROR_CODE>> request)
+	{
+		bool done = false;
+		WWW_ERROR_CODE code = WWW_ERROR_CODE.Normal;
+		request(() => done = true, e => { code = e; done = true; });
+		World.Wait(() => done);
+		return code;
+	}
+
+	static void OnServer(int uid, Action<User> change)
+	{
+		lock (World.Server.Lock) change(World.Server.Users[uid]);
+	}
+
+	static T FromServer<T>(int uid, Func<User, T> read)
+	{
+		lock (World.Server.Lock) return read(World.Server.Users[uid]);
+	}
+
+	/// <summary>A purchase through PurchaseManager, as the shop list starts it; its answers land here.</summary>
+	sealed class Purchase
+	{
+		public bool Done;
+		public string StoreError;
+		public WWW_ERROR_CODE ApiError;
+		public PurchaseMstoneResultModel Paid;
+
+		public Purchase(string product)
+		{
+			PurchaseManager.Instance.PurchaseMstone(product, r => { Paid = r; Done = true; }, e => { ApiError = e; Done = true; },
+				s => { StoreError = s; Done = true; }, s => { StoreError = s; Done = true; }, false);
+			World.Wait(() => Done);
+		}
+
+		/// <summary>The retry after a server error: the same store purchase is sent again, answered to the first call's callbacks.</summary>
+		public void Retry()
+		{
+			Done = false;
+			PurchaseManager.Instance.PurchaseMstone(null, null, null, null, null, true);
+			World.Wait(() => Done);
+		}
+	}
+
+	/// <summary>PurchaseManager's check of unfinished store purchases; null when none is left.</summary>
+	static (List<PurchaseMstoneResultModel> Credited, WWW_ERROR_CODE ApiError) CheckUnfinished()
+	{
+		bool done = false;
+		List<PurchaseMstoneResultModel> credited = null;
+		WWW_ERROR_CODE error = WWW_ERROR_CODE.Normal;
+		PurchaseManager.Instance.CheckIncompletePurchase(l => { credited = l; done = true; }, e => { error = e; done = true; }, s => done = true);
+		World.Wait(() => done);
+		return (credited, error);
+	}
+
+	[Fact]
+	public void StaminaByDrugBoxByStoneAndAnUnpaidPurchaseAddsNoStones()
+	{
+		int uid = World.SignIn();
+		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(30));
+		World.LoadUser();
+		UserManager um = UserManager.Instance;
+		Assert.False(um.IsStaminaMax());
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => MenuManager.Instance.RequestRecoverStamina(true, ok, fail, false)));
+		Assert.True(um.IsStaminaMax());
+		Assert.Equal(um.GetStaminaMax(), um.GetStamina());
+		Assert.Equal(0, um.User.StaDrug);
+		Assert.Equal(10, um.User.Mstone);
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => MenuManager.Instance.RequestExtMonsterBox(r => ok(), fail, false)));
+		Assert.Equal(35, um.User.MonMax);
+		Assert.Equal(9, um.User.Mstone);
+
+		var bought = new Purchase("stone_006");
+		Assert.NotNull(bought.StoreError);
+		Assert.Null(bought.Paid);
+		Assert.Equal(9, um.User.Mstone);
+		Assert.Equal((0, 9, 35), FromServer(uid, u => (u.StaDrug, u.Mstone, u.MonMax)));
+	}
+
+	[Fact]
+	public void StaminaByStoneCostsOneStoneHereAndOnTheServer()
+	{
+		int uid = World.SignIn();
+		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(30));
+		World.LoadUser();
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => MenuManager.Instance.RequestRecoverStamina(false, ok, fail, false)));
+		Assert.True(UserManager.Instance.IsStaminaMax());
+		Assert.Equal((9, 1), (UserManager.Instance.User.Mstone, UserManager.Instance.User.StaDrug));
+		Assert.Equal((9, 1), FromServer(uid, u => (u.Mstone, u.StaDrug)));
+	}
+
+	[Theory]
+	[InlineData(true, false, WWW_ERROR_CODE.RecoverStaminaFull)]
+	[InlineData(true, true, WWW_ERROR_CODE.RecoverStaminaLackOfDrug)]
+	[InlineData(false, true, WWW_ERROR_CODE.RecoverStaminaLackOfMstone)]
+	public void ARefusedRecoveryChangesNothing(bool useDrug, bool tired, WWW_ERROR_CODE refused)
+	{
+		int uid = World.SignIn();
+		OnServer(uid, u => { if (tired) u.StaFull = DateTime.Now.AddMinutes(30); u.StaDrug = 0; u.Mstone = 0; });
+		World.LoadUser();
+		UserManager um = UserManager.Instance;
+		int stamina = um.GetStamina();
+
+		Assert.Equal(refused, Reply((ok, fail) => MenuManager.Instance.RequestRecoverStamina(useDrug, ok, fail, false)));
+		Assert.Equal(stamina, um.GetStamina());
+		Assert.Equal((0, 0), (um.User.StaDrug, um.User.Mstone));
+	}
+
+	[Theory]
+	[InlineData(0, 30, WWW_ERROR_CODE.ExtendBoxLackOfMstone)]
+	[InlineData(5, 400, WWW_ERROR_CODE.ExtendBoxLimit)]
+	public void ARefusedBoxExtensionChangesNothing(int stones, int monMax, WWW_ERROR_CODE refused)
+	{
+		int uid = World.SignIn();
+		OnServer(uid, u => { u.Mstone = stones; u.MonMax = monMax; });
+		World.LoadUser();
+
+		Assert.Equal(refused, Reply((ok, fail) => MenuManager.Instance.RequestExtMonsterBox(r => ok(), fail, false)));
+		Assert.Equal((stones, monMax), (UserManager.Instance.User.Mstone, UserManager.Instance.User.MonMax));
+	}
+
+	[Fact]
+	public void APaidPurchaseIsCreditedOnlyOnceTheServerVerifiesItsReceipt()
+	{
+		int uid = World.SignIn();
+		GoogleIAB.TestPurchaseResult = new GooglePurchase { originalJson = "{\"productId\":\"stone_006\",\"orderId\":\"t5-a\"}", signature = "t5-signed" };
+		try
+		{
+			var bought = new Purchase("stone_006");
+			Assert.Equal(WWW_ERROR_CODE.PurchaseInvalidReceipt, bought.ApiError);
+			Assert.Equal(10, UserManager.Instance.User.Mstone);
+			// Not consumed: the check of unfinished purchases sends it again, and it is refused again.
+			Assert.Equal(WWW_ERROR_CODE.PurchaseInvalidReceipt, CheckUnfinished().ApiError);
+			Assert.Equal(10, UserManager.Instance.User.Mstone);
+
+			World.Server.VerifyReceipt = (data, signature) => signature == "t5-signed";
+			bought.Retry();
+			Assert.Equal(16, bought.Paid.mstone);
+			Assert.Equal(16, UserManager.Instance.User.Mstone);
+			lock (World.Server.Lock) Assert.Equal(16, World.Server.Users[uid].Mstone);
+			// Consumed once credited: nothing is left to check.
+			World.Tick(3);
+			Assert.Equal((null, WWW_ERROR_CODE.Normal), CheckUnfinished());
+		}
+		finally
+		{
+			World.Server.VerifyReceipt = null;
+			GoogleIAB.TestPurchaseResult = null;
+			GoogleIAB.consumeProduct("stone_006");
+			World.Tick(2);
+		}
+	}
+}

@@ -1,0 +1,94 @@
+// Job 17: slates collected in a dungeon and their rewards claimed.
+using System;
+using System.Linq;
+using GameServerStandIn;
+using Xunit;
+
+public class SlateTests
+{
+	static WWW_ERROR_CODE Reply(Action<Action, Action<WWW_ERROR_CODE>> request)
+	{
+		bool done = false;
+		WWW_ERROR_CODE code = WWW_ERROR_CODE.Normal;
+		request(() => done = true, e => { code = e; done = true; });
+		World.Wait(() => done);
+		return code;
+	}
+
+	static int SignInWithSlates(int slates, params int[] received)
+	{
+		int uid = World.SignIn();
+		lock (World.Server.Lock) { World.Server.Users[uid].Slate = slates; World.Server.Users[uid].SlateReHis.AddRange(received); }
+		World.LoadUser();
+		return uid;
+	}
+
+	static WWW_ERROR_CODE Claim(int reId, Action<ReceiveSlateRewardResultModel> got = null) =>
+		Reply((ok, fail) => MenuManager.Instance.RequestReceiveSlateReward(reId, r => { got?.Invoke(r); ok(); }, fail, false));
+
+	[Fact]
+	public void SlatesCollectedInADungeonAreClaimedForTheirReward()
+	{
+		int uid = World.SignIn();
+		FirstFloorRun.Break();
+		GamePlayManager gpm = GamePlayManager.Instance;
+
+		// A slate is taken when a player's unit dies on it; an enemy's death takes none.
+		gpm.GetSlate(GameUtility.UnitStand.Player);
+		gpm.GetSlate(GameUtility.UnitStand.Enemy);
+		gpm.GetSlate(GameUtility.UnitStand.Player);
+		gpm.GetSlate(GameUtility.UnitStand.Player);
+		Assert.Equal(3, gpm.TotalSlate);
+		FirstFloorRun.Clear();
+		UserModel user = UserManager.Instance.User;
+		Assert.Equal(3, user.Slate);
+
+		long coin = user.Coin;
+		Assert.Equal(WWW_ERROR_CODE.Normal, Claim(1));
+		Assert.Equal(coin + 1000, user.Coin);
+		Assert.Equal(new[] { 1 }, user.SlateReHis);
+		lock (World.Server.Lock) Assert.Equal((coin + 1000, 1), (World.Server.Users[uid].Coin, World.Server.Users[uid].SlateReHis.Single()));
+	}
+
+	[Theory]
+	[InlineData(3, 2, WWW_ERROR_CODE.SlateLackError)]
+	[InlineData(6, 1, WWW_ERROR_CODE.SlateRewardAlreadyReceived)]
+	public void ARefusedClaimChangesNothing(int slates, int reId, WWW_ERROR_CODE refused)
+	{
+		SignInWithSlates(slates, 1);
+		UserModel user = UserManager.Instance.User;
+		var before = (user.Coin, user.Mstone);
+
+		Assert.Equal(refused, Claim(reId));
+		Assert.Equal(new[] { 1 }, user.SlateReHis);
+		Assert.Equal(before, (user.Coin, user.Mstone));
+	}
+
+	[Fact]
+	public void AUnitRewardJoinsTheBoxAsNewAndGeted()
+	{
+		SignInWithSlates(10);
+		ReceiveSlateRewardResultModel got = null;
+		Assert.Equal(WWW_ERROR_CODE.Normal, Claim(3, r => got = r));
+
+		Assert.True(got.unit.IsNew);
+		Assert.Equal(3000010, UserManager.Instance.User.GetUnit(got.unit.muid).Id);
+		Assert.Equal(GameUtility.BookStatus.Geted, UserManager.Instance.GetBookStatus(3000010));
+		Assert.True(MenuManager.Instance.NewUnitContains(got.unit.muid));
+		Assert.Equal(new[] { 3 }, UserManager.Instance.User.SlateReHis);
+	}
+
+	[Fact]
+	public void TheReceivableCountShowsOnlyAChangeAndFollowsClaims()
+	{
+		SignInWithSlates(6);
+		MenuManager mm = MenuManager.Instance;
+		mm.OnInitialize();
+		Assert.Equal(2, mm.GetReceivableSlateRewardCount());
+		mm.RenewalReceivableSlateRewardCount();
+		Assert.Equal(0, mm.GetReceivableSlateRewardCount());
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, Claim(2));
+		Assert.Equal(1, mm.GetReceivableSlateRewardCount());
+	}
+}

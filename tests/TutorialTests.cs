@@ -1,0 +1,75 @@
+// Job 4: the tutorial. A fresh device signs up, sets its user info with the first unit, loads its data and enters the first dungeon.
+using System.Linq;
+using Xunit;
+
+public class TutorialTests
+{
+	[Fact]
+	public void NewPlayerChoosesFirstUnitAndEntersFirstDungeon()
+	{
+		Device.New();
+		World.Boot();
+		WWWManager m = WWWManager.Instance;
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Send(WWWManager.GetOperation<WWWRegisterOperation>(World.Call.None)));
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => m.StartLogin(d)));
+		Assert.True(GameManager.Instance.IsPlayTutorial);
+
+		// The tutorial scene's data (TutorialSceneController.DownLoadData): the whole master data.
+		SceneResult loaded = SceneResult.Failed;
+		bool done = false;
+		SceneManager.Instance.scenes[(int)SceneName.Tutorial].GetComponent<SceneController>().DownLoadData((r, e) => { loaded = r; done = true; });
+		World.Wait(() => done);
+		Assert.Equal(SceneResult.Success, loaded);
+
+		// TutorialViewController: the unit chosen sets the user info, then the user (and guild) data load.
+		var info = WWWManager.GetOperation<WWWSetUserInfoOperation>(World.Call.None);
+		info.Build(GameUtility.Attr.Water);
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Send(info));
+		UserManager.Instance.SetOperation();
+		GuildManager.Instance.RequestGuildUser(null, null, null, false, false);
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => m.StartOperations(d)));
+		UserManager.Instance.SetUpUserModel();
+		UnitModel first = Assert.Single(UserManager.Instance.User.Units);
+		Assert.Equal(3000004, first.Id);
+		Assert.Equal(first.Uid, UserManager.Instance.User.Deck.ActiveDeck[0]);
+
+		// Then the first dungeon: GamePlayManager.BreakDungeon and the game scene's breakDungeon.
+		GamePlayManager.Instance.BreakDungeon(GameUtility.TutorialDungeon, 2000001);
+		done = false;
+		SceneManager.Instance.scenes[(int)SceneName.Game].GetComponent<SceneController>().DownLoadData((r, e) => { loaded = r; done = true; });
+		World.Wait(() => done);
+		Assert.Equal(SceneResult.Success, loaded);
+		Assert.Equal(GameUtility.TutorialState.BreakDungeon1, GameManager.Instance.GetTutorialState());
+		Assert.Equal(3000004, GamePlayManager.Instance.Player.Units(0)[0].Id);
+		Assert.Equal(new[] { 3000003, 3000009 }, GamePlayManager.Instance.Enemy.Units(0).Select(u => u.Id));
+		lock (World.Server.Lock)
+		{
+			var user = World.Server.Users[m.Uid];
+			Assert.Equal(300, user.Tutorial);
+			Assert.Equal(2000001, user.Run.Floor);
+		}
+	}
+
+	/// <summary>A returning player's login sets the tutorial step the server keeps; TitleController.LoginComplite sends
+	/// the player to the tutorial scene until the first dungeons are done (DeckEditStart), then to the menu.</summary>
+	[Theory]
+	[InlineData(0, GameUtility.TutorialState.Begin, false)]
+	[InlineData(300, GameUtility.TutorialState.BreakDungeon1, false)]
+	[InlineData(400, GameUtility.TutorialState.DeckEditStart, true)]
+	[InlineData(-1, GameUtility.TutorialState.Finish, true)]
+	public void LoginTakesUpTutorialWhereServerLeftIt(int serverStep, GameUtility.TutorialState state, bool toMenu)
+	{
+		Device.New();
+		World.Boot();
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
+		int uid = WWWManager.Instance.Uid;
+		lock (World.Server.Lock) World.Server.Users[uid].Tutorial = serverStep;
+
+		World.Boot(keepSave: true);
+		Assert.Equal(uid, SaveManager.Instance.LoadUid());
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
+		Assert.Equal(uid, WWWManager.Instance.Uid);
+		Assert.Equal(state, GameManager.Instance.GetTutorialState());
+		Assert.Equal(toMenu, GameManager.Instance.IsFinishTutorial(GameUtility.TutorialState.DeckEditStart));
+	}
+}
