@@ -190,6 +190,7 @@ public class SaveManager
 	/// <summary>
 	/// Set when the saved explore state may differ from the server's.
 	/// </summary>
+	public bool LoadRestoreExplore() { return GetBool(RESTORE_EXPLORE, false); }
 	public void SaveRestoreExplore(bool restore) { SetBool(RESTORE_EXPLORE, restore); }
 
 	//----------------------------------------------------

@@ -1895,7 +1895,7 @@ public class UnitController : FactoryProductController {
 
                 if (FieldItem != null && FieldItem.Aim == FieldItemAim.Def) {
                     if (FieldItem.Type == FieldItemType.Mul) {
-                        SetMulDamage(ref dmg, ref dmgWithCritical, ref dmgWithAttr, dmg * (FieldItem.Val / 100f));
+                        SetMulDamage(ref dmg, ref dmgWithCritical, ref dmgWithAttr, FieldItem.Val / 100f);
                     }
                     DecCountFieldItem();
                 }

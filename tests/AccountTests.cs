@@ -4,16 +4,6 @@ using Xunit;
 
 public class AccountTests
 {
-	/// <summary>A signed-in player past the tutorial, on the menu as the Etc tab has it.</summary>
-	static int Player()
-	{
-		Device.New();
-		int uid = World.SignIn();
-		lock (World.Server.Lock) World.Server.Users[uid].Tutorial = -1;
-		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
-		return uid;
-	}
-
 	/// <summary>Runs a MenuManager request to its reply: the result, or the test fails with the error code.</summary>
 	static T Reply<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request) where T : class
 	{
@@ -28,7 +18,7 @@ public class AccountTests
 	[Fact]
 	public void NameChangeReachesUserAndServer()
 	{
-		int uid = Player();
+		int uid = World.SignIn();
 		Reply<string>((ok, failed) => MenuManager.Instance.RequestChangeName("Mika", () => ok("done"), failed, false));
 		Assert.Equal("Mika", UserManager.Instance.User.Name);
 		lock (World.Server.Lock) Assert.Equal("Mika", World.Server.Users[uid].Name);
@@ -46,7 +36,7 @@ public class AccountTests
 	[Fact]
 	public void SecretCodeIsTheAccountsOwn()
 	{
-		int uid = Player();
+		int uid = World.SignIn();
 		string first = Reply<SecretCodeResultModel>((ok, failed) => MenuManager.Instance.RequestGetSecretCode(ok, failed, false)).sCode;
 		string again = Reply<SecretCodeResultModel>((ok, failed) => MenuManager.Instance.RequestGetSecretCode(ok, failed, false)).sCode;
 		Assert.False(string.IsNullOrEmpty(first));
@@ -57,7 +47,7 @@ public class AccountTests
 	[Fact]
 	public void TransferCodeMovesAccountAndLocalDataToNewDevice()
 	{
-		int uid = Player();
+		int uid = World.SignIn();
 		UserModel user = UserManager.Instance.User;
 		int unit = user.Units[0].Uid;
 		MenuManager.Instance.FavoriteUnitAdd(unit);
@@ -70,7 +60,6 @@ public class AccountTests
 		lock (World.Server.Lock) code = World.Server.Users[uid].MdCode;
 
 		// The new device: the shown user ID and the code (TitleController.OnSubmitUserId, OnSubmitMdCode, OnConfirmTransfer).
-		Device.New();
 		World.Boot();
 		int userId = GameUtility.UserIdDecode(GameUtility.UserIdEncode(uid));
 		var certified = Reply<CertifyMdCodeResultModel>((ok, failed) => MenuManager.Instance.RequestCertifyMdCode(userId, code, ok, failed, false));

@@ -8,16 +8,17 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The battle below its prefab layer: a floor broken through the game's own operation (so
-/// GamePlayManager holds both sides), the board controllers on plain objects under a
-/// GameMainController, and units carrying their models on inactive objects.
+/// The battle below its prefab layer: a floor broken through the game scene (so GamePlayManager
+/// holds both sides), the board controllers on plain objects under a GameMainController, and
+/// units carrying their models on inactive objects (no prefab children, so no animation runs).
 /// </summary>
-public sealed class Battle
+public sealed class BattleBoard
 {
 	public UnitRootController Root;
 	public GameMainController Main;
 	public GameAIController AI;
-	int nextUid = 70000000;
+	int nextUid = FirstUid - 1;
+	public const int FirstUid = 70000001;   // units get uids in the order they are made
 
 	/// <summary>A new player breaks floor 2000001 of dungeon 1000001 through the game scene.</summary>
 	public static void BreakFloor()
@@ -26,7 +27,7 @@ public sealed class Battle
 		DungeonTests.Break(1000001, 2000001);
 	}
 
-	public Battle()
+	public BattleBoard()
 	{
 		var game = new GameObject("Game");
 		Root = new GameObject("UnitRoot").AddComponent<UnitRootController>();
@@ -58,7 +59,15 @@ public sealed class Battle
 
 	public static object Call(object o, string method, params object[] args)
 	{
-		return o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+		for (Type t = o.GetType(); ; t = t.BaseType) {
+			MethodInfo m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (m != null) return m.Invoke(o, args);
+		}
+	}
+
+	public static void Set(object o, string field, object value)
+	{
+		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
 	}
 
 	public static T Get<T>(object o, string field)
@@ -90,35 +99,317 @@ public sealed class Battle
 	/// <summary>A field item as the master sends it, held by a unit.</summary>
 	public sealed class Item : FieldItemUnitController
 	{
-		public static Item On(UnitController unit, FieldItemAim aim, FieldItemType type, int val, int term = 3)
+		public static void On(UnitController unit, FieldItemAim aim, FieldItemType type, int val)
 		{
 			var go = new GameObject("item");
 			go.SetActive(false);
 			Item i = go.AddComponent<Item>();
-			i.model = new FieldItemMasterModel { id = 99, term = term, type = type, val = val, aim = aim };
-			i.SetParam(term);
+			i.model = new FieldItemMasterModel { term = 3, type = type, val = val, aim = aim };   // lasts turns, not uses
 			unit.Model.FieldItem = i;
-			return i;
 		}
 	}
 }
 
 public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 {
-	public sealed class Floor { public Floor() { Battle.BreakFloor(); } }
+	public sealed class Floor { public Floor() { BattleBoard.BreakFloor(); } }
+
+	const int Fire = 3000003, Water = 3000006, Wood = 3000009, Holy = 3000012, Dark = 3000015;   // imps: atk 60, def 20, hp 200, 2 hits
+	static GameManager Rules { get { return GameManager.Instance; } }
+
+	static int Expect(UnitController atk, UnitController def)
+	{
+		return atk.GetExpectDmg(def.Attr, def.Sub1Attr, def.Sub1AttrLv, def.Sub2Attr, def.Sub2AttrLv);
+	}
+
+	/// <summary>One hit with no attribute, as poison and the leader add-attack send it; returns the HP lost.</summary>
+	static int Hit(UnitController u, int dmg, GameUtility.AttackType type = GameUtility.AttackType.Normal, bool critical = false)
+	{
+		int hp = u.Hp;
+		u.ReceiveAttack(dmg, GameUtility.DamageType.Val, 1, 0, GameUtility.Attr.None, GameUtility.Attr.None, 0, GameUtility.Attr.None, 0,
+			type, GameUtility.MoveDir.T, critical, Rules.CriticalRate);
+		return hp - u.Hp;
+	}
 
 	[Fact]
-	public void Scratch()
+	public void DeckLeaderFromTheBreakAttacksAFloorEnemyWithItsAttribute()
 	{
-		var b = new Battle();
-		var p = GamePlayManager.Instance.Player.Units(0);
-		var e = GamePlayManager.Instance.Enemy.Units(0);
-		Console.WriteLine("PLAYER " + string.Join(",", p.Select(u => u.Id + "/" + u.Attr + "/hp" + u.Hp + "/atk" + u.Atk + "/def" + u.Def + "/cnt" + u.AtkCnt + "/L" + u.Leader + "/ls" + u.LSkill)));
-		Console.WriteLine("ENEMY " + string.Join(",", e.Select(u => u.Id + "/" + u.Attr + "/hp" + u.Hp + "/atk" + u.Atk + "/def" + u.Def + "/cnt" + u.AtkCnt)));
-		var pl = b.Put(p[0], 1, 1);
-		var en = b.Put(e[1], 0, 1);
-		var list = b.Root.GetAttackUnits(en, GameUtility.UnitStand.Player);
-		Console.WriteLine("ATK " + string.Join(",", list.Select(a => a.attacker.Uid + ":" + a.dir)));
-		Console.WriteLine("EXP " + pl.GetExpectDmg(en.Attr, en.Sub1Attr, en.Sub1AttrLv, en.Sub2Attr, en.Sub2AttrLv));
+		var b = new BattleBoard();
+		GameUnitModel leader = GamePlayManager.Instance.Player.Units(0)[0];
+		GameUnitModel sprout = GamePlayManager.Instance.Enemy.Units(0)[1];
+		Assert.Equal(new[] { 3000001, 3000009 }, new[] { leader.Id, sprout.Id });   // Flame Pup (Fire) and Sprout Imp (Wood)
+		UnitController p = b.Put(leader, 1, 1), e = b.Put(sprout, 0, 1);
+
+		List<AttackUnit> attackers = b.Root.GetAttackUnits(e, GameUtility.UnitStand.Player);
+
+		Assert.Equal(new[] { (p, GameUtility.MoveDir.T) }, attackers.Select(a => (a.attacker, a.dir)));
+		Assert.Equal(90 * 2, Expect(p, e));   // Fire on Wood: 60 x 1.5, two hits
+		Assert.Equal(48 * 2, Expect(e, p));   // Wood on Fire: 60 x 0.8
+	}
+
+	[Fact]
+	public void MoveRangeWalksEachDirectionPastAlliesUntilAnEnemyOrTheEdge()
+	{
+		var b = new BattleBoard();
+		UnitController u = b.Player(3000001, 3, 1);
+		u.Model.SetLongRge();   // the long-move floor: every allowed direction up to the field's size
+		b.Player(3000001, 2, 1);
+		b.Enemy(Fire, 3, 3);
+
+		b.Main.MoveRange.SetMoveRange(u.Uid, false, true);
+
+		bool[,] range = b.Main.MoveRange.CurrentMoveRange;
+		var cells = new List<(int, int)>();
+		for (int c = 0; c < 4; c++) for (int r = 0; r < 4; r++) if (range[c, r]) cells.Add((c, r));
+		Assert.Equal(new[] { (0, 1), (1, 1), (3, 0), (3, 1), (3, 2) }, cells);
+	}
+
+	[Fact]
+	public void AttackersAreTheLivingFreeNeighboursWhoseRangeReachesTheDefender()
+	{
+		var b = new BattleBoard();
+		UnitController e = b.Enemy(Fire, 1, 1);
+		UnitController above = b.Player(3000001, 0, 1), right = b.Player(3000001, 1, 2);
+		b.Player(3000001, 2, 2);                                           // diagonal: out of a cross range
+		b.Player(3000001, 2, 1).Model.Dead = true;
+		b.Player(3000001, 1, 0).Status = (int)BuffType.Paralysis;           // the judge skips status 512
+		b.Enemy(Fire, 0, 0);
+
+		List<AttackUnit> attackers = b.Root.GetAttackUnits(e, GameUtility.UnitStand.Player);
+
+		Assert.Equal(new[] { (above, GameUtility.MoveDir.B), (right, GameUtility.MoveDir.L) }, attackers.Select(a => (a.attacker, a.dir)));
+	}
+
+	[Fact]
+	public void AttackJudgeQueuesDefendersInRingsFromTheMovedUnitAndCountersAfter()
+	{
+		var b = new BattleBoard();
+		UnitController moved = b.Player(3000001, 2, 1), far = b.Player(3000001, 1, 3);
+		UnitController near = b.Enemy(Fire, 2, 2), corner = b.Enemy(Fire, 0, 3);
+		near.Status = (int)BuffType.Counter;   // the judge reflects on status 64
+		BattleBoard.Set(b.Main, "lastSelectedIndex", new GameUtility.Number2(2, 1));
+
+		BattleBoard.Call(b.Main, "AttackJudge", GameUtility.UnitStand.Player);
+
+		Func<object, (UnitController, UnitController)> pair = j =>
+			(BattleBoard.Get<UnitController>(j, "defender"), BattleBoard.Get<List<AttackUnit>>(j, "attackers").Single().attacker);
+		Assert.Equal(new[] { (near, moved), (corner, far) }, BattleBoard.Get<Queue>(b.Main, "judgeQue").Cast<object>().Select(pair));
+		Assert.Equal(new[] { (moved, near) }, BattleBoard.Get<Queue>(b.Main, "reflectQue").Cast<object>().Select(pair));
+	}
+
+	[Theory]
+	[InlineData(1, true, 0, 60)]
+	[InlineData(2, true, 0, 75)]       // 2/8 + 1
+	[InlineData(3, true, 0, 82)]       // 1.375
+	[InlineData(8, true, 0, 120)]
+	[InlineData(8, false, 0, 60)]      // not a combo: plain attack
+	[InlineData(2, true, 150, 112)]    // an AtkUp buff raises the attack first: 90 x 1.25
+	public void ComboDamageIsAttackTimesOneEighthPerHitPlusOne(int hits, bool combo, int atkUp, int dmg)
+	{
+		UnitController u = new BattleBoard().Enemy(Fire, -1, 0);
+		if (atkUp > 0) { u.Status = (int)BuffType.AtkUp; u.StatusVal[GameUtility.GetBuffTypeIndex(BuffType.AtkUp)] = atkUp; }
+
+		Assert.Equal(dmg, (int)BattleBoard.Call(u, "GetComboDmg", hits, combo));
+	}
+
+	[Theory]
+	[InlineData(Water, Fire, 180)]
+	[InlineData(Fire, Wood, 180)]
+	[InlineData(Wood, Water, 180)]
+	[InlineData(Fire, Water, 96)]
+	[InlineData(Water, Wood, 96)]
+	[InlineData(Holy, Dark, 180)]
+	[InlineData(Dark, Holy, 180)]
+	[InlineData(Fire, Holy, 120)]
+	[InlineData(Dark, Dark, 120)]
+	public void AttributesWaterFireWoodInACircleHolyAndDarkEachOther(int atk, int def, int dmg)
+	{
+		var b = new BattleBoard();
+		Assert.Equal(dmg, Expect(b.Enemy(atk, -1, 0), b.Enemy(def, -1, 0)));
+	}
+
+	[Theory]
+	[InlineData(Fire, 0, Fire, 21, 132)]    // defender's Wood Lv1 sub: Fire hits it x1.1
+	[InlineData(Fire, 0, Water, 24, 134)]   // Water x0.8, its Wood Lv4 sub x1.4
+	[InlineData(Fire, 0, Fire, 12, 96)]     // defender's Water Lv2 sub resists Fire: x0.8
+	[InlineData(Fire, 14, Fire, 0, 168)]    // attacker's Water Lv4 sub on Fire: x1.4
+	[InlineData(Fire, 1, Water, 0, 86)]     // attacker's Fire Lv1 sub on Water: 0.8 x 0.9
+	[InlineData(Holy, 43, Holy, 0, 156)]    // attacker's Dark Lv3 sub on Holy: x1.3
+	public void SubAttributesScaleByLevel(int atk, int atkSub, int def, int defSub, int dmg)
+	{
+		var b = new BattleBoard();
+		Assert.Equal(dmg, Expect(b.Enemy(atk, -1, 0, atkSub), b.Enemy(def, -1, 0, defSub)));
+	}
+
+	[Theory]
+	[InlineData(100, GameUtility.AttackType.Normal, false, (BuffType)0, 80)]        // minus Def 20
+	[InlineData(100, GameUtility.AttackType.Normal, true, (BuffType)0, 130)]        // critical x1.5 before Def
+	[InlineData(100, GameUtility.AttackType.Combo, true, (BuffType)0, 130)]
+	[InlineData(100, GameUtility.AttackType.Skill, true, (BuffType)0, 80)]          // skills never crit
+	[InlineData(100, GameUtility.AttackType.Buff, false, (BuffType)0, 100)]         // poison ignores Def
+	[InlineData(10, GameUtility.AttackType.Normal, false, (BuffType)0, 1)]          // never below 1
+	[InlineData(100, GameUtility.AttackType.Normal, false, BuffType.DefUp, 40)]
+	[InlineData(100, GameUtility.AttackType.Normal, false, BuffType.DefDown, 90)]
+	[InlineData(100, GameUtility.AttackType.Normal, true, BuffType.Invincible, 0)]
+	public void DefenceIsSubtractedThenScaledAndInvincibleTakesNothing(int dmg, GameUtility.AttackType type, bool critical, BuffType buff, int lost)
+	{
+		UnitController e = new BattleBoard().Enemy(Fire, -1, 0);   // enemies never dodge
+		if (buff != 0) { e.Status = (int)buff; e.StatusVal[GameUtility.GetBuffTypeIndex(buff)] = 50; }
+
+		Assert.Equal(lost, Hit(e, dmg, type, critical));
+	}
+
+	[Fact]
+	public void PlayersDodgeOneHitInTenOrThreeInTenWhenItWouldKillAndEnemiesNever()
+	{
+		var b = new BattleBoard();
+		UnitController p = b.Player(3000001, -1, 0), e = b.Enemy(Fire, -1, 0);
+		Func<UnitController, int, int> dodged = (u, hp) => Enumerable.Range(0, 1000).Count(i => {
+			u.Hp = hp; u.Dead = false;
+			return Hit(u, 60) == 0;
+		});
+		UnityEngine.Random.seed = 9;
+
+		Assert.InRange(dodged(p, 200), 70, 130);
+		Assert.InRange(dodged(p, 30), 250, 350);
+		Assert.Equal(0, dodged(e, 30));
+	}
+
+	[Theory]
+	[InlineData(200, 0)]
+	[InlineData(140, 0)]    // 70% is still the top band
+	[InlineData(139, 1)]
+	[InlineData(60, 1)]
+	[InlineData(59, 2)]
+	[InlineData(20, 2)]
+	[InlineData(19, 3)]
+	public void CriticalChanceFollowsTheHpBand(int hp, int band)
+	{
+		UnitController u = new BattleBoard().Player(3000001, -1, 0);
+		u.Hp = hp;
+		string[] bands = { "CriticalHp100to70Rate", "CriticalHp70to30Rate", "CriticalHp30to10Rate", "CriticalHp10to0Rate" };
+		int[] saved = bands.Select(f => BattleBoard.Get<int>(Rules, f)).ToArray();
+		Func<int, bool> critWhenOnlyBandIs = rate => {
+			for (int i = 0; i < 4; i++) Rules.GetType().GetField(bands[i]).SetValue(Rules, i == band ? rate : 100 - rate);
+			return (bool)BattleBoard.Call(u, "IsCritical");
+		};
+		try {
+			Assert.True(critWhenOnlyBandIs(100));
+			Assert.False(critWhenOnlyBandIs(0));
+		} finally {
+			for (int i = 0; i < 4; i++) Rules.GetType().GetField(bands[i]).SetValue(Rules, saved[i]);
+		}
+	}
+
+	[Fact]
+	public void DeckLeaderCoinUpSkillRaisesTheCoinsOfTheRun()
+	{
+		var play = GamePlayManager.Instance;
+		int coins = play.TotalCoin;
+
+		LeaderSkillHelper.Build().DoSetPlayer();
+		play.AddUnitCoin(100);
+
+		Assert.True(play.Player.IsStaticLeaderSkill);
+		Assert.Equal(120, play.TotalCoin - coins);   // Coin Up 120%
+	}
+
+	[Theory]
+	[InlineData(BuffType.AtkUp, 150, 0, 180)]
+	[InlineData(BuffType.AtkUp, 80, 0, 120)]      // a leader never lowers attack
+	[InlineData(BuffType.AtkUp, 150, 1, 120)]     // off while the leader skill waits its interval
+	public void LeaderAttackUpAppliesOnlyWhenTheSkillIsActive(BuffType type, int val, int interval, int dmg)
+	{
+		var b = new BattleBoard();
+		UnitController p = b.Player(3000001, -1, 0), e = b.Enemy(Fire, -1, 0);
+		p.Model.LeaderStatus |= (int)type;
+		p.Model.LeaderStatusVal[GameUtility.GetBuffTypeIndex(type), 0] = val;
+		GamePlayManager.Instance.Player.LeaderSkillInterval = interval;
+		try {
+			Assert.Equal(dmg, Expect(p, e));
+		} finally {
+			GamePlayManager.Instance.Player.LeaderSkillInterval = 0;
+		}
+	}
+
+	[Theory]
+	[InlineData(5, true, 1.5f)]
+	[InlineData(4, true, 1f)]     // below the leader's combo count
+	[InlineData(5, false, 1f)]
+	public void LeaderComboBonusStartsAtItsComboCount(int hits, bool combo, float rate)
+	{
+		UnitController p = new BattleBoard().Player(3000001, -1, 0);
+		p.Model.LeaderStatus |= (int)BuffType.Combo;
+		int i = GameUtility.GetBuffTypeIndex(BuffType.Combo);
+		p.Model.LeaderStatusVal[i, 0] = 150;   // percent
+		p.Model.LeaderStatusVal[i, 1] = 5;     // from this many hits
+		Assert.Equal(rate, (float)BattleBoard.Call(p, "GetLeaderSkillComboRate", hits, combo));
+	}
+
+	[Theory]
+	[InlineData(FieldItemAim.Attack, FieldItemType.Add, 150, 420)]    // (60 + 150) x 2 hits
+	[InlineData(FieldItemAim.Attack, FieldItemType.Mul, 150, 180)]
+	[InlineData(FieldItemAim.Attack, FieldItemType.Over, 150, 300)]
+	[InlineData(FieldItemAim.Def, FieldItemType.Add, 30, 120)]        // not for the attacker
+	public void AttackFloorItemsAddMultiplyOrOverrideTheAttack(FieldItemAim aim, FieldItemType type, int val, int dmg)
+	{
+		var b = new BattleBoard();
+		UnitController a = b.Enemy(Fire, -1, 0);
+		BattleBoard.Item.On(a, aim, type, val);
+		Assert.Equal(dmg, Expect(a, b.Enemy(Fire, -1, 0)));
+	}
+
+	[Theory]
+	[InlineData(FieldItemAim.Def, FieldItemType.Add, 30, 50)]     // Def 20 + 30
+	[InlineData(FieldItemAim.Def, FieldItemType.Over, 0, 100)]
+	[InlineData(FieldItemAim.Def, FieldItemType.Mul, 50, 40)]     // (100 - 20) x 50%
+	[InlineData(FieldItemAim.Dodge, FieldItemType.Over, 100, 0)]
+	[InlineData(FieldItemAim.Dodge, FieldItemType.Add, 0, 80)]    // an enemy's chance stays 0
+	public void DefenceAndDodgeFloorItemsOnTheDefender(FieldItemAim aim, FieldItemType type, int val, int lost)
+	{
+		UnitController e = new BattleBoard().Enemy(Fire, -1, 0);
+		BattleBoard.Item.On(e, aim, type, val);
+		Assert.Equal(lost, Hit(e, 100));
+	}
+
+	[Fact]
+	public void CriticalFloorItemOverridesTheChanceAndAddIsCappedAtEighty()
+	{
+		UnitController u = new BattleBoard().Player(3000001, -1, 0);
+		Func<int> crits = () => Enumerable.Range(0, 400).Count(i => (bool)BattleBoard.Call(u, "IsCritical"));
+		UnityEngine.Random.seed = 4;
+
+		BattleBoard.Item.On(u, FieldItemAim.Critical, FieldItemType.Over, 100);
+		Assert.Equal(400, crits());
+		BattleBoard.Item.On(u, FieldItemAim.Critical, FieldItemType.Add, 100);   // 5% + 100 -> 80%
+		Assert.InRange(crits(), 280, 360);
+	}
+
+	[Theory]
+	[InlineData(3000001, GameUtility.UnitStand.Player, typeof(SkillAttackController), Skill.SkillKind.Atk, GameUtility.UnitStand.Enemy)]
+	[InlineData(3000001, GameUtility.UnitStand.Enemy, typeof(SkillAttackController), Skill.SkillKind.Atk, GameUtility.UnitStand.Player)]
+	[InlineData(3000004, GameUtility.UnitStand.Player, typeof(SkillRecoveryController), Skill.SkillKind.Recovery, GameUtility.UnitStand.Player)]
+	[InlineData(3000004, GameUtility.UnitStand.Enemy, typeof(SkillRecoveryController), Skill.SkillKind.Recovery, GameUtility.UnitStand.Enemy)]
+	public void SkillMasterPicksTheControllerKindAndTargetSide(int id, GameUtility.UnitStand stand, Type controller, Skill.SkillKind kind, GameUtility.UnitStand target)
+	{
+		var b = new BattleBoard();
+		UnitController u = stand == GameUtility.UnitStand.Player ? b.Player(id, -1, 0) : b.Enemy(id, -1, 0);
+		SkillController skill = u.GetComponent<SkillController>();
+		BattleBoard.Call(skill, "Start");
+
+		Assert.Equal((controller, kind, target), (skill.GetType(), u.SKind, BattleBoard.Get<GameUtility.UnitStand>(skill, "targetStand")));
+	}
+
+	[Fact]
+	public void SkillIsReadyOnTheTurnItsPointsRunOut()
+	{
+		UnitController u = new BattleBoard().Enemy(3000001, -1, 0);   // Strike: 4 turns
+		var ready = new List<bool>();
+		for (int turn = 0; turn < 6; turn++) {
+			ready.Add(u.StartTurn(GameUtility.UnitStand.Enemy));
+			u.EndTurn(GameUtility.UnitStand.Enemy);
+		}
+		Assert.Equal(new[] { false, false, false, false, true, false }, ready);
+		Assert.Equal(0, u.SkillPoint);
 	}
 }

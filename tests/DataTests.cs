@@ -1,6 +1,5 @@
 // Job 3: master and user data downloaded into MasterManager and UserManager, all at once and by type.
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using GameServerStandIn;
 using Xunit;
@@ -29,7 +28,6 @@ public class DataTests
 	/// a session and no master or user data yet.</summary>
 	static void LogIn(GameServer server, bool setUp = false)
 	{
-		Device.New();
 		World.Boot();
 		WWWManager m = WWWManager.Instance;
 		for (int i = 0; i < m.Domains.Length; i++) m.Domains[i] = m.AssetDomains[i] = server.Domain;
@@ -123,11 +121,3 @@ public class DataTests
 	}
 }
 
-/// <summary>A new device: forgets the device id that WWWSessionOperation keeps for the whole process.</summary>
-static class Device
-{
-	public static void New()
-	{
-		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
-}

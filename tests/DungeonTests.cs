@@ -76,7 +76,6 @@ public class DungeonTests
 		deck.SetDeck(deck.ActiveDeckIndex, 0, units[2].Uid);
 		deck.SetDeck(deck.ActiveDeckIndex, 1, 0);
 		deck.SetDeck(deck.ActiveDeckIndex, 2, units[0].Uid);
-		int stamina = Um.GetStamina();
 
 		Break(1000001, 2000002);
 
@@ -87,7 +86,8 @@ public class DungeonTests
 		Assert.Equal(2, Play.AreaNum);
 		for (int i = 0; i < areas.Length; i++)
 			Assert.Equal(areas[i].units.Select(e => e.id), Play.Enemy.Units(i).Select(e => e.Id));
-		Assert.Equal(stamina - 2, Um.GetStamina());
+		// Two points of stamina (6 minutes each) to win back; the server's dates are in whole seconds.
+		Assert.InRange(Um.GetStaminaRecoverTimeLeft().TotalSeconds, 12 * 60 - 2, 12 * 60 + 2);
 		OnServer(uid, u => Assert.Equal(u.Run.Hash, Play.Hash));
 	}
 
@@ -160,7 +160,7 @@ public class DungeonTests
 	public void BreakWithoutEnoughStaminaBringsTheServersCodeAndSpendsNothing()
 	{
 		int uid = SignIn();
-		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(6 * 21));
+		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(6 * 21 - 3));
 		World.LoadUser();
 		int stamina = Um.GetStamina();
 		Play.BreakDungeon(1000001, 2000001);
@@ -217,9 +217,9 @@ public class DungeonTests
 
 	/// <summary>Floor 2000001 gives 10 exp; level 2 needs 40, level 3 120 (the server's table).</summary>
 	[Theory]
-	[InlineData(0, 1, 0, 40, 20)]
-	[InlineData(35, 2, 40, 120, 22)]
-	public void ClearSetsLevelAndRefillsStaminaOnlyOnLevelUp(int exp, int lv, int nowLvExp, int nextLvExp, int stamina)
+	[InlineData(0, 1, 0, 40, 21, false)]
+	[InlineData(35, 2, 40, 120, 22, true)]
+	public void ClearSetsLevelAndRefillsStaminaOnlyOnLevelUp(int exp, int lv, int nowLvExp, int nextLvExp, int staMax, bool full)
 	{
 		int uid = SignIn();
 		OnServer(uid, u => u.Exp = exp);
@@ -231,9 +231,9 @@ public class DungeonTests
 		Play.SaveResult();
 
 		Assert.Equal((lv, exp + 10, nowLvExp, nextLvExp), (Um.User.Lv, Um.User.Exp, Um.User.NowLvExp, Um.User.NextLvExp));
-		Assert.Equal(stamina, Um.GetStamina());
+		Assert.Equal((staMax, full), (Um.GetStaminaMax(), Um.IsStaminaMax()));
 		World.LoadUser();
 		Assert.Equal((lv, exp + 10, nowLvExp, nextLvExp), (Um.User.Lv, Um.User.Exp, Um.User.NowLvExp, Um.User.NextLvExp));
-		Assert.Equal(stamina, Um.GetStamina());
+		Assert.Equal((staMax, full), (Um.GetStaminaMax(), Um.IsStaminaMax()));
 	}
 }

@@ -1,21 +1,12 @@
 // Job 13: explore — state, go, acquire (SaveManager slots, rewards, the unit's exp and level), and the rules they rest on.
 using System;
 using System.Linq;
-using System.Reflection;
-using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
 public class ExploreTests
 {
 	static UserModel User { get { return UserManager.Instance.User; } }
-
-	static int SignIn()
-	{
-		// The device id is cached in a static for the process; a fresh device starts without it.
-		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		return World.SignIn();
-	}
 
 	static (T, WWW_ERROR_CODE) Ask<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request)
 	{
@@ -62,7 +53,7 @@ public class ExploreTests
 	[Fact]
 	public void Explore_StateGoAcquire()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		LoadState();
 		var slot = MenuManager.Instance.Explore[0];
 		Assert.Equal(new[] { 1, 2, 3 }, MenuManager.Instance.Explore.Select(x => x.seq));
@@ -114,7 +105,7 @@ public class ExploreTests
 	[InlineData("unit already out", WWW_ERROR_CODE.ExploreFailed)]
 	public void RefusedExplore_CodeReachesTheCallerAndTheStateIsToBeRestored(string what, WWW_ERROR_CODE expected)
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		LoadState();
 		var slots = MenuManager.Instance.Explore;
 		int muid = User.Deck.ActiveDeck[0];
@@ -141,7 +132,7 @@ public class ExploreTests
 	[InlineData(99, 3, false)]
 	public void Slots_UnlockByPlayerRank(int rank, int slot, bool unlocked)
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		lock (World.Server.Lock) World.Server.Users[uid].Lv = rank;
 		World.LoadUser();
 		Assert.Equal(unlocked, MenuManager.Instance.IsExploreUnlocked(slot));

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using Xunit;
 
@@ -12,8 +11,6 @@ public class GachaTests
 
 	static int SignIn(Action<User> setUp = null)
 	{
-		// The device id is cached in a static for the process; a fresh device starts without it.
-		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		int uid = World.SignIn();
 		if (setUp != null)
 		{

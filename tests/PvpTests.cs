@@ -1,18 +1,15 @@
 // Job 8: PvP — opponents, fight (one area of the foe's deck, ticket spent), finish (points, class), ranking, rewards.
 using System;
 using System.Linq;
-using System.Reflection;
 using Xunit;
 
 public class PvpTests
 {
 	const int Sora = 3;
 
-	/// <summary>World.SignIn on a device not seen before (the device id that WWWSessionOperation keeps for the
-	/// process is dropped), with the guild user that the title loads along with the user data.</summary>
+	/// <summary>World.SignIn with the guild user that the title loads along with the user data (TitleController.LoginComplite).</summary>
 	static int SignIn()
 	{
-		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		int uid = World.SignIn();
 		Assert.Equal(WWW_ERROR_CODE.Normal, Ask<GuildUserResultModel>((ok, no) => GuildManager.Instance.RequestGuildUser(ok, no, null, true, false)).Item2);
 		return uid;

@@ -44,6 +44,8 @@ public class TitleTests
 		Assert.Equal(uid, WWWManager.Instance.Uid);
 		Assert.Equal(GameUtility.TabType.Home, SceneManager.Instance.GoToMenuTab);
 		Assert.NotEmpty(UserManager.Instance.User.Units);
+		// A new device takes the explore slots from the server.
+		Assert.NotNull(SaveManager.Instance.LoadExplore(1));
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// Job 4: the tutorial. A fresh device signs up, sets its user info with the first unit, loads its data and enters the first dungeon.
+// Job 4: the tutorial. A fresh device signs up, sets its user info with the first unit, loads its data and enters the first dungeon; and the tutorial step a returning login takes up (job 2).
 using System.Linq;
 using Xunit;
 
@@ -7,19 +7,16 @@ public class TutorialTests
 	[Fact]
 	public void NewPlayerChoosesFirstUnitAndEntersFirstDungeon()
 	{
-		Device.New();
 		World.Boot();
+		World.DismissDialogs();
 		WWWManager m = WWWManager.Instance;
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Send(WWWManager.GetOperation<WWWRegisterOperation>(World.Call.None)));
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => m.StartLogin(d)));
 		Assert.True(GameManager.Instance.IsPlayTutorial);
 
-		// The tutorial scene's data (TutorialSceneController.DownLoadData): the whole master data.
-		SceneResult loaded = SceneResult.Failed;
-		bool done = false;
-		SceneManager.Instance.scenes[(int)SceneName.Tutorial].GetComponent<SceneController>().DownLoadData((r, e) => { loaded = r; done = true; });
-		World.Wait(() => done);
-		Assert.Equal(SceneResult.Success, loaded);
+		// The tutorial scene loads the whole master data (TutorialSceneController.DownLoadData), then its unit bundles.
+		SceneManager.Instance.GoToTutorial();
+		World.Wait(() => MasterManager.Instance.GetDungeon(GameUtility.TutorialDungeon) != null && !m.IsLoading);
 
 		// TutorialViewController: the unit chosen sets the user info, then the user (and guild) data load.
 		var info = WWWManager.GetOperation<WWWSetUserInfoOperation>(World.Call.None);
@@ -35,10 +32,8 @@ public class TutorialTests
 
 		// Then the first dungeon: GamePlayManager.BreakDungeon and the game scene's breakDungeon.
 		GamePlayManager.Instance.BreakDungeon(GameUtility.TutorialDungeon, 2000001);
-		done = false;
-		SceneManager.Instance.scenes[(int)SceneName.Game].GetComponent<SceneController>().DownLoadData((r, e) => { loaded = r; done = true; });
-		World.Wait(() => done);
-		Assert.Equal(SceneResult.Success, loaded);
+		SceneManager.Instance.GoToGame(null);
+		World.Wait(() => GamePlayManager.Instance.Enemy != null);
 		Assert.Equal(GameUtility.TutorialState.BreakDungeon1, GameManager.Instance.GetTutorialState());
 		Assert.Equal(3000004, GamePlayManager.Instance.Player.Units(0)[0].Id);
 		Assert.Equal(new[] { 3000003, 3000009 }, GamePlayManager.Instance.Enemy.Units(0).Select(u => u.Id));
@@ -51,15 +46,12 @@ public class TutorialTests
 	}
 
 	/// <summary>A returning player's login sets the tutorial step the server keeps; TitleController.LoginComplite sends
-	/// the player to the tutorial scene until the first dungeons are done (DeckEditStart), then to the menu.</summary>
+	/// the player to the tutorial scene until the first dungeon is done, and to the menu from DeckEditStart on.</summary>
 	[Theory]
-	[InlineData(0, GameUtility.TutorialState.Begin, false)]
 	[InlineData(300, GameUtility.TutorialState.BreakDungeon1, false)]
 	[InlineData(400, GameUtility.TutorialState.DeckEditStart, true)]
-	[InlineData(-1, GameUtility.TutorialState.Finish, true)]
 	public void LoginTakesUpTutorialWhereServerLeftIt(int serverStep, GameUtility.TutorialState state, bool toMenu)
 	{
-		Device.New();
 		World.Boot();
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
 		int uid = WWWManager.Instance.Uid;

@@ -1,7 +1,6 @@
 // Jobs 10-12: fusion, evolution and selling through MenuManager, and the rules the unit screens check before asking.
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using Xunit;
 
@@ -11,8 +10,6 @@ public class UnitOpsTests
 
 	static int SignIn(GameUtility.Attr attr, Action<User> setUp = null)
 	{
-		// The device id is cached in a static for the process; a fresh device starts without it.
-		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		int uid = World.SignIn(attr);
 		if (setUp != null)
 		{
@@ -122,7 +119,7 @@ public class UnitOpsTests
 			imps = new[] { Give(u, 3000012), Give(u, 3000012), Give(u, 3000012) };
 		});
 		var b = User.GetUnit(User.Deck.ActiveDeck[0]);
-		// One Glow Imp sits in another deck: the two free ones must be chosen, one a slot.
+		// One Glow Imp sits in another deck: the two free ones are chosen, one for each slot.
 		User.Deck.SetDeck(2, 1, imps[0]);
 		MenuManager.Instance.FavoriteUnitAdd(b.Uid);
 		int count = User.UnitCount;
