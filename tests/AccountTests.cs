@@ -58,6 +58,8 @@ public class AccountTests
 		Reply<string>((ok, failed) => MenuManager.Instance.RequestGetMdCode(GameUtility.ExportTransferBackup(), () => ok("issued"), failed, false));
 		string code;
 		lock (World.Server.Lock) code = World.Server.Users[uid].MdCode;
+		// The code dialog takes it (DialogManager.ShowInputMdCodeDialog).
+		Assert.True(GameUtility.IsValidMdCodeString(code));
 
 		// The new device: the shown user ID and the code (TitleController.OnSubmitUserId, OnSubmitMdCode, OnConfirmTransfer).
 		World.Boot();

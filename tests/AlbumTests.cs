@@ -35,12 +35,9 @@ public class AlbumTests
 /// <summary>A run of floor 2000001 (enemies 3000003 and 3000009; its first clear gives 3000003 and 3000006).</summary>
 static class FirstFloorRun
 {
-	/// <summary>The break as GameSceneController sends it (the guild user first, as the title loads it: the units' buffs read it).</summary>
+	/// <summary>The break as GameSceneController sends it .</summary>
 	public static void Break()
 	{
-		bool done = false;
-		GuildManager.Instance.RequestGuildUser(r => done = true, e => done = true, null, true, false);
-		World.Wait(() => done);
 		GamePlayManager gpm = GamePlayManager.Instance;
 		gpm.BreakDungeon(1000001, 2000001);
 		var op = WWWManager.GetOperation<WWWBreakDungeonOperation>(World.Call.None);

@@ -23,7 +23,7 @@ public sealed class BattleBoard
 	/// <summary>A new player breaks floor 2000001 of dungeon 1000001 through the game scene.</summary>
 	public static void BreakFloor()
 	{
-		DungeonTests.SignIn();
+		World.SignIn();
 		DungeonTests.Break(1000001, 2000001);
 	}
 

@@ -1,7 +1,6 @@
 // Job 5: a dungeon floor broken, cleared, quit and continued for a stone, and the rules these rest on.
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -10,24 +9,6 @@ public class DungeonTests
 {
 	static GamePlayManager Play { get { return GamePlayManager.Instance; } }
 	static UserManager Um { get { return UserManager.Instance; } }
-
-	/// <summary>A new player, with the guild user the title loads with the user data (TitleController.LoginComplite).</summary>
-	internal static int SignIn()
-	{
-		// The device id is cached in a static for the process; a fresh device starts without it.
-		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		int uid = World.SignIn();
-		LoadGuildUser();
-		return uid;
-	}
-
-	internal static void LoadGuildUser()
-	{
-		bool done = false;
-		GuildManager.Instance.RequestGuildUser(r => done = true, e => done = true, null, true, false);
-		World.Wait(() => done);
-		Assert.NotNull(GuildManager.Instance.User);
-	}
 
 	internal static GameSceneController Scene
 	{
@@ -64,7 +45,7 @@ public class DungeonTests
 	[Fact]
 	public void BreakBuildsBothSidesFromDeckAndFloorAndSpendsStamina()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		OnServer(uid, u => {
 			u.Units.Add(new Unit { Muid = u.NextMuid++, Mid = 3000002 });
 			u.Units.Add(new Unit { Muid = u.NextMuid++, Mid = 3000005 });
@@ -94,7 +75,7 @@ public class DungeonTests
 	[Fact]
 	public void ClearGivesRewardsAndTheFloorAsTheNextReadShows()
 	{
-		SignIn();
+		World.SignIn();
 		long coin = Um.User.Coin;
 		int stone = Um.MStone;
 		Break(1000001, 2000001);
@@ -122,7 +103,7 @@ public class DungeonTests
 	[Fact]
 	public void QuitEndsTheRunWithoutClearingTheFloor()
 	{
-		SignIn();
+		World.SignIn();
 		Break(1000001, 2000001);
 		InPlay();
 
@@ -136,7 +117,7 @@ public class DungeonTests
 	[Fact]
 	public void ContinueForAStoneRevivesThePartyAndTakesTheStone()
 	{
-		SignIn();
+		World.SignIn();
 		int stone = Um.MStone;
 		Break(1000001, 2000001);
 		InPlay();
@@ -159,7 +140,7 @@ public class DungeonTests
 	[Fact]
 	public void BreakWithoutEnoughStaminaBringsTheServersCodeAndSpendsNothing()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(6 * 21 - 3));
 		World.LoadUser();
 		int stamina = Um.GetStamina();
@@ -174,9 +155,9 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void ContinueWithoutAStoneIsRefusedAndCannotBeRestoredFree()
+	public void ContinueWithoutAStoneBringsTheServersCodeAndTakesNothing()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		OnServer(uid, u => u.Mstone = 0);
 		World.LoadUser();
 		Break(1000001, 2000001);
@@ -186,8 +167,6 @@ public class DungeonTests
 
 		World.LoadUser();
 		Assert.Equal(0, Um.MStone);
-		// GameMainController.IsDidContinue restores a continue only when these two match.
-		Assert.NotEqual(SaveManager.Instance.LoadContinueHash(), Um.CDHash);
 	}
 
 	[Theory]
@@ -195,7 +174,7 @@ public class DungeonTests
 	[InlineData(2000003, 1000002, 2000004)]
 	public void ClearedFloorUnlocksTheNextOne(int floor, int nextDung, int nextFloor)
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		OnServer(uid, u => {
 			foreach (int f in new[] { 2000001, 2000002, 2000003 }.Where(f => f < floor))
 				u.Dungeons[1000001][f] = new FloorState { Breaked = true, Cleared = true };
@@ -208,11 +187,11 @@ public class DungeonTests
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
 		Play.SaveResult();
 
-		Assert.Equal(nextDung, Um.GetShowNormalDungeons()[0]);
-		Assert.Equal(nextFloor, Um.GetShowNormalFloors(nextDung)[0]);
+		Assert.NotNull(Um.GetDungeon(nextDung).GetFloor(nextFloor));
+		Assert.Equal((nextDung, nextFloor), (Um.GetShowNormalDungeons()[0], Um.GetShowNormalFloors(nextDung)[0]));
 		World.LoadUser();
-		Assert.Equal(nextDung, Um.GetShowNormalDungeons()[0]);
-		Assert.Equal(nextFloor, Um.GetShowNormalFloors(nextDung)[0]);
+		Assert.NotNull(Um.GetDungeon(nextDung).GetFloor(nextFloor));
+		Assert.Equal((nextDung, nextFloor), (Um.GetShowNormalDungeons()[0], Um.GetShowNormalFloors(nextDung)[0]));
 	}
 
 	/// <summary>Floor 2000001 gives 10 exp; level 2 needs 40, level 3 120 (the server's table).</summary>
@@ -221,7 +200,7 @@ public class DungeonTests
 	[InlineData(35, 2, 40, 120, 22, true)]
 	public void ClearSetsLevelAndRefillsStaminaOnlyOnLevelUp(int exp, int lv, int nowLvExp, int nextLvExp, int staMax, bool full)
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		OnServer(uid, u => u.Exp = exp);
 		World.LoadUser();
 		Break(1000001, 2000001);

@@ -16,27 +16,17 @@ public class GuildTests
 	/// <summary>A new player on its own device (save folder); returns that folder, which logs the player in again.</summary>
 	static string NewPlayer(out int uid)
 	{
-		NewProcess();
 		uid = World.SignIn();
-		Refresh();
 		return Application.persistentDataPath;
 	}
 
 	/// <summary>A returning player: a fresh start on the device (save folder) that holds its id, logged in by the game's own login.</summary>
 	static void Become(string save)
 	{
-		NewProcess();
 		Application.persistentDataPath = save;
 		World.Boot(keepSave: true);
 		Assert.Equal(Ok, World.Run(d => WWWManager.Instance.StartLogin(d)));
 		World.LoadUser();
-		Refresh();
-	}
-
-	/// <summary>A new start of the app drops the device id that the session operations keep for the process.</summary>
-	static void NewProcess()
-	{
-		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	/// <summary>The guild user and guild, as the guild tab reads them (GuildNewViewController).</summary>

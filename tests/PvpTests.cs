@@ -7,14 +7,6 @@ public class PvpTests
 {
 	const int Sora = 3;
 
-	/// <summary>World.SignIn with the guild user that the title loads along with the user data (TitleController.LoginComplite).</summary>
-	static int SignIn()
-	{
-		int uid = World.SignIn();
-		Assert.Equal(WWW_ERROR_CODE.Normal, Ask<GuildUserResultModel>((ok, no) => GuildManager.Instance.RequestGuildUser(ok, no, null, true, false)).Item2);
-		return uid;
-	}
-
 	static (T, WWW_ERROR_CODE) Ask<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request)
 	{
 		T got = default;
@@ -46,7 +38,7 @@ public class PvpTests
 	[Fact]
 	public void Opponents_AreOtherPlayersWithTheirLeader()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		// The list holds the ten players nearest in battle points: this one is level with Sora.
 		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = World.Server.Users[Sora].RgeBPoint;
 		var (res, code) = Ask<BattleGetUsersResultModel>((ok, no) => MenuManager.Instance.RequestBattleGetUsers(ok, no, false));
@@ -60,7 +52,7 @@ public class PvpTests
 	[Fact]
 	public void Fight_BuildsOneAreaOfTheFoesDeckAndSpendsTheBet()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		int tickets = UserManager.Instance.User.VsTicket;
 		Fight(Sora, 2);
 		var gpm = GamePlayManager.Instance;
@@ -81,14 +73,13 @@ public class PvpTests
 	[Fact]
 	public void Fight_ResumedAfterACutSpendsNoTicket()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		Fight(Sora, 1);
 		int tickets = UserManager.Instance.User.VsTicket;
 		// The app is cut off in the fight; the next start logs in, loads the user and re-breaks with its bHash.
 		World.Boot(keepSave: true);
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
 		World.LoadUser();
-		Ask<GuildUserResultModel>((ok, no) => GuildManager.Instance.RequestGuildUser(ok, no, null, true, false));
 		var gpm = GamePlayManager.Instance;
 		Assert.True(gpm.ReBreak(UserManager.Instance.BHash, 0, 0));
 		LoadGameScene();
@@ -102,7 +93,7 @@ public class PvpTests
 	[Fact]
 	public void Fight_BetAboveTicketsIsRefusedAndSpendsNothing()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		int tickets = UserManager.Instance.User.VsTicket;
 		MenuManager.Instance.VsTicketBet = tickets + 1;
 		GamePlayManager.Instance.BreakBattle(Sora, "foe", 1);
@@ -118,7 +109,7 @@ public class PvpTests
 	[InlineData(GameUtility.BattleResult.GiveUp, false)]
 	public void Finish_SavesPointsAndClassFromTheReply(GameUtility.BattleResult result, bool classUp)
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		// Five battle points short of class 2: any win reaches it, a loss (one point) does not.
 		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = 95;
 		Fight(Sora, 1);
@@ -152,7 +143,7 @@ public class PvpTests
 	[Fact]
 	public void Ranking_PageHoldsThePlayerInBattlePointOrder()
 	{
-		int uid = SignIn();
+		int uid = World.SignIn();
 		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = 200;
 		var (res, code) = Ask<BattleGetRankingResultModel>((ok, no) => MenuManager.Instance.RequestBattleGetRanking(0, ok, no, false));
 		Assert.Equal(WWW_ERROR_CODE.Normal, code);
@@ -165,7 +156,7 @@ public class PvpTests
 	[Fact]
 	public void Rewards_BattleAndClassTablesAreReadAndKeptForAMinute()
 	{
-		SignIn();
+		World.SignIn();
 		var mm = MenuManager.Instance;
 		var (battle, code) = Ask<BattleRewardResultModel>((ok, no) => mm.RequestBattleGetReward(ok, no, false));
 		Assert.Equal(WWW_ERROR_CODE.Normal, code);

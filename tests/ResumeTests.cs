@@ -31,7 +31,7 @@ public class ResumeTests
 	[Fact]
 	public void RunCutOffInPlayIsRebuiltAfterRestart()
 	{
-		int uid = DungeonTests.SignIn();
+		int uid = World.SignIn();
 		DungeonTests.OnServer(uid, u => u.Dungeons[1000001][2000002] = new FloorState());
 		World.LoadUser();
 		DungeonTests.Break(1000001, 2000002);
@@ -60,7 +60,7 @@ public class ResumeTests
 	[Fact]
 	public void RunCutOffBeforeItsFirstSaveStartsAgainFromTheDeck()
 	{
-		DungeonTests.SignIn();
+		World.SignIn();
 		DungeonTests.Break(1000001, 2000001);
 		string hash = Play.Hash;
 		Play.Player.Units(0)[0].Hp -= 50;
@@ -78,12 +78,11 @@ public class ResumeTests
 	[Fact]
 	public void DeviceWithoutTheRunsDataGivesTheRunBack()
 	{
-		DungeonTests.SignIn();
+		World.SignIn();
 		DungeonTests.Break(1000001, 2000001);
-		DungeonTests.InPlay();
-		CutOff();
 
-		// The device keeps its id but lost the run's data: the title gives the run back (RecoverData) and opens the menu.
+		// The device lost the run's data (a device move clears it, GameUtility.ImportTransferBackup):
+		// the title gives the run back (RecoverData) and opens the menu.
 		SaveManager.Instance.DeleteResume();
 		Restart();
 		World.Wait(() => World.NextScene is MenuSceneController);
@@ -96,7 +95,7 @@ public class ResumeTests
 	[Fact]
 	public void PaidContinueCutOffBeforeItIsAppliedIsKnownAfterRestart()
 	{
-		DungeonTests.SignIn();
+		World.SignIn();
 		int stone = Um.MStone;
 		DungeonTests.Break(1000001, 2000001);
 		DungeonTests.InPlay();

@@ -45,7 +45,7 @@ public static class World
 
 	/// <summary>
 	/// A new player signed in on a fresh device, as the title does it: register, log in, the first
-	/// attribute set, the tutorial marked done on the server, then the user and master data loaded by UserManager.
+	/// attribute set, the tutorial marked done on the server, then the user, master and guild-user data loaded (LoadUser).
 	/// </summary>
 	public static int SignIn(GameUtility.Attr attr = GameUtility.Attr.Fire)
 	{
@@ -66,7 +66,10 @@ public static class World
 		return m.Uid;
 	}
 
-	/// <summary>User data, then the master data it finds outdated, through UserManager.</summary>
+	/// <summary>
+	/// User data, then the master data it finds outdated, through UserManager; and the guild user,
+	/// which the title loads with them (the units' buffs read it).
+	/// </summary>
 	public static void LoadUser()
 	{
 		UserManager.Instance.SetOperation();
@@ -74,6 +77,10 @@ public static class World
 		Wait(() => !WWWManager.Instance.IsLoading);
 		UserManager.Instance.SetUpUserModel();
 		Assert.NotNull(UserManager.Instance.User);
+		bool guild = false;
+		GuildManager.Instance.RequestGuildUser(r => guild = true, e => guild = true, null, true, false);
+		Wait(() => guild);
+		Assert.NotNull(GuildManager.Instance.User);
 	}
 
 	/// <summary>Queues the operations on WWWManager and runs them to the end; returns the error code.</summary>

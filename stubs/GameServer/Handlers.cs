@@ -141,7 +141,7 @@ public sealed partial class GameServer
 
 		// ---- transfer to another device ----
 		On("getMdCode", r => {
-			r.U.MdCode = Code(12);
+			r.U.MdCode = Code(10);
 			r.U.MdData = r.S("mData");
 			r.U.MdHash = null;
 			PostMail(r.U, 8, 0, 0, "", r.U.MdCode);
