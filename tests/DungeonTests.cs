@@ -4,6 +4,7 @@ using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
+using static World;
 
 public class DungeonTests
 {
@@ -35,11 +36,6 @@ public class DungeonTests
 	internal static void InPlay()
 	{
 		Play.ResumeSave(new GameObject("UnitRoot").AddComponent<UnitRootController>(), null, false);
-	}
-
-	internal static void OnServer(int uid, Action<User> act)
-	{
-		lock (World.Server.Lock) act(World.Server.Users[uid]);
 	}
 
 	[Fact]

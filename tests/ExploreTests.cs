@@ -3,19 +3,11 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static World;
 
 public class ExploreTests
 {
 	static UserModel User { get { return UserManager.Instance.User; } }
-
-	static (T, WWW_ERROR_CODE) Ask<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request)
-	{
-		T got = default;
-		WWW_ERROR_CODE? code = null;
-		request(r => { got = r; code = WWW_ERROR_CODE.Normal; }, e => code = e);
-		World.Wait(() => code != null);
-		return (got, code.Value);
-	}
 
 	/// <summary>The server's slots saved by SaveManager, then read back by the menu (MenuManager.OnInitialize).</summary>
 	static void LoadState()

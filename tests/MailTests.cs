@@ -3,23 +3,10 @@ using System;
 using System.Linq;
 using GameServerStandIn;
 using Xunit;
+using static World;
 
 public class MailTests
 {
-	static WWW_ERROR_CODE Reply(Action<Action, Action<WWW_ERROR_CODE>> request)
-	{
-		bool done = false;
-		WWW_ERROR_CODE code = WWW_ERROR_CODE.Normal;
-		request(() => done = true, e => { code = e; done = true; });
-		World.Wait(() => done);
-		return code;
-	}
-
-	static void OnServer(int uid, Action<User> change)
-	{
-		lock (World.Server.Lock) change(World.Server.Users[uid]);
-	}
-
 	/// <summary>The menu's start (MenuSceneController → MenuManager.OnInitialize), then the mail check without its loading dialog.</summary>
 	static MenuManager CheckMail()
 	{

@@ -2,19 +2,11 @@
 using System;
 using System.Linq;
 using Xunit;
+using static World;
 
 public class PvpTests
 {
 	const int Sora = 3;
-
-	static (T, WWW_ERROR_CODE) Ask<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request)
-	{
-		T got = default;
-		WWW_ERROR_CODE? code = null;
-		request(r => { got = r; code = WWW_ERROR_CODE.Normal; }, e => code = e);
-		World.Wait(() => code != null);
-		return (got, code.Value);
-	}
 
 	/// <summary>As the matching list does: the bet, GamePlayManager.BreakBattle, then the game scene's download.</summary>
 	static void Fight(int foe, int bet)

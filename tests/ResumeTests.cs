@@ -32,7 +32,7 @@ public class ResumeTests
 	public void RunCutOffInPlayIsRebuiltAfterRestart()
 	{
 		int uid = World.SignIn();
-		DungeonTests.OnServer(uid, u => u.Dungeons[1000001][2000002] = new FloorState());
+		World.OnServer(uid, u => u.Dungeons[1000001][2000002] = new FloorState());
 		World.LoadUser();
 		DungeonTests.Break(1000001, 2000002);
 		string hash = Play.Hash;

@@ -3,23 +3,10 @@ using System;
 using System.Collections.Generic;
 using GameServerStandIn;
 using Xunit;
+using static World;
 
 public class ShopTests
 {
-	static WWW_ERROR_CODE Reply(Action<Action, Action<WWW_ERROR_CODE>> request)
-	{
-		bool done = false;
-		WWW_ERROR_CODE code = WWW_ERROR_CODE.Normal;
-		request(() => done = true, e => { code = e; done = true; });
-		World.Wait(() => done);
-		return code;
-	}
-
-	static void OnServer(int uid, Action<User> change)
-	{
-		lock (World.Server.Lock) change(World.Server.Users[uid]);
-	}
-
 	static T FromServer<T>(int uid, Func<User, T> read)
 	{
 		lock (World.Server.Lock) return read(World.Server.Users[uid]);

@@ -3,18 +3,10 @@ using System;
 using System.Linq;
 using GameServerStandIn;
 using Xunit;
+using static World;
 
 public class SlateTests
 {
-	static WWW_ERROR_CODE Reply(Action<Action, Action<WWW_ERROR_CODE>> request)
-	{
-		bool done = false;
-		WWW_ERROR_CODE code = WWW_ERROR_CODE.Normal;
-		request(() => done = true, e => { code = e; done = true; });
-		World.Wait(() => done);
-		return code;
-	}
-
 	static int SignInWithSlates(int slates, params int[] received)
 	{
 		int uid = World.SignIn();

@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using GameServerStandIn;
 using Xunit;
+using static World;
 
 public class UnitOpsTests
 {
@@ -36,15 +37,6 @@ public class UnitOpsTests
 	{
 		x.Lv = lv;
 		x.Exp = ExpAt(x.Mid, lv);
-	}
-
-	static (T, WWW_ERROR_CODE) Ask<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request)
-	{
-		T got = default;
-		WWW_ERROR_CODE? code = null;
-		request(r => { got = r; code = WWW_ERROR_CODE.Normal; }, e => code = e);
-		World.Wait(() => code != null);
-		return (got, code.Value);
 	}
 
 	static Unit OnServer(int uid, int muid)

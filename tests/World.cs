@@ -83,6 +83,32 @@ public static class World
 		Assert.NotNull(GuildManager.Instance.User);
 	}
 
+	/// <summary>Runs a manager's request (success, failure callbacks) to its answer; returns the error code.</summary>
+	public static WWW_ERROR_CODE Reply(Action<Action, Action<WWW_ERROR_CODE>> request)
+	{
+		bool done = false;
+		WWW_ERROR_CODE code = WWW_ERROR_CODE.Normal;
+		request(() => done = true, e => { code = e; done = true; });
+		Wait(() => done);
+		return code;
+	}
+
+	/// <summary>Runs a manager's request to its answer; returns the reply model and the error code.</summary>
+	public static (T, WWW_ERROR_CODE) Ask<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request)
+	{
+		T got = default(T);
+		WWW_ERROR_CODE? code = null;
+		request(r => { got = r; code = WWW_ERROR_CODE.Normal; }, e => code = e);
+		Wait(() => code != null);
+		return (got, code.Value);
+	}
+
+	/// <summary>Sets up or reads a user's state on the server stand-in.</summary>
+	public static void OnServer(int uid, Action<GameServerStandIn.User> act)
+	{
+		lock (Server.Lock) act(Server.Users[uid]);
+	}
+
 	/// <summary>Queues the operations on WWWManager and runs them to the end; returns the error code.</summary>
 	public static WWW_ERROR_CODE Send(params WWWOperation[] ops)
 	{
