@@ -49,6 +49,30 @@ public class TitleTests
 	}
 
 	[Fact]
+	public void NewsTheDataCarriesIsShownBeforeTheMenuOnceAChange()
+	{
+		World.SignIn();
+		World.Server.News = "Event now on";
+		try
+		{
+			World.Boot(keepSave: true);
+			Title().OnTouchStart();
+			// The news dialog (a prefab, refused here) stands before the menu; its text is marked seen.
+			World.Wait(() => SaveManager.Instance.LoadNewsMessageHash() != 0);
+			World.Tick(5);
+			Assert.Null(World.NextScene);
+
+			World.Boot(keepSave: true);
+			Title().OnTouchStart();
+			World.Wait(() => World.NextScene is MenuSceneController);
+		}
+		finally
+		{
+			World.Server.News = "";
+		}
+	}
+
+	[Fact]
 	public void ReturningPlayerInTheTutorialGoesBackToIt()
 	{
 		World.Boot();

@@ -189,7 +189,7 @@ public sealed partial class GameServer
 			["mstone"] = u.Mstone, ["reviews"] = u.Reviews, ["slate"] = u.Slate, ["bTicket"] = u.BTicket, ["bDeck"] = Arr(u.Deck),
 			["nowLvExp"] = PlayerLvExp(u.Lv), ["nextLvExp"] = PlayerLvExp(u.Lv + 1), ["rewardRge"] = Period(),
 			["slateReHis"] = Arr(u.SlateReHis), ["synBonuses"] = new JsonArray(),
-			["lmsg"] = "", ["nLmsg"] = "", ["nLmsgDate"] = "", ["imsg"] = new JsonArray(), ["gmsg"] = "", ["nGmsg"] = "", ["nGmsgDate"] = "",
+			["lmsg"] = News, ["nLmsg"] = "", ["nLmsgDate"] = "", ["imsg"] = new JsonArray(), ["gmsg"] = "", ["nGmsg"] = "", ["nGmsgDate"] = "",
 			["emsg"] = "", ["emsgBegin"] = "", ["emsgEnd"] = "",
 			["fGacha"] = new JsonObject { ["id"] = 12131024, ["bonuses"] = new JsonArray() }, ["rGacha"] = Bonuses(), ["rEGacha"] = Bonuses(), ["eGacha"] = null,
 			["lgwCnt"] = 0, ["lgwItems"] = new JsonArray(), ["lgcCnt"] = 0, ["lgcItems"] = new JsonArray(),

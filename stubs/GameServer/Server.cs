@@ -45,6 +45,8 @@ public sealed partial class GameServer : IDisposable
 	public readonly object Lock = new();
 	public readonly Dictionary<int, User> Users = new();
 	public readonly Dictionary<long, Guild> Guilds = new();
+	/// <summary>The news every user's data carries (lmsg); none by default.</summary>
+	public string News = "";
 	/// <summary>Checks a purchase receipt (signed_data, signature). Unset, every receipt is refused as
 	/// invalid: the stand-in cannot verify one; only a test's own code may set it.</summary>
 	public Func<string, string, bool> VerifyReceipt;
