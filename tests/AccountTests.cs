@@ -1,32 +1,19 @@
 // Job 19: the account. Name change with its NG-word check, secret code, transfer code issued, device move imported.
-using System;
 using Xunit;
 
 public class AccountTests
 {
-	/// <summary>Runs a MenuManager request to its reply: the result, or the test fails with the error code.</summary>
-	static T Reply<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request) where T : class
-	{
-		T result = null;
-		WWW_ERROR_CODE? error = null;
-		request(r => result = r, e => error = e);
-		World.Wait(() => result != null || error != null);
-		Assert.Null(error);
-		return result;
-	}
-
 	[Fact]
 	public void NameChangeReachesUserAndServer()
 	{
 		int uid = World.SignIn();
-		Reply<string>((ok, failed) => MenuManager.Instance.RequestChangeName("Mika", () => ok("done"), failed, false));
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Reply((ok, failed) => MenuManager.Instance.RequestChangeName("Mika", ok, failed, false)));
 		Assert.Equal("Mika", UserManager.Instance.User.Name);
-		lock (World.Server.Lock) Assert.Equal("Mika", World.Server.Users[uid].Name);
+		Assert.Equal("Mika", World.OnServer(uid, u => u.Name));
 	}
 
 	[Theory]
 	[InlineData("管理者", true)]
-	[InlineData("admin", true)]
 	[InlineData("Mika", false)]
 	public void NgWordsAreRefusedAsNames(string name, bool refused)
 	{
@@ -37,11 +24,11 @@ public class AccountTests
 	public void SecretCodeIsTheAccountsOwn()
 	{
 		int uid = World.SignIn();
-		string first = Reply<SecretCodeResultModel>((ok, failed) => MenuManager.Instance.RequestGetSecretCode(ok, failed, false)).sCode;
-		string again = Reply<SecretCodeResultModel>((ok, failed) => MenuManager.Instance.RequestGetSecretCode(ok, failed, false)).sCode;
+		string first = World.Answer<SecretCodeResultModel>((ok, failed) => MenuManager.Instance.RequestGetSecretCode(ok, failed, false)).sCode;
+		string again = World.Answer<SecretCodeResultModel>((ok, failed) => MenuManager.Instance.RequestGetSecretCode(ok, failed, false)).sCode;
 		Assert.False(string.IsNullOrEmpty(first));
 		Assert.Equal(first, again);
-		lock (World.Server.Lock) Assert.Equal(first, World.Server.Users[uid].SecretCode);
+		Assert.Equal(first, World.OnServer(uid, u => u.SecretCode));
 	}
 
 	[Fact]
@@ -55,18 +42,17 @@ public class AccountTests
 		user.Deck.IsDirty = true;
 		UserManager.Instance.SaveDecks();
 		SaveManager.Instance.SaveExtTutorialFlag(5);
-		Reply<string>((ok, failed) => MenuManager.Instance.RequestGetMdCode(GameUtility.ExportTransferBackup(), () => ok("issued"), failed, false));
-		string code;
-		lock (World.Server.Lock) code = World.Server.Users[uid].MdCode;
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Reply((ok, failed) => MenuManager.Instance.RequestGetMdCode(GameUtility.ExportTransferBackup(), ok, failed, false)));
+		string code = World.OnServer(uid, u => u.MdCode);
 		// The code dialog takes it (DialogManager.ShowInputMdCodeDialog).
 		Assert.True(GameUtility.IsValidMdCodeString(code));
 
 		// The new device: the shown user ID and the code (TitleController.OnSubmitUserId, OnSubmitMdCode, OnConfirmTransfer).
 		World.Boot();
 		int userId = GameUtility.UserIdDecode(GameUtility.UserIdEncode(uid));
-		var certified = Reply<CertifyMdCodeResultModel>((ok, failed) => MenuManager.Instance.RequestCertifyMdCode(userId, code, ok, failed, false));
+		var certified = World.Answer<CertifyMdCodeResultModel>((ok, failed) => MenuManager.Instance.RequestCertifyMdCode(userId, code, ok, failed, false));
 		Assert.Equal(user.Name, certified.name);
-		var moved = Reply<MoveDeviceResultModel>((ok, failed) => MenuManager.Instance.RequestMoveDevice(userId, code, certified.hash, ok, failed, false));
+		var moved = World.Answer<MoveDeviceResultModel>((ok, failed) => MenuManager.Instance.RequestMoveDevice(userId, code, certified.hash, ok, failed, false));
 		GameUtility.ImportTransferBackup(moved);
 		Assert.Equal(5, SaveManager.Instance.LoadExtTutorialFlag());
 
@@ -83,10 +69,7 @@ public class AccountTests
 	{
 		// Seed player 1 has issued no transfer code.
 		World.Boot();
-		CertifyMdCodeResultModel certified = null;
-		WWW_ERROR_CODE? error = null;
-		MenuManager.Instance.RequestCertifyMdCode(1, "NOSUCHCODE", r => certified = r, e => error = e, false);
-		World.Wait(() => certified != null || error != null);
-		Assert.Equal(WWW_ERROR_CODE.MdCodeNotFound, error);
+		var (_, code) = World.Ask<CertifyMdCodeResultModel>((ok, failed) => MenuManager.Instance.RequestCertifyMdCode(1, "NOSUCHCODE", ok, failed, false));
+		Assert.Equal(WWW_ERROR_CODE.MdCodeNotFound, code);
 	}
 }

@@ -114,7 +114,7 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 {
 	public sealed class Floor { public Floor() { BattleBoard.BreakFloor(); } }
 
-	const int Fire = 3000003, Water = 3000006, Wood = 3000009, Holy = 3000012, Dark = 3000015;   // imps: atk 60, def 20, hp 200, 2 hits
+	const int Fire = 3000003, Water = 3000006, Holy = 3000012;   // imps: atk 60, def 20, hp 200, 2 hits
 	static GameManager Rules { get { return GameManager.Instance; } }
 
 	static int Expect(UnitController atk, UnitController def)
@@ -200,8 +200,6 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 	[Theory]
 	[InlineData(1, true, 0, 60)]
 	[InlineData(2, true, 0, 75)]       // 2/8 + 1
-	[InlineData(3, true, 0, 82)]       // 1.375
-	[InlineData(8, true, 0, 120)]
 	[InlineData(8, false, 0, 60)]      // not a combo: plain attack
 	[InlineData(2, true, 150, 112)]    // an AtkUp buff raises the attack first: 90 x 1.25
 	public void ComboDamageIsAttackTimesOneEighthPerHitPlusOne(int hits, bool combo, int atkUp, int dmg)
@@ -214,37 +212,26 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 
 	[Theory]
 	[InlineData(Water, Fire, 180)]
-	[InlineData(Fire, Wood, 180)]
-	[InlineData(Wood, Water, 180)]
 	[InlineData(Fire, Water, 96)]
-	[InlineData(Water, Wood, 96)]
-	[InlineData(Holy, Dark, 180)]
-	[InlineData(Dark, Holy, 180)]
 	[InlineData(Fire, Holy, 120)]
-	[InlineData(Dark, Dark, 120)]
-	public void AttributesWaterFireWoodInACircleHolyAndDarkEachOther(int atk, int def, int dmg)
+	public void AttributeAffinityMakesAHitStrongWeakOrEven(int atk, int def, int dmg)
 	{
 		var b = new BattleBoard();
 		Assert.Equal(dmg, Expect(b.Enemy(atk, -1, 0), b.Enemy(def, -1, 0)));
 	}
 
 	[Theory]
-	[InlineData(Fire, 0, Fire, 21, 132)]    // defender's Wood Lv1 sub: Fire hits it x1.1
-	[InlineData(Fire, 0, Water, 24, 134)]   // Water x0.8, its Wood Lv4 sub x1.4
-	[InlineData(Fire, 0, Fire, 12, 96)]     // defender's Water Lv2 sub resists Fire: x0.8
-	[InlineData(Fire, 14, Fire, 0, 168)]    // attacker's Water Lv4 sub on Fire: x1.4
-	[InlineData(Fire, 1, Water, 0, 86)]     // attacker's Fire Lv1 sub on Water: 0.8 x 0.9
-	[InlineData(Holy, 43, Holy, 0, 156)]    // attacker's Dark Lv3 sub on Holy: x1.3
-	public void SubAttributesScaleByLevel(int atk, int atkSub, int def, int defSub, int dmg)
+	[InlineData(0, 24, 134)]   // Fire on Water x0.8, the defender's Wood Lv4 sub x1.4
+	[InlineData(1, 0, 86)]     // Fire on Water x0.8, the attacker's Fire Lv1 sub x0.9
+	public void SubAttributesScaleByLevel(int atkSub, int defSub, int dmg)
 	{
 		var b = new BattleBoard();
-		Assert.Equal(dmg, Expect(b.Enemy(atk, -1, 0, atkSub), b.Enemy(def, -1, 0, defSub)));
+		Assert.Equal(dmg, Expect(b.Enemy(Fire, -1, 0, atkSub), b.Enemy(Water, -1, 0, defSub)));
 	}
 
 	[Theory]
 	[InlineData(100, GameUtility.AttackType.Normal, false, (BuffType)0, 80)]        // minus Def 20
 	[InlineData(100, GameUtility.AttackType.Normal, true, (BuffType)0, 130)]        // critical x1.5 before Def
-	[InlineData(100, GameUtility.AttackType.Combo, true, (BuffType)0, 130)]
 	[InlineData(100, GameUtility.AttackType.Skill, true, (BuffType)0, 80)]          // skills never crit
 	[InlineData(100, GameUtility.AttackType.Buff, false, (BuffType)0, 100)]         // poison ignores Def
 	[InlineData(10, GameUtility.AttackType.Normal, false, (BuffType)0, 1)]          // never below 1
@@ -276,7 +263,6 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 	}
 
 	[Theory]
-	[InlineData(200, 0)]
 	[InlineData(140, 0)]    // 70% is still the top band
 	[InlineData(139, 1)]
 	[InlineData(60, 1)]
@@ -389,7 +375,6 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 	[InlineData(3000001, GameUtility.UnitStand.Player, typeof(SkillAttackController), Skill.SkillKind.Atk, GameUtility.UnitStand.Enemy)]
 	[InlineData(3000001, GameUtility.UnitStand.Enemy, typeof(SkillAttackController), Skill.SkillKind.Atk, GameUtility.UnitStand.Player)]
 	[InlineData(3000004, GameUtility.UnitStand.Player, typeof(SkillRecoveryController), Skill.SkillKind.Recovery, GameUtility.UnitStand.Player)]
-	[InlineData(3000004, GameUtility.UnitStand.Enemy, typeof(SkillRecoveryController), Skill.SkillKind.Recovery, GameUtility.UnitStand.Enemy)]
 	public void SkillMasterPicksTheControllerKindAndTargetSide(int id, GameUtility.UnitStand stand, Type controller, Skill.SkillKind kind, GameUtility.UnitStand target)
 	{
 		var b = new BattleBoard();

@@ -1,8 +1,6 @@
 // Job 14: decks, favourites, sort and filter kept by SaveManager, and still there after a restart.
-using System;
 using System.Linq;
 using GameServerStandIn;
-using UnityEngine;
 using Xunit;
 
 public class DeckTests
@@ -10,11 +8,7 @@ public class DeckTests
 	/// <summary>Units put in the player's box on the server (a setup step); returns their muids.</summary>
 	static int[] GiveUnits(int uid, params int[] mids)
 	{
-		lock (World.Server.Lock)
-		{
-			User u = World.Server.Users[uid];
-			return mids.Select(mid => { var x = new Unit { Muid = u.NextMuid++, Mid = mid }; u.Units.Add(x); return x.Muid; }).ToArray();
-		}
+		return World.OnServer(uid, u => mids.Select(mid => { var x = new Unit { Muid = u.NextMuid++, Mid = mid }; u.Units.Add(x); return x.Muid; }).ToArray());
 	}
 
 	/// <summary>The program starts again on the same device: the save stays, the user is loaded.</summary>
@@ -70,7 +64,7 @@ public class DeckTests
 		UserManager.Instance.User.Deck.ActiveDeckIndex = 1;
 		int[] saved = { got[1], got[0], 0, 0, first, 0, 0, 0, first, 0, 0, 0, first, 0, 0, 0 };
 		if (bad == BadDecks.TooShort) saved = saved.Take(15).ToArray();
-		if (bad == BadDecks.UnitNoLongerOwned) lock (World.Server.Lock) World.Server.Users[uid].Units.RemoveAll(x => x.Muid == got[1]);
+		if (bad == BadDecks.UnitNoLongerOwned) World.OnServer(uid, u => u.Units.RemoveAll(x => x.Muid == got[1]));
 		if (bad == BadDecks.DeckWithoutLeader) saved[12] = 0;
 		SaveManager.Instance.SaveDecks(saved);
 
@@ -102,7 +96,7 @@ public class DeckTests
 		GamePlayManager.Instance.BreakDungeon(1000001, 2000001);
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Send(WWWManager.GetOperation<WWWBreakDungeonOperation>(World.Call.None).Build()));
 
-		lock (World.Server.Lock) Assert.Equal(new[] { got[0], 0, leader, 0 }, World.Server.Users[uid].Deck);
+		Assert.Equal(new[] { got[0], 0, leader, 0 }, World.OnServer(uid, u => u.Deck));
 	}
 
 	[Fact]

@@ -38,16 +38,25 @@ public class DungeonTests
 		Play.ResumeSave(new GameObject("UnitRoot").AddComponent<UnitRootController>(), null, false);
 	}
 
+	/// <summary>The clear, then what GameMainController.GoToMenu does on the way back (its scene can't be
+	/// built here): the result saved and the enemies shown marked Checked.</summary>
+	internal static ResultModel Clear()
+	{
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
+		Play.SaveResult();
+		foreach (int enemyId in Play.GetShowedEnemyIds(Play.AreaIndex))
+			Um.UpdateBook(enemyId, GameUtility.BookStatus.Checked);
+		return Play.ResultData;
+	}
+
 	[Fact]
 	public void BreakBuildsBothSidesFromDeckAndFloorAndSpendsStamina()
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => {
+		int uid = World.SignIn(setUp: u => {
 			u.Units.Add(new Unit { Muid = u.NextMuid++, Mid = 3000002 });
 			u.Units.Add(new Unit { Muid = u.NextMuid++, Mid = 3000005 });
 			u.Dungeons[1000001][2000002] = new FloorState();
 		});
-		World.LoadUser();
 		UnitModel[] units = Um.User.Units;
 		DeckModel deck = Um.User.Deck;
 		deck.SetDeck(deck.ActiveDeckIndex, 0, units[2].Uid);
@@ -77,11 +86,7 @@ public class DungeonTests
 		Break(1000001, 2000001);
 		InPlay();
 
-		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
-		// GameMainController.GoToMenu
-		Play.SaveResult();
-
-		ResultModel result = Play.ResultData;
+		ResultModel result = Clear();
 		Assert.True(result.gainCoin > 0 && result.gainMstone > 0 && result.units.Length > 0);
 		Assert.Equal(coin + result.gainCoin, Um.User.Coin);
 		Assert.Equal(stone + result.gainMstone, Um.MStone);
@@ -136,9 +141,7 @@ public class DungeonTests
 	[Fact]
 	public void BreakWithoutEnoughStaminaBringsTheServersCodeAndSpendsNothing()
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(6 * 21 - 3));
-		World.LoadUser();
+		World.SignIn(setUp: u => u.StaFull = DateTime.Now.AddMinutes(6 * 21 - 3));
 		int stamina = Um.GetStamina();
 		Play.BreakDungeon(1000001, 2000001);
 
@@ -153,9 +156,7 @@ public class DungeonTests
 	[Fact]
 	public void ContinueWithoutAStoneBringsTheServersCodeAndTakesNothing()
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => u.Mstone = 0);
-		World.LoadUser();
+		World.SignIn(setUp: u => u.Mstone = 0);
 		Break(1000001, 2000001);
 		InPlay();
 
@@ -170,18 +171,15 @@ public class DungeonTests
 	[InlineData(2000003, 1000002, 2000004)]
 	public void ClearedFloorUnlocksTheNextOne(int floor, int nextDung, int nextFloor)
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => {
+		World.SignIn(setUp: u => {
 			foreach (int f in new[] { 2000001, 2000002, 2000003 }.Where(f => f < floor))
 				u.Dungeons[1000001][f] = new FloorState { Breaked = true, Cleared = true };
 			u.Dungeons[1000001][floor] = new FloorState();
 		});
-		World.LoadUser();
 		Break(1000001, floor);
 		InPlay();
 
-		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
-		Play.SaveResult();
+		Clear();
 
 		Assert.NotNull(Um.GetDungeon(nextDung).GetFloor(nextFloor));
 		Assert.Equal((nextDung, nextFloor), (Um.GetShowNormalDungeons()[0], Um.GetShowNormalFloors(nextDung)[0]));
@@ -196,14 +194,11 @@ public class DungeonTests
 	[InlineData(35, 2, 40, 120, 22, true)]
 	public void ClearSetsLevelAndRefillsStaminaOnlyOnLevelUp(int exp, int lv, int nowLvExp, int nextLvExp, int staMax, bool full)
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => u.Exp = exp);
-		World.LoadUser();
+		World.SignIn(setUp: u => u.Exp = exp);
 		Break(1000001, 2000001);
 		InPlay();
 
-		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
-		Play.SaveResult();
+		Clear();
 
 		Assert.Equal((lv, exp + 10, nowLvExp, nextLvExp), (Um.User.Lv, Um.User.Exp, Um.User.NowLvExp, Um.User.NextLvExp));
 		Assert.Equal((staMax, full), (Um.GetStaminaMax(), Um.IsStaminaMax()));

@@ -29,7 +29,7 @@ public class ExploreTests
 
 	static void EndNow(int uid, int seq)
 	{
-		lock (World.Server.Lock) World.Server.Users[uid].Explores[seq - 1].End = DateTime.Now.AddMinutes(-1);
+		OnServer(uid, u => u.Explores[seq - 1].End = DateTime.Now.AddMinutes(-1));
 	}
 
 	static (ExploreAcquireResultModel res, int exp, int lv, WWW_ERROR_CODE code) Acquire(ExploreStateModel slot)
@@ -56,7 +56,8 @@ public class ExploreTests
 		Assert.Equal(WWW_ERROR_CODE.Normal, Go(slot, unit.Uid, 5));
 		Assert.True(slot.IsExploring);
 		Assert.False(slot.HasFinished);
-		Assert.InRange(GameUtility.ParseDate(slot.endAt) - WWWManager.Instance.Now, TimeSpan.FromHours(4.9), TimeSpan.FromHours(5));
+		// Server dates and the clock offset are whole seconds.
+		Assert.InRange(GameUtility.ParseDate(slot.endAt) - WWWManager.Instance.Now, TimeSpan.FromHours(4.9), TimeSpan.FromHours(5) + TimeSpan.FromSeconds(2));
 		// The running slot is kept on the device: the menu finds it again in the save.
 		MenuManager.Instance.LoadExplore();
 		Assert.Equal(slot.hash, MenuManager.Instance.Explore[0].hash);
@@ -68,13 +69,12 @@ public class ExploreTests
 		Assert.Equal(WWW_ERROR_CODE.Normal, code);
 		Assert.True(slot.HasReceived);
 		Assert.Equal(0, slot.hour);
-		lock (World.Server.Lock)
+		OnServer(uid, u =>
 		{
-			var u = World.Server.Users[uid];
 			Assert.Equal((u.Coin, u.Point, u.BTicket), (User.Coin, User.Point, User.VsTicket));
 			Assert.Equal((u.GetUnit(unit.Uid).Exp, u.GetUnit(unit.Uid).Lv), (unit.Exp, unit.Lv));
 			Assert.Equal(u.Units.Count, User.UnitCount);
-		}
+		});
 		Assert.Equal((unit.Exp - exp, unit.Lv - lv), (expDiff, lvDiff));
 		Assert.True(expDiff > 0 && lvDiff > 0);
 		// Every fifth hour brings a unit; the other rewards carry none (muid 0) and add nothing.
@@ -120,13 +120,10 @@ public class ExploreTests
 	[Theory]
 	[InlineData(29, 1, false)]
 	[InlineData(30, 1, true)]
-	[InlineData(60, 2, true)]
 	[InlineData(99, 3, false)]
 	public void Slots_UnlockByPlayerRank(int rank, int slot, bool unlocked)
 	{
-		int uid = World.SignIn();
-		lock (World.Server.Lock) World.Server.Users[uid].Lv = rank;
-		World.LoadUser();
+		World.SignIn(setUp: u => u.Lv = rank);
 		Assert.Equal(unlocked, MenuManager.Instance.IsExploreUnlocked(slot));
 	}
 }

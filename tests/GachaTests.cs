@@ -2,34 +2,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameServerStandIn;
 using Xunit;
 
 public class GachaTests
 {
 	const int PointGacha = 12131024, Rare = 22131024, Rare11 = 32131024;
 
-	static int SignIn(Action<User> setUp = null)
-	{
-		int uid = World.SignIn();
-		if (setUp != null)
-		{
-			lock (World.Server.Lock) setUp(World.Server.Users[uid]);
-			World.LoadUser();
-		}
-		return uid;
-	}
-
 	/// <summary>The request as GachaTopController.TryStoneGacha / TryPointGacha build it.</summary>
 	static (GachaRunResultModel, WWW_ERROR_CODE) Draw(int gacha, int count = 0)
 	{
 		var user = UserManager.Instance.User;
 		var req = new GachaRunRequestParams { osType = 2, gachaType = gacha, gCnt = count, mstone = user.Mstone, point = user.Point };
-		GachaRunResultModel got = null;
-		WWW_ERROR_CODE? code = null;
-		MenuManager.Instance.RequestGachaRun(req, r => { got = r; code = WWW_ERROR_CODE.Normal; }, e => code = e, false);
-		World.Wait(() => code != null);
-		return (got, code.Value);
+		return World.Ask<GachaRunResultModel>((ok, no) => MenuManager.Instance.RequestGachaRun(req, ok, no, false));
 	}
 
 	static void AssertUnitsAdded(int uid, GachaRunResultModel res, int count, HashSet<int> owned)
@@ -45,7 +29,7 @@ public class GachaTests
 			Assert.True(MenuManager.Instance.NewUnitContains(unit.muid));
 		}
 		Assert.Same(res, MenuManager.Instance.GachaResult);
-		lock (World.Server.Lock) Assert.Equal(World.Server.Users[uid].Units.Count, um.User.UnitCount);
+		Assert.Equal(World.OnServer(uid, u => u.Units.Count), um.User.UnitCount);
 	}
 
 	static HashSet<int> Owned()
@@ -56,7 +40,7 @@ public class GachaTests
 	[Fact]
 	public void StoneGacha_Rare11AddsElevenUnitsAndSetsStones()
 	{
-		int uid = SignIn(u => u.Mstone = 60);
+		int uid = World.SignIn(setUp: u => u.Mstone = 60);
 		int points = UserManager.Instance.User.Point;
 		Assert.True(UserManager.Instance.StoneConsumable(UserManager.Instance.GetRare11GachaCost()));
 		var owned = Owned();
@@ -70,7 +54,7 @@ public class GachaTests
 	[Fact]
 	public void PointGacha_DrawsTheChosenCountAndSetsPoints()
 	{
-		int uid = SignIn(u => u.Point = 700);
+		int uid = World.SignIn(setUp: u => u.Point = 700);
 		int stones = UserManager.Instance.User.Mstone;
 		var owned = Owned();
 		int price = UserManager.Instance.GetGpGachaCost();
@@ -87,7 +71,7 @@ public class GachaTests
 	[InlineData("points short", PointGacha, WWW_ERROR_CODE.GachaPointFailed)]
 	public void RefusedDraw_CodeReachesTheCallerAndNothingIsAdded(string why, int gacha, WWW_ERROR_CODE expected)
 	{
-		int uid = SignIn(u =>
+		int uid = World.SignIn(setUp: u =>
 		{
 			if (why == "box full") u.MonMax = u.Units.Count;
 			if (why == "stones short") u.Mstone = 4;
@@ -99,7 +83,7 @@ public class GachaTests
 		Assert.Equal(expected, code);
 		Assert.Equal(before, (user.UnitCount, user.Mstone, user.Point));
 		Assert.Null(MenuManager.Instance.GachaResult);
-		lock (World.Server.Lock) Assert.Equal(before.UnitCount, World.Server.Users[uid].Units.Count);
+		Assert.Equal(before.UnitCount, World.OnServer(uid, u => u.Units.Count));
 	}
 
 	[Theory]
@@ -112,7 +96,7 @@ public class GachaTests
 	[InlineData(PointGacha, 200, -2, -1, 300)]
 	public void Price_ABonusOnNowOverridesTheListPrice(int gacha, int bonusPrice, int beginHours, int endHours, int expected)
 	{
-		SignIn();
+		World.SignIn();
 		var um = UserManager.Instance;
 		DateTime now = WWWManager.Instance.Now;
 		var bonus = new GachaBonusModel { price = bonusPrice, beginAt = now.AddHours(beginHours).ToString("yyMMddHHmmss"), endAt = now.AddHours(endHours).ToString("yyMMddHHmmss") };

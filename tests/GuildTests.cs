@@ -1,7 +1,6 @@
 // Job 18: guild — create, search, request and accept, invite and accept, members, nurture, ranking, rewards, change master and name, dismiss, leave, dissolve, auto request; and the rules they rest on.
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -32,37 +31,19 @@ public class GuildTests
 	/// <summary>The guild user and guild, as the guild tab reads them (GuildNewViewController).</summary>
 	static void Refresh()
 	{
-		Get<GuildUserResultModel>((ok, no) => G.RequestGuildUser(ok, no, null, true, false));
-	}
-
-	static WWW_ERROR_CODE Do(Action<Action, Action<WWW_ERROR_CODE>> request)
-	{
-		WWW_ERROR_CODE? code = null;
-		request(() => code = Ok, e => code = e);
-		World.Wait(() => code != null);
-		return code.Value;
-	}
-
-	static T Get<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request) where T : class
-	{
-		T got = null;
-		WWW_ERROR_CODE? code = null;
-		request(r => { got = r; code = Ok; }, e => code = e);
-		World.Wait(() => code != null);
-		Assert.Equal(Ok, code);
-		return got;
+		World.Answer<GuildUserResultModel>((ok, no) => G.RequestGuildUser(ok, no, null, true, false));
 	}
 
 	static long Create(string name)
 	{
-		return Get<GuildCreateResultModel>((ok, no) => G.RequestGuildCreate(name, ok, no, false)).gid;
+		return World.Answer<GuildCreateResultModel>((ok, no) => G.RequestGuildCreate(name, ok, no, false)).gid;
 	}
 
 	/// <summary>As GuildGrowViewController builds it.</summary>
 	static GuildNurtureResultModel Nurture(GameUtility.NurtureType type, int point)
 	{
 		var param = new GuildNurtureRequestParams { gid = G.GuildId, type = (int)type, point = point };
-		return Get<GuildNurtureResultModel>((ok, no) => G.RequestGuildNurture(param, ok, no, false));
+		return World.Answer<GuildNurtureResultModel>((ok, no) => G.RequestGuildNurture(param, ok, no, false));
 	}
 
 	static void CheckNotification()
@@ -74,10 +55,11 @@ public class GuildTests
 
 	static long[] MemberIds()
 	{
-		Get<GuildGetMembersResultModel>((ok, no) => G.RequestGuildGetMembersAll(ok, no, false));
+		World.Answer<GuildGetMembersResultModel>((ok, no) => G.RequestGuildGetMembersAll(ok, no, false));
 		return G.Members.MemberArray.Cast<GuildMemberModel>().Select(m => m.uid).ToArray();
 	}
 
+	/// <summary>Sets up the server stand-in's users and guilds.</summary>
 	static void OnServer(Action<GameServer> set)
 	{
 		lock (World.Server.Lock) set(World.Server);
@@ -108,19 +90,19 @@ public class GuildTests
 		Assert.Equal(("Dawn Hall", 1, (long)uid), (G.Guild.name, G.Guild.mCnt, G.Guild.mUid));
 		Assert.Equal(0, G.GetBuff(Atk));
 
-		OnServer(s => s.Users[uid].AvblBPoint = 120);
+		World.OnServer(uid, u => u.AvblBPoint = 120);
 		Nurture(Atk, 100);
 		Assert.Equal((2, 1, 0, 20, 2), (G.Guild.GetLv(Atk), G.GetBuff(Atk), G.GetBuff(HP), G.User.avblBPoint, G.Guild.lv));
 		Assert.Equal(100, G.Guild.GetExp(Atk));
 
-		var ranking = Get<GuildGetRankingResultModel>((ok, no) => G.RequestGuildGetRanking(0, ok, no, false));
+		var ranking = World.Answer<GuildGetRankingResultModel>((ok, no) => G.RequestGuildGetRanking(0, ok, no, false));
 		Assert.Contains(ranking.ranking, r => r.id == gid && r.name == "Dawn Hall");
-		var rewards = Get<BattleRewardResultModel>((ok, no) => MenuManager.Instance.RequestGuildGetReward(ok, no, false));
+		var rewards = World.Answer<BattleRewardResultModel>((ok, no) => MenuManager.Instance.RequestGuildGetReward(ok, no, false));
 		Assert.NotEmpty(rewards.rewards);
 		Assert.True(rewards.rewards[0].re1Cnt > 0);
 
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildChangeName("Dusk Hall", ok, no, false)));
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildAutoRequest(true, ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildChangeName("Dusk Hall", ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildAutoRequest(true, ok, no, false)));
 		Assert.Equal(1, G.Guild.auto);
 		Refresh();
 		Assert.Equal(("Dusk Hall", 1, 1), (G.Guild.name, G.Guild.auto, G.GetBuff(Atk)));
@@ -131,14 +113,14 @@ public class GuildTests
 	{
 		string saveA = NewPlayer(out int a);
 		long gid = Create("Iron Gate");
-		OnServer(s => s.Users[a].AvblBPoint = 100);
+		World.OnServer(a, u => u.AvblBPoint = 100);
 		Nurture(HP, 100);
 		string saveB = NewPlayer(out int b);
 
 		// GuildSearchViewController: search by the master's player id, then ask to join.
-		var found = Get<GuildSearchResultModel>((ok, no) => G.RequestGuildSearch(2, a.ToString(), ok, no, false));
+		var found = World.Answer<GuildSearchResultModel>((ok, no) => G.RequestGuildSearch(2, a.ToString(), ok, no, false));
 		Assert.Equal(gid, found.guilds.Single().gid);
-		Get<GuildRequestResultModel>((ok, no) => G.RequestGuildRequest(gid, ok, no, false));
+		World.Answer<GuildRequestResultModel>((ok, no) => G.RequestGuildRequest(gid, ok, no, false));
 		Refresh();
 		Assert.True(G.JoinRequesting);
 		Assert.False(G.HasJoined);
@@ -151,11 +133,11 @@ public class GuildTests
 		CheckNotification();
 		Assert.Equal(b, G.Requests.users.Single().uid);
 		Assert.Equal(1, G.GetNotificationCount());
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildAccept(G.Requests.users[0], ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildAccept(G.Requests.users[0], ok, no, false)));
 		Assert.Equal(2, G.Guild.mCnt);
 		Assert.Equal(new long[] { a, b }, MemberIds());
 
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildChangeMaster(b, ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildChangeMaster(b, ok, no, false)));
 		Refresh();
 		Assert.False(G.IsMaster);
 		Assert.Equal(b, G.Guild.mUid);
@@ -164,7 +146,7 @@ public class GuildTests
 		Assert.True(G.IsMaster);
 		Assert.Equal(1, G.GetBuff(HP));
 		Assert.Equal(new long[] { a, b }, MemberIds());
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildDismissMember(a, ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildDismissMember(a, ok, no, false)));
 		Assert.Equal(1, G.Guild.mCnt);
 		Assert.Equal(new long[] { b }, G.Members.MemberArray.Cast<GuildMemberModel>().Select(m => m.uid));
 		Become(saveA);
@@ -179,35 +161,35 @@ public class GuildTests
 		string saveB = NewPlayer(out int b);
 
 		Become(saveA);
-		var hit = Get<GuildSearchMemberResultModel>((ok, no) => G.RequestGuildSearchMember(1, b, ok, no, false));
+		var hit = World.Answer<GuildSearchMemberResultModel>((ok, no) => G.RequestGuildSearchMember(1, b, ok, no, false));
 		Assert.Equal(b, hit.users.Single().id);
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildInviteMember(b, ok, no, false)));
-		var recruits = Get<GuildGetRecruitsResultModel>((ok, no) => G.RequestGuildGetRecruits(ok, no, false));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildInviteMember(b, ok, no, false)));
+		var recruits = World.Answer<GuildGetRecruitsResultModel>((ok, no) => G.RequestGuildGetRecruits(ok, no, false));
 		Assert.Equal(b, recruits.users.Single().uid);
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildAutoRequest(true, ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildAutoRequest(true, ok, no, false)));
 
 		Become(saveB);
 		CheckNotification();
 		Assert.Equal((1, gid), (G.GetNotificationCount(), G.LastNotificationId));
-		var invitations = Get<GuildGetInvitationsResultModel>((ok, no) => G.RequestGuildGetInvitations(ok, no, null, false, false));
+		var invitations = World.Answer<GuildGetInvitationsResultModel>((ok, no) => G.RequestGuildGetInvitations(ok, no, null, false, false));
 		Assert.Equal(gid, invitations.guilds.Single().gid);
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildAcceptInvitation(gid, ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildAcceptInvitation(gid, ok, no, false)));
 		Refresh();
 		Assert.True(G.HasJoined);
 		Assert.False(G.IsMaster);
 		// A joined member has no invitations to mark.
 		Assert.Equal((0L, 0), (G.LastNotificationId, G.GetNotificationCount()));
 
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildLeave(ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildLeave(ok, no, false)));
 		Refresh();
 		Assert.False(G.HasJoined);
 		// Auto request: the request is a join.
-		Get<GuildRequestResultModel>((ok, no) => G.RequestGuildRequest(gid, ok, no, false));
+		World.Answer<GuildRequestResultModel>((ok, no) => G.RequestGuildRequest(gid, ok, no, false));
 		Refresh();
 		Assert.True(G.HasJoined);
 
 		Become(saveA);
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildDissolve(ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildDissolve(ok, no, false)));
 		Assert.False(G.HasJoined);
 		Refresh();
 		Assert.Equal(0, G.GuildId);
@@ -221,22 +203,22 @@ public class GuildTests
 		NewPlayer(out int b);
 		NewPlayer(out int a);
 		// The client's own check: no name is sent.
-		Assert.Equal(WWW_ERROR_CODE.EmptyNameErr, Do((ok, no) => G.RequestGuildChangeName("", ok, no, false)));
+		Assert.Equal(WWW_ERROR_CODE.EmptyNameErr, World.Reply((ok, no) => G.RequestGuildChangeName("", ok, no, false)));
 		Assert.False(WWWManager.Instance.IsLoading);
 		long gid = Create("Red Fort");
 		SetMember(b, gid);
 		Refresh();
 		Assert.Equal(2, G.Guild.mCnt);
 
-		Assert.Equal(WWW_ERROR_CODE.GuildAlreadyJoined, Do((ok, no) => G.RequestGuildCreate("Other Fort", r => ok(), no, false)));
-		Assert.Equal(WWW_ERROR_CODE.GuildAlreadyJoined, Do((ok, no) => G.RequestGuildRequest(1, r => ok(), no, false)));
-		Assert.Equal(WWW_ERROR_CODE.GuildUserLeaveFailed, Do((ok, no) => G.RequestGuildLeave(ok, no, false)));
+		Assert.Equal(WWW_ERROR_CODE.GuildAlreadyJoined, World.Reply((ok, no) => G.RequestGuildCreate("Other Fort", r => ok(), no, false)));
+		Assert.Equal(WWW_ERROR_CODE.GuildAlreadyJoined, World.Reply((ok, no) => G.RequestGuildRequest(1, r => ok(), no, false)));
+		Assert.Equal(WWW_ERROR_CODE.GuildUserLeaveFailed, World.Reply((ok, no) => G.RequestGuildLeave(ok, no, false)));
 		Assert.Equal(gid, G.GuildId);
 
 		Assert.Equal(new long[] { a, b }, MemberIds());
 		SetMember(b, 0);
 		// The member had gone already: the refusal drops it from the list and the count.
-		Assert.Equal(WWW_ERROR_CODE.GuildMasterKickFailed, Do((ok, no) => G.RequestGuildDismissMember(b, ok, no, false)));
+		Assert.Equal(WWW_ERROR_CODE.GuildMasterKickFailed, World.Reply((ok, no) => G.RequestGuildDismissMember(b, ok, no, false)));
 		Assert.Equal(1, G.Guild.mCnt);
 		Assert.Equal(new long[] { a }, G.Members.MemberArray.Cast<GuildMemberModel>().Select(m => m.uid));
 		Refresh();
@@ -251,14 +233,14 @@ public class GuildTests
 		string saveB = NewPlayer(out int b);
 
 		OnServer(s => s.Guilds[gid].Members.AddRange(Enumerable.Repeat(a, 9)));
-		Assert.Equal(WWW_ERROR_CODE.GuildMemberFull, Do((ok, no) => G.RequestGuildRequest(gid, r => ok(), no, false)));
+		Assert.Equal(WWW_ERROR_CODE.GuildMemberFull, World.Reply((ok, no) => G.RequestGuildRequest(gid, r => ok(), no, false)));
 		OnServer(s => s.Guilds[gid].Members.RemoveRange(1, 9));
 		Assert.Equal((0L, false), (G.GuildId, G.JoinRequesting));
 
-		Get<GuildRequestResultModel>((ok, no) => G.RequestGuildRequest(gid, ok, no, false));
+		World.Answer<GuildRequestResultModel>((ok, no) => G.RequestGuildRequest(gid, ok, no, false));
 		Refresh();
 		Assert.True(G.JoinRequesting);
-		Assert.Equal(Ok, Do((ok, no) => G.RequestGuildCancelRequest(WWWManager.Instance.Uid, ok, no, false)));
+		Assert.Equal(Ok, World.Reply((ok, no) => G.RequestGuildCancelRequest(WWWManager.Instance.Uid, ok, no, false)));
 		Refresh();
 		Assert.Equal((0L, false), (G.GuildId, G.JoinRequesting));
 
@@ -266,9 +248,9 @@ public class GuildTests
 		Become(saveB);
 		Assert.True(G.HasJoined);
 		Assert.False(G.IsMaster);
-		Assert.Equal(WWW_ERROR_CODE.GuildNameChangeFailed, Do((ok, no) => G.RequestGuildChangeName("Mine Now", ok, no, false)));
-		Assert.Equal(WWW_ERROR_CODE.GuildAutoRequestFailed, Do((ok, no) => G.RequestGuildAutoRequest(true, ok, no, false)));
-		Assert.Equal(WWW_ERROR_CODE.GuildMasterDissolveFailed, Do((ok, no) => G.RequestGuildDissolve(ok, no, false)));
+		Assert.Equal(WWW_ERROR_CODE.GuildNameChangeFailed, World.Reply((ok, no) => G.RequestGuildChangeName("Mine Now", ok, no, false)));
+		Assert.Equal(WWW_ERROR_CODE.GuildAutoRequestFailed, World.Reply((ok, no) => G.RequestGuildAutoRequest(true, ok, no, false)));
+		Assert.Equal(WWW_ERROR_CODE.GuildMasterDissolveFailed, World.Reply((ok, no) => G.RequestGuildDissolve(ok, no, false)));
 		Assert.Equal((gid, "Grey Keep", 0), (G.GuildId, G.Guild.name, G.Guild.auto));
 		Refresh();
 		Assert.Equal((gid, "Grey Keep", 0), (G.GuildId, G.Guild.name, G.Guild.auto));

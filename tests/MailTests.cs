@@ -36,7 +36,7 @@ public class MailTests
 		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestReceiveGift(r => ok(), fail, false)));
 		Assert.Equal(20, UserManager.Instance.User.Mstone);
 		Assert.Equal(1, UserManager.Instance.User.Reviews & 1);
-		lock (World.Server.Lock) Assert.Equal(20, World.Server.Users[uid].Mstone);
+		Assert.Equal(20, OnServer(uid, u => u.Mstone));
 	}
 
 	[Fact]

@@ -1,5 +1,4 @@
 // Job 8: PvP — opponents, fight (one area of the foe's deck, ticket spent), finish (points, class), ranking, rewards.
-using System;
 using System.Linq;
 using Xunit;
 using static World;
@@ -13,18 +12,8 @@ public class PvpTests
 	{
 		MenuManager.Instance.VsTicketBet = bet;
 		GamePlayManager.Instance.BreakBattle(foe, "foe", 1);
-		LoadGameScene();
-	}
-
-	static void LoadGameScene()
-	{
-		var scene = SceneManager.Instance.scenes[(int)SceneName.Game].GetComponent<GameSceneController>();
-		(SceneResult, WWW_ERROR_CODE)? res = null;
-		scene.DownLoadData((r, e) => res = (r, e), false);
-		World.Wait(() => res != null);
-		Assert.Equal((SceneResult.Success, WWW_ERROR_CODE.Normal), res);
-		// What GameMainController.Start does once the board is set: the first resume snapshot (no unit views here).
-		GamePlayManager.Instance.ResumeSave(new UnityEngine.GameObject("UnitRoot").AddComponent<UnitRootController>(), null, false);
+		DungeonTests.LoadGameScene();
+		DungeonTests.InPlay();
 	}
 
 	[Fact]
@@ -32,7 +21,7 @@ public class PvpTests
 	{
 		int uid = World.SignIn();
 		// The list holds the ten players nearest in battle points: this one is level with Sora.
-		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = World.Server.Users[Sora].RgeBPoint;
+		OnServer(uid, u => u.RgeBPoint = World.Server.Users[Sora].RgeBPoint);
 		var (res, code) = Ask<BattleGetUsersResultModel>((ok, no) => MenuManager.Instance.RequestBattleGetUsers(ok, no, false));
 		Assert.Equal(WWW_ERROR_CODE.Normal, code);
 		Assert.DoesNotContain(res.users, x => x.id == uid);
@@ -55,11 +44,11 @@ public class PvpTests
 		Assert.True(foe[0].Leader);
 		Assert.Equal(UserManager.Instance.User.Deck.ActiveDeck[0], gpm.Player.Units(0)[0].Uid);
 		Assert.Equal(tickets - 2, UserManager.Instance.User.VsTicket);
-		lock (World.Server.Lock)
+		OnServer(uid, u =>
 		{
-			Assert.Equal(tickets - 2, World.Server.Users[uid].BTicket);
-			Assert.Equal(gpm.Hash, World.Server.Users[uid].Fight.Hash);
-		}
+			Assert.Equal(tickets - 2, u.BTicket);
+			Assert.Equal(gpm.Hash, u.Fight.Hash);
+		});
 	}
 
 	[Fact]
@@ -74,12 +63,13 @@ public class PvpTests
 		World.LoadUser();
 		var gpm = GamePlayManager.Instance;
 		Assert.True(gpm.ReBreak(UserManager.Instance.BHash, 0, 0));
-		LoadGameScene();
+		DungeonTests.LoadGameScene();
+		DungeonTests.InPlay();
 		Assert.True(gpm.IsBattle);
 		Assert.Equal(Sora, gpm.Buid);
 		Assert.Equal(new[] { 3000014, 3000015, 3000012 }, gpm.Enemy.Units(0).Select(x => x.Id));
 		Assert.Equal(tickets, UserManager.Instance.User.VsTicket);
-		lock (World.Server.Lock) Assert.Equal(tickets, World.Server.Users[uid].BTicket);
+		Assert.Equal(tickets, OnServer(uid, u => u.BTicket));
 	}
 
 	[Fact]
@@ -92,7 +82,7 @@ public class PvpTests
 		var op = WWWManager.GetOperation<WWWBattleFightOperation>(World.Call.None).Build(tickets + 1);
 		Assert.Equal(WWW_ERROR_CODE.BattleLackOfVsTicket, World.Send(op));
 		Assert.Equal(tickets, UserManager.Instance.User.VsTicket);
-		lock (World.Server.Lock) Assert.Equal(tickets, World.Server.Users[uid].BTicket);
+		Assert.Equal(tickets, OnServer(uid, u => u.BTicket));
 	}
 
 	[Theory]
@@ -101,9 +91,8 @@ public class PvpTests
 	[InlineData(GameUtility.BattleResult.GiveUp, false)]
 	public void Finish_SavesPointsAndClassFromTheReply(GameUtility.BattleResult result, bool classUp)
 	{
-		int uid = World.SignIn();
 		// Five battle points short of class 2: any win reaches it, a loss (one point) does not.
-		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = 95;
+		int uid = World.SignIn(setUp: u => u.RgeBPoint = 95);
 		Fight(Sora, 1);
 		var gpm = GamePlayManager.Instance;
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d =>
@@ -115,16 +104,15 @@ public class PvpTests
 		gpm.SaveBattleResult();
 
 		var guildUser = GuildManager.Instance.User;
-		lock (World.Server.Lock)
+		OnServer(uid, u =>
 		{
-			var u = World.Server.Users[uid];
 			Assert.Null(u.Fight);
 			Assert.Equal(u.Point, UserManager.Instance.User.Point);
 			Assert.Equal(u.RgeBPoint, guildUser.rgeBPoint);
 			Assert.Equal(u.AvblBPoint, guildUser.avblBPoint);
 			Assert.Equal(u.BClass, guildUser.bClass);
 			Assert.Equal(u.RgeBPoint - 95, gpm.BattleResultData.upBPoint);
-		}
+		});
 		Assert.Equal(result == GameUtility.BattleResult.Win, gpm.BattleResultData.upPoint > 0);
 		Assert.Equal(result == GameUtility.BattleResult.GiveUp, gpm.BattleResultData.upBPoint == 0);
 		Assert.Equal(classUp, gpm.IsClassUp());
@@ -135,8 +123,7 @@ public class PvpTests
 	[Fact]
 	public void Ranking_PageHoldsThePlayerInBattlePointOrder()
 	{
-		int uid = World.SignIn();
-		lock (World.Server.Lock) World.Server.Users[uid].RgeBPoint = 200;
+		int uid = World.SignIn(setUp: u => u.RgeBPoint = 200);
 		var (res, code) = Ask<BattleGetRankingResultModel>((ok, no) => MenuManager.Instance.RequestBattleGetRanking(0, ok, no, false));
 		Assert.Equal(WWW_ERROR_CODE.Normal, code);
 		var me = Assert.Single(res.ranking, x => x.id == uid);

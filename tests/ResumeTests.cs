@@ -21,19 +21,13 @@ public class ResumeTests
 	static void Restart()
 	{
 		World.Boot(keepSave: true);
-		World.DismissDialogs();
-		var title = new GameObject("TitleContents").AddComponent<TitleController>();
-		title.instructionObj = new GameObject("Instruction");
-		title.SetUp(false);
-		title.OnTouchStart();
+		TitleTests.Title().OnTouchStart();
 	}
 
 	[Fact]
 	public void RunCutOffInPlayIsRebuiltAfterRestart()
 	{
-		int uid = World.SignIn();
-		World.OnServer(uid, u => u.Dungeons[1000001][2000002] = new FloorState());
-		World.LoadUser();
+		World.SignIn(setUp: u => u.Dungeons[1000001][2000002] = new FloorState());
 		DungeonTests.Break(1000001, 2000002);
 		string hash = Play.Hash;
 		int[] enemies = Play.Enemy.Units(1).Select(e => e.Id).ToArray();

@@ -1,17 +1,11 @@
 // Job 15: the shop: stamina recovery, box extension, and stone purchases that the billing stand-in answers unpaid.
 using System;
 using System.Collections.Generic;
-using GameServerStandIn;
 using Xunit;
 using static World;
 
 public class ShopTests
 {
-	static T FromServer<T>(int uid, Func<User, T> read)
-	{
-		lock (World.Server.Lock) return read(World.Server.Users[uid]);
-	}
-
 	/// <summary>A purchase through PurchaseManager, as the shop list starts it; its answers land here.</summary>
 	sealed class Purchase
 	{
@@ -50,9 +44,7 @@ public class ShopTests
 	[Fact]
 	public void StaminaByDrugBoxByStoneAndAnUnpaidPurchaseAddsNoStones()
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(30));
-		World.LoadUser();
+		int uid = World.SignIn(setUp: u => u.StaFull = DateTime.Now.AddMinutes(30));
 		UserManager um = UserManager.Instance;
 		Assert.False(um.IsStaminaMax());
 
@@ -70,20 +62,18 @@ public class ShopTests
 		Assert.NotNull(bought.StoreError);
 		Assert.Null(bought.Paid);
 		Assert.Equal(9, um.User.Mstone);
-		Assert.Equal((0, 9, 35), FromServer(uid, u => (u.StaDrug, u.Mstone, u.MonMax)));
+		Assert.Equal((0, 9, 35), OnServer(uid, u => (u.StaDrug, u.Mstone, u.MonMax)));
 	}
 
 	[Fact]
 	public void StaminaByStoneCostsOneStoneHereAndOnTheServer()
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => u.StaFull = DateTime.Now.AddMinutes(30));
-		World.LoadUser();
+		int uid = World.SignIn(setUp: u => u.StaFull = DateTime.Now.AddMinutes(30));
 
 		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => MenuManager.Instance.RequestRecoverStamina(false, ok, fail, false)));
 		Assert.True(UserManager.Instance.IsStaminaMax());
 		Assert.Equal((9, 1), (UserManager.Instance.User.Mstone, UserManager.Instance.User.StaDrug));
-		Assert.Equal((9, 1), FromServer(uid, u => (u.Mstone, u.StaDrug)));
+		Assert.Equal((9, 1), OnServer(uid, u => (u.Mstone, u.StaDrug)));
 	}
 
 	[Theory]
@@ -92,9 +82,7 @@ public class ShopTests
 	[InlineData(false, true, WWW_ERROR_CODE.RecoverStaminaLackOfMstone)]
 	public void ARefusedRecoveryChangesNothing(bool useDrug, bool tired, WWW_ERROR_CODE refused)
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => { if (tired) u.StaFull = DateTime.Now.AddMinutes(30); u.StaDrug = 0; u.Mstone = 0; });
-		World.LoadUser();
+		World.SignIn(setUp: u => { if (tired) u.StaFull = DateTime.Now.AddMinutes(30); u.StaDrug = 0; u.Mstone = 0; });
 		UserManager um = UserManager.Instance;
 		int stamina = um.GetStamina();
 
@@ -108,9 +96,7 @@ public class ShopTests
 	[InlineData(5, 400, WWW_ERROR_CODE.ExtendBoxLimit)]
 	public void ARefusedBoxExtensionChangesNothing(int stones, int monMax, WWW_ERROR_CODE refused)
 	{
-		int uid = World.SignIn();
-		OnServer(uid, u => { u.Mstone = stones; u.MonMax = monMax; });
-		World.LoadUser();
+		World.SignIn(setUp: u => { u.Mstone = stones; u.MonMax = monMax; });
 
 		Assert.Equal(refused, Reply((ok, fail) => MenuManager.Instance.RequestExtMonsterBox(r => ok(), fail, false)));
 		Assert.Equal((stones, monMax), (UserManager.Instance.User.Mstone, UserManager.Instance.User.MonMax));
@@ -134,7 +120,7 @@ public class ShopTests
 			bought.Retry();
 			Assert.Equal(16, bought.Paid.mstone);
 			Assert.Equal(16, UserManager.Instance.User.Mstone);
-			lock (World.Server.Lock) Assert.Equal(16, World.Server.Users[uid].Mstone);
+			Assert.Equal(16, OnServer(uid, u => u.Mstone));
 			// Consumed once credited: nothing is left to check.
 			World.Tick(3);
 			Assert.Equal((null, WWW_ERROR_CODE.Normal), CheckUnfinished());

@@ -1,20 +1,11 @@
 // Job 17: slates collected in a dungeon and their rewards claimed.
 using System;
 using System.Linq;
-using GameServerStandIn;
 using Xunit;
 using static World;
 
 public class SlateTests
 {
-	static int SignInWithSlates(int slates, params int[] received)
-	{
-		int uid = World.SignIn();
-		lock (World.Server.Lock) { World.Server.Users[uid].Slate = slates; World.Server.Users[uid].SlateReHis.AddRange(received); }
-		World.LoadUser();
-		return uid;
-	}
-
 	static WWW_ERROR_CODE Claim(int reId, Action<ReceiveSlateRewardResultModel> got = null) =>
 		Reply((ok, fail) => MenuManager.Instance.RequestReceiveSlateReward(reId, r => { got?.Invoke(r); ok(); }, fail, false));
 
@@ -22,7 +13,8 @@ public class SlateTests
 	public void SlatesCollectedInADungeonAreClaimedForTheirReward()
 	{
 		int uid = World.SignIn();
-		FirstFloorRun.Break();
+		DungeonTests.Break(1000001, 2000001);
+		DungeonTests.InPlay();
 		GamePlayManager gpm = GamePlayManager.Instance;
 
 		// A slate is taken when a player's unit dies on it; an enemy's death takes none.
@@ -31,7 +23,7 @@ public class SlateTests
 		gpm.GetSlate(GameUtility.UnitStand.Player);
 		gpm.GetSlate(GameUtility.UnitStand.Player);
 		Assert.Equal(3, gpm.TotalSlate);
-		FirstFloorRun.Clear();
+		DungeonTests.Clear();
 		UserModel user = UserManager.Instance.User;
 		Assert.Equal(3, user.Slate);
 
@@ -39,7 +31,7 @@ public class SlateTests
 		Assert.Equal(WWW_ERROR_CODE.Normal, Claim(1));
 		Assert.Equal(coin + 1000, user.Coin);
 		Assert.Equal(new[] { 1 }, user.SlateReHis);
-		lock (World.Server.Lock) Assert.Equal((coin + 1000, 1), (World.Server.Users[uid].Coin, World.Server.Users[uid].SlateReHis.Single()));
+		Assert.Equal((coin + 1000, 1), OnServer(uid, u => (u.Coin, u.SlateReHis.Single())));
 	}
 
 	[Theory]
@@ -47,7 +39,7 @@ public class SlateTests
 	[InlineData(6, 1, WWW_ERROR_CODE.SlateRewardAlreadyReceived)]
 	public void ARefusedClaimChangesNothing(int slates, int reId, WWW_ERROR_CODE refused)
 	{
-		SignInWithSlates(slates, 1);
+		SignIn(setUp: u => { u.Slate = slates; u.SlateReHis.Add(1); });
 		UserModel user = UserManager.Instance.User;
 		var before = (user.Coin, user.Mstone);
 
@@ -59,7 +51,7 @@ public class SlateTests
 	[Fact]
 	public void AUnitRewardJoinsTheBoxAsNewAndGeted()
 	{
-		SignInWithSlates(10);
+		SignIn(setUp: u => u.Slate = 10);
 		ReceiveSlateRewardResultModel got = null;
 		Assert.Equal(WWW_ERROR_CODE.Normal, Claim(3, r => got = r));
 
@@ -73,7 +65,7 @@ public class SlateTests
 	[Fact]
 	public void TheReceivableCountShowsOnlyAChangeAndFollowsClaims()
 	{
-		SignInWithSlates(6);
+		SignIn(setUp: u => u.Slate = 6);
 		MenuManager mm = MenuManager.Instance;
 		mm.OnInitialize();
 		Assert.Equal(2, mm.GetReceivableSlateRewardCount());

@@ -1,11 +1,11 @@
 // Job 2: sign-in through the title (TitleController): first start, a returning player, a cut-off run.
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class TitleTests
 {
-	static TitleController Title()
+	/// <summary>The title's contents as its prefab holds them, set up with the dialogs passed over.</summary>
+	internal static TitleController Title()
 	{
 		World.DismissDialogs();
 		var title = new GameObject("TitleContents").AddComponent<TitleController>();
@@ -27,10 +27,7 @@ public class TitleTests
 		int uid = SaveManager.Instance.LoadUid();
 		Assert.True(uid > 0);
 		Assert.Equal(uid, WWWManager.Instance.Uid);
-		lock (World.Server.Lock)
-		{
-			Assert.Equal(SaveManager.Instance.LoadUUID(), World.Server.Users[uid].Duid);
-		}
+		Assert.Equal(SaveManager.Instance.LoadUUID(), World.OnServer(uid, u => u.Duid));
 	}
 
 	[Fact]
@@ -89,10 +86,7 @@ public class TitleTests
 	{
 		int uid = World.SignIn();
 		GamePlayManager.Instance.BreakDungeon(1000001, 2000001);
-		lock (World.Server.Lock)
-		{
-			World.Server.Users[uid].Run = new GameServerStandIn.Run { Dung = 1000001, Floor = 2000001, Hash = "cut" };
-		}
+		World.OnServer(uid, u => u.Run = new GameServerStandIn.Run { Dung = 1000001, Floor = 2000001, Hash = "cut" });
 		World.Boot(keepSave: true);
 		Title().OnTouchStart();
 		World.Wait(() => World.NextScene is GameSceneController);

@@ -37,12 +37,11 @@ public class TutorialTests
 		Assert.Equal(GameUtility.TutorialState.BreakDungeon1, GameManager.Instance.GetTutorialState());
 		Assert.Equal(3000004, GamePlayManager.Instance.Player.Units(0)[0].Id);
 		Assert.Equal(new[] { 3000003, 3000009 }, GamePlayManager.Instance.Enemy.Units(0).Select(u => u.Id));
-		lock (World.Server.Lock)
+		World.OnServer(m.Uid, user =>
 		{
-			var user = World.Server.Users[m.Uid];
 			Assert.Equal(300, user.Tutorial);
 			Assert.Equal(2000001, user.Run.Floor);
-		}
+		});
 	}
 
 	/// <summary>A returning player's login sets the tutorial step the server keeps; TitleController.LoginComplite sends
@@ -55,7 +54,7 @@ public class TutorialTests
 		World.Boot();
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
 		int uid = WWWManager.Instance.Uid;
-		lock (World.Server.Lock) World.Server.Users[uid].Tutorial = serverStep;
+		World.OnServer(uid, u => u.Tutorial = serverStep);
 
 		World.Boot(keepSave: true);
 		Assert.Equal(uid, SaveManager.Instance.LoadUid());

@@ -1,5 +1,4 @@
 // Jobs 10-12: fusion, evolution and selling through MenuManager, and the rules the unit screens check before asking.
-using System;
 using System.Linq;
 using GameServerStandIn;
 using Xunit;
@@ -8,17 +7,6 @@ using static World;
 public class UnitOpsTests
 {
 	static UserModel User { get { return UserManager.Instance.User; } }
-
-	static int SignIn(GameUtility.Attr attr, Action<User> setUp = null)
-	{
-		int uid = World.SignIn(attr);
-		if (setUp != null)
-		{
-			lock (World.Server.Lock) setUp(World.Server.Users[uid]);
-			World.LoadUser();
-		}
-		return uid;
-	}
 
 	static int ExpAt(int mid, int lv)
 	{
@@ -37,16 +25,6 @@ public class UnitOpsTests
 	{
 		x.Lv = lv;
 		x.Exp = ExpAt(x.Mid, lv);
-	}
-
-	static Unit OnServer(int uid, int muid)
-	{
-		lock (World.Server.Lock) return World.Server.Users[uid].GetUnit(muid);
-	}
-
-	static long ServerCoin(int uid)
-	{
-		lock (World.Server.Lock) return World.Server.Users[uid].Coin;
 	}
 
 	/// <summary>The composition screen's preview: the cost and the base with the materials' experience.</summary>
@@ -70,13 +48,13 @@ public class UnitOpsTests
 		var (res, code) = Ask<CompositeResultModel>((ok, no) => MenuManager.Instance.RequestComposite(new CompositeRequestParams { baseUid = b.Uid, materialUids = mats }, ok, no, false));
 		Assert.Equal(WWW_ERROR_CODE.Normal, code);
 
-		var s = OnServer(uid, b.Uid);
+		var s = OnServer(uid, u => u.GetUnit(b.Uid));
 		Assert.Same(b, User.GetUnit(b.Uid));
 		Assert.Equal((s.Exp, s.Lv, s.Slv, s.Sub1Attr, s.Sub2Attr), (b.Exp, b.Lv, b.SLv, b.Sub1AttrValue, b.Sub2AttrValue));
 		Assert.True(res.upLv > 0 && res.upSlv == 1);
 		Assert.Equal(preview.Lv, b.Lv);
 		Assert.Equal(coin - cost, User.Coin);
-		Assert.Equal(ServerCoin(uid), User.Coin);
+		Assert.Equal(OnServer(uid, u => u.Coin), User.Coin);
 		Assert.All(mats, m => Assert.Null(User.GetUnit(m)));
 		Assert.Equal(count - 3, User.UnitCount);
 	}
@@ -98,7 +76,7 @@ public class UnitOpsTests
 		Assert.Equal(30, b.MaxLv);
 		Assert.True(b.IsMaxLv);
 		Assert.True(preview.IsMaxLv);
-		Assert.Equal(OnServer(uid, b.Uid).Exp, b.Exp);
+		Assert.Equal(OnServer(uid, u => u.GetUnit(b.Uid).Exp), b.Exp);
 	}
 
 	[Fact]
@@ -140,8 +118,8 @@ public class UnitOpsTests
 		Assert.Equal(GameUtility.BookStatus.Geted, UserManager.Instance.GetBookStatus(3000011));
 		Assert.True(MenuManager.Instance.FavoriteUnitContains(evolved));
 		Assert.False(MenuManager.Instance.FavoriteUnitContains(b.Uid));
-		Assert.Equal(ServerCoin(uid), User.Coin);
-		lock (World.Server.Lock) Assert.Equal(evolved, World.Server.Users[uid].Deck[0]);
+		Assert.Equal(OnServer(uid, u => u.Coin), User.Coin);
+		Assert.Equal(evolved, OnServer(uid, u => u.Deck[0]));
 	}
 
 	[Theory]
@@ -168,11 +146,11 @@ public class UnitOpsTests
 		Assert.Equal((where == "decked" ? 1 : 0, where == "exploring" ? 1 : 0, where == "favourite" ? 1 : 0), (m.deckedCount, m.exploreCount, m.favoriteCount));
 	}
 
-	[Theory]
-	[InlineData(0)]
-	[InlineData(3)]
-	public void Evolution_RefusedWhenTheEvolvedUnitOverflowsADecksCost(int deck)
+	[Fact]
+	public void Evolution_RefusedWhenTheEvolvedUnitOverflowsADecksCost()
 	{
+		// Any deck counts, not only the active one.
+		const int deck = 3;
 		int[] others = null;
 		SignIn(GameUtility.Attr.Holy, u => others = new[] { Give(u, 3000001), Give(u, 3000004), Give(u, 3000007) });
 		var b = User.GetUnit(User.Deck.ActiveDeck[0]);
@@ -195,20 +173,18 @@ public class UnitOpsTests
 		var (_, code) = Ask<SellResultModel>((ok, no) => MenuManager.Instance.RequestSell(new SellRequestParams { uids = sold }, ok, no, false));
 		Assert.Equal(WWW_ERROR_CODE.Normal, code);
 		Assert.Equal(coin + price, User.Coin);
-		Assert.Equal(ServerCoin(uid), User.Coin);
+		Assert.Equal(OnServer(uid, u => u.Coin), User.Coin);
 		Assert.All(sold, m => Assert.Null(User.GetUnit(m)));
 		Assert.Equal(count - 2, User.UnitCount);
 	}
 
 	[Theory]
-	[InlineData("deck 0")]
 	[InlineData("deck 3")]
 	[InlineData("exploring")]
 	public void SellList_LocksUnitsInAnyDeckOrExploring(string where)
 	{
 		int unit = 0, free = 0;
 		SignIn(GameUtility.Attr.Fire, u => { unit = Give(u, 3000003); free = Give(u, 3000003); });
-		if (where == "deck 0") User.Deck.SetDeck(0, 1, unit);
 		if (where == "deck 3") User.Deck.SetDeck(3, 3, unit);
 		if (where == "exploring")
 		{

@@ -26,14 +26,8 @@ public static class World
 		EngineLoop.Reset();
 		// A new start of the program: the device id that the process keeps is read again.
 		typeof(WWWSessionOperation).GetField("uuid", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-		if (!keepSave)
-		{
-			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
-		}
-		else
-		{
-			Application.persistentDataPath = Application.persistentDataPath;
-		}
+		// Setting the folder reads its saved data again: a fresh folder for a new device, the same one for a restart.
+		Application.persistentDataPath = keepSave ? Application.persistentDataPath : Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N"));
 		FirstScene.Load(Server.Domain);
 		Tick(3);
 	}
@@ -46,8 +40,9 @@ public static class World
 	/// <summary>
 	/// A new player signed in on a fresh device, as the title does it: register, log in, the first
 	/// attribute set, the tutorial marked done on the server, then the user, master and guild-user data loaded (LoadUser).
+	/// A setUp given then changes the player's state on the server, and the data is loaded again.
 	/// </summary>
-	public static int SignIn(GameUtility.Attr attr = GameUtility.Attr.Fire)
+	public static int SignIn(GameUtility.Attr attr = GameUtility.Attr.Fire, Action<GameServerStandIn.User> setUp = null)
 	{
 		Boot();
 		WWWManager m = WWWManager.Instance;
@@ -57,12 +52,14 @@ public static class World
 		info.Build(attr);
 		Assert.Equal(WWW_ERROR_CODE.Normal, Send(info));
 		// A player past the tutorial.
-		lock (Server.Lock)
-		{
-			Server.Users[m.Uid].Tutorial = (int)GameUtility.TutorialState.Finish;
-		}
+		OnServer(m.Uid, u => u.Tutorial = (int)GameUtility.TutorialState.Finish);
 		Assert.Equal(WWW_ERROR_CODE.Normal, Run(d => m.StartLogin(d)));
 		LoadUser();
+		if (setUp != null)
+		{
+			OnServer(m.Uid, setUp);
+			LoadUser();
+		}
 		return m.Uid;
 	}
 
@@ -103,10 +100,24 @@ public static class World
 		return (got, code.Value);
 	}
 
+	/// <summary>Runs a manager's request that must succeed; returns the reply model.</summary>
+	public static T Answer<T>(Action<Action<T>, Action<WWW_ERROR_CODE>> request)
+	{
+		var (got, code) = Ask(request);
+		Assert.Equal(WWW_ERROR_CODE.Normal, code);
+		return got;
+	}
+
 	/// <summary>Sets up or reads a user's state on the server stand-in.</summary>
 	public static void OnServer(int uid, Action<GameServerStandIn.User> act)
 	{
 		lock (Server.Lock) act(Server.Users[uid]);
+	}
+
+	/// <summary>Reads a user's state on the server stand-in.</summary>
+	public static T OnServer<T>(int uid, Func<GameServerStandIn.User, T> read)
+	{
+		lock (Server.Lock) return read(Server.Users[uid]);
 	}
 
 	/// <summary>Queues the operations on WWWManager and runs them to the end; returns the error code.</summary>

@@ -64,7 +64,7 @@ public sealed partial class GameServer
 		}
 		foreach (JsonObject s in A("users")) {
 			var u = new User { Uid = I(s, "uid"), Duid = (string)s["duid"], Name = (string)s["name"], Attr = I(s, "attr"), SetUp = true,
-				Tutorial = -1, Lv = I(s, "lv"), RgeBPoint = I(s, "rgeBPoint"), AvblBPoint = I(s, "avblBPoint"), MonMax = 30, AccessedAt = DateTime.Now };
+				Tutorial = -1, Lv = I(s, "lv"), RgeBPoint = I(s, "rgeBPoint"), AvblBPoint = I(s, "avblBPoint"), MonMax = I(data["newUser"], "monMax"), AccessedAt = DateTime.Now };
 			u.Exp = PlayerLvExp(u.Lv);
 			u.BClass = ClassOf(u.RgeBPoint);
 			foreach (JsonArray pair in s["units"].AsArray()) {
@@ -127,6 +127,9 @@ public sealed partial class GameServer
 		Users[u.Uid] = u;
 		return u;
 	}
+
+	/// <summary>The daily login bonus of a login count (1, 2, …): the login items in turn.</summary>
+	JsonNode LoginItem(int cnt) => A("loginItems")[(cnt - 1) % A("loginItems").Count];
 
 	Mail PostMail(User u, int type, int bonusId, int cnt, string title, string msg, int sUid = 0)
 	{
@@ -192,8 +195,10 @@ public sealed partial class GameServer
 			["lmsg"] = News, ["nLmsg"] = "", ["nLmsgDate"] = "", ["imsg"] = new JsonArray(), ["gmsg"] = "", ["nGmsg"] = "", ["nGmsgDate"] = "",
 			["emsg"] = "", ["emsgBegin"] = "", ["emsgEnd"] = "",
 			["fGacha"] = new JsonObject { ["id"] = 12131024, ["bonuses"] = new JsonArray() }, ["rGacha"] = Bonuses(), ["rEGacha"] = Bonuses(), ["eGacha"] = null,
-			["lgwCnt"] = 0, ["lgwItems"] = new JsonArray(), ["lgcCnt"] = 0, ["lgcItems"] = new JsonArray(),
-			["lgCnt"] = u.LgCnt, ["lgItems"] = A("loginItems").DeepClone(),
+			// The login items are the daily bonus in turn (lgcItems: today's and the next); there is no total-login bonus.
+			["lgwCnt"] = 0, ["lgwItems"] = new JsonArray(), ["lgcCnt"] = u.LgCnt,
+			["lgcItems"] = u.LgCnt == 0 ? new JsonArray() : new JsonArray(LoginItem(u.LgCnt).DeepClone(), LoginItem(u.LgCnt + 1).DeepClone()),
+			["lgCnt"] = u.LgCnt, ["lgItems"] = new JsonArray(),
 			["ver"] = A("ver").DeepClone(),
 			["books"] = Arr(u.Books.Select(b => (JsonNode)new JsonObject { ["mid"] = b.Key, ["status"] = b.Value })),
 			["units"] = UnitsJ(u.Units), ["monMax"] = u.MonMax,

@@ -180,11 +180,10 @@ public sealed partial class GameServer
 		u.AccessedAt = now;
 		if (u.SetUp && u.LastLogin.Date != now.Date) {
 			// A new day: the login count goes up and that day's login bonus arrives by mail (type 7).
-			var items = A("loginItems");
 			u.LgCnt++;
 			u.DailyBPoint = 0;
-			var item = items.Count > 0 ? items[(u.LgCnt - 1) % items.Count] : null;
-			if (item != null) PostMail(u, 7, I(item, "bonusType1"), I(item, "cnt1"), "", "");
+			var item = LoginItem(u.LgCnt);
+			PostMail(u, 7, I(item, "bonusType1"), I(item, "cnt1"), "", "");
 			u.LastLogin = now;
 		}
 		return new JsonObject { ["uid"] = u.Uid, ["sid"] = u.Sid, ["time"] = Date(now), ["stg2"] = 0, ["tutorial"] = u.Tutorial };
@@ -336,7 +335,7 @@ public sealed partial class GameServer
 	JsonObject BreakReply(User u)
 	{
 		var bonus = ActiveBonus(u.Run.Dung);
-		return new JsonObject { ["hash"] = u.Run.Hash, ["bType"] = I(bonus, "type"), ["bArgs"] = bonus == null ? 0 : I(bonus, "arg"),
+		return new JsonObject { ["hash"] = u.Run.Hash, ["bType"] = I(bonus, "type"), ["bArgs"] = I(bonus, "arg"),
 			["staRecTime"] = Date(u.StaFull > DateTime.Now ? u.StaFull : DateTime.Now), ["dungeon"] = dungM[u.Run.Dung].DeepClone() };
 	}
 
@@ -446,7 +445,7 @@ public sealed partial class GameServer
 
 	/// <summary>The client's 15-digit time (yyMMddHHmmssfff); anything else reads as the beginning.</summary>
 	static DateTime ClientTime(string s) =>
-		s.Length >= 12 && s.All(char.IsDigit) && DateTime.TryParseExact(s[..12], "yyMMddHHmmss", null, System.Globalization.DateTimeStyles.None, out var t) ? t : DateTime.MinValue;
+		s.Length >= 12 && DateTime.TryParseExact(s[..12], "yyMMddHHmmss", null, System.Globalization.DateTimeStyles.None, out var t) ? t : DateTime.MinValue;
 
 	static string Code(int length) => new(Enumerable.Range(0, length).Select(_ => "ABCDEFGHJKLMNPQRSTUVWXYZ23456789"[Random.Shared.Next(32)]).ToArray());
 
@@ -459,7 +458,8 @@ public sealed partial class GameServer
 	}
 
 	/// <summary>A stone purchase: refused as an invalid receipt unless <see cref="VerifyReceipt"/> accepts it;
-	/// then the product named by signed_data's productId gives its stones once per orderId.</summary>
+	/// then the product named by signed_data's productId gives its stones once per orderId, and its bonus,
+	/// until the bonus ends, by mail (type 5).</summary>
 	JsonNode Purchase(Req r)
 	{
 		string signed = r.S("signed_data");
@@ -470,7 +470,10 @@ public sealed partial class GameServer
 		string order = (string)receipt["orderId"] ?? signed;
 		if (!r.U.Orders.Add(order)) throw new ApiError(Err.PurchaseAlreadyDone);
 		r.U.Mstone += I(product, "mstone");
-		return new JsonObject { ["mstone"] = r.U.Mstone, ["bFlg"] = 0 };
+		var bonus = product["bonus"];
+		bool bFlg = bonus != null && string.CompareOrdinal(Date(DateTime.Now), (string)bonus["endAt"]) < 0;
+		if (bFlg) PostMail(r.U, 5, I(bonus, "bId"), I(bonus, "prm"), "", "");
+		return new JsonObject { ["mstone"] = r.U.Mstone, ["bFlg"] = bFlg ? 1 : 0 };
 	}
 
 	/// <summary>The web views: plain pages.</summary>

@@ -67,7 +67,7 @@ public sealed class User
 	public Fight Fight;
 	public Explore[] Explores = { new() { Seq = 1 }, new() { Seq = 2 }, new() { Seq = 3 } };
 	public List<Mail> Mails = new();
-	public int AvblBPoint, RgeBPoint, DailyBPoint, BClass = 1, BRank;
+	public int AvblBPoint, RgeBPoint, DailyBPoint, BClass = 1;
 	/// <summary>The guild joined, or the guild asked to join while GuildSt has the joining bit (1).</summary>
 	public long GuildId;
 	public int GuildSt;

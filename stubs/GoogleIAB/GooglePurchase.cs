@@ -1,7 +1,7 @@
 // Stand-in for Prime31's Google billing purchase and product details: plain data.
 public class GooglePurchase
 {
-	public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+	public enum GooglePurchaseState { Purchased }
 
 	public string productId;
 	public string originalJson;

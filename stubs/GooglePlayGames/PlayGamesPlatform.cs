@@ -25,7 +25,6 @@ namespace GooglePlayGames
 
 		public ILocalUser localUser { get { return user; } }
 		public void Authenticate(Action<bool> callback) { client.Authenticate(callback); }
-		public void Authenticate(ILocalUser unused, Action<bool> callback) { client.Authenticate(callback); }
 		public bool IsAuthenticated() { return client.IsAuthenticated(); }
 		public void SignOut() { client.SignOut(); }
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { client.ReportProgress(achievementID, progress, callback); }
@@ -38,15 +37,7 @@ namespace GooglePlayGames
 			readonly PlayGamesPlatform platform;
 			public LocalUser(PlayGamesPlatform platform) { this.platform = platform; }
 			public void Authenticate(Action<bool> callback) { platform.Authenticate(callback); }
-			public void LoadFriends(Action<bool> callback) { if (callback != null) callback(false); }
-			public IUserProfile[] friends { get { return new IUserProfile[0]; } }
 			public bool authenticated { get { return platform.IsAuthenticated(); } }
-			public bool underage { get { return false; } }
-			public string userName { get { return ""; } }
-			public string id { get { return ""; } }
-			public bool isFriend { get { return false; } }
-			public UserState state { get { return UserState.Offline; } }
-			public Texture2D image { get { return null; } }
 		}
 	}
 }

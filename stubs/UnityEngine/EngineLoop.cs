@@ -8,13 +8,11 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	// One frame: Start of new behaviours, FixedUpdate, Update, Invoke, coroutines, LateUpdate,
+	// One frame: Start of new behaviours, Update, Invoke, coroutines, LateUpdate,
 	// end-of-frame coroutines, pending Destroys. Time follows the real clock.
 	public static class EngineLoop
 	{
 		static bool ticking;
-
-		public static bool QuitRequested { get { return Engine.quit; } }
 
 		public static void Tick()
 		{
@@ -25,7 +23,6 @@ namespace UnityEngine
 				Engine.phase = Engine.Phase.Frame;
 				Engine.RunStarts();
 				Engine.ResumeCoroutines(Engine.Wait.FixedUpdate);
-				Engine.ForEachActive(m => m.FixedUpdate);
 				Engine.RunStarts();
 				Engine.ForEachActive(m => m.Update);
 				Engine.RunInvokes();
@@ -52,18 +49,13 @@ namespace UnityEngine
 			return true;
 		}
 
-		// Runs frames at Application.targetFrameRate (60 when unset) until Application.Quit() or the token.
-		public static void Run(CancellationToken token = default(CancellationToken))
+		// Runs frames at 60 a second until Application.Quit().
+		public static void Run()
 		{
-			RunForever(() => token.IsCancellationRequested);
-		}
-		public static void RunForever(Func<bool> stop)
-		{
-			while (!Engine.quit && (stop == null || !stop())) {
+			while (!Engine.quit) {
 				Stopwatch frame = Stopwatch.StartNew();
 				Tick();
-				int ms = 1000 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60) - (int)frame.ElapsedMilliseconds;
-				Thread.Sleep(Math.Max(ms, 1));
+				Thread.Sleep(Math.Max(1000 / 60 - (int)frame.ElapsedMilliseconds, 1));
 			}
 		}
 
@@ -87,14 +79,14 @@ namespace UnityEngine
 	{
 		internal enum Phase { Outside, Frame, EndOfFrame }
 		internal enum Wait { Frame, Seconds, EndOfFrame, FixedUpdate, Poll, Coroutine }
-		internal sealed class InvokeCall { public MonoBehaviour target; public string method; public float time, repeat; }
+		internal sealed class InvokeCall { public MonoBehaviour target; public string method; public float time; }
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<InvokeCall> invokes = new List<InvokeCall>();
-		internal static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
+		internal static readonly List<Object> destroys = new List<Object>();
 		internal static Phase phase;
 		internal static bool quit;
 
@@ -104,7 +96,7 @@ namespace UnityEngine
 			internal sealed class Msg { public MethodInfo method; public int args; }
 			static readonly Dictionary<Type, Messages> types = new Dictionary<Type, Messages>();
 			static readonly Dictionary<KeyValuePair<Type, string>, Msg> found = new Dictionary<KeyValuePair<Type, string>, Msg>();
-			internal Msg Awake, Start, Update, LateUpdate, FixedUpdate, OnEnable, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause;
+			internal Msg Awake, Start, Update, LateUpdate, OnEnable, OnDisable, OnDestroy, OnApplicationQuit;
 
 			internal static Messages For(Type t)
 			{
@@ -112,8 +104,8 @@ namespace UnityEngine
 				if (!types.TryGetValue(t, out m)) {
 					types[t] = m = new Messages {
 						Awake = Find(t, "Awake"), Start = Find(t, "Start"), Update = Find(t, "Update"), LateUpdate = Find(t, "LateUpdate"),
-						FixedUpdate = Find(t, "FixedUpdate"), OnEnable = Find(t, "OnEnable"), OnDisable = Find(t, "OnDisable"),
-						OnDestroy = Find(t, "OnDestroy"), OnApplicationQuit = Find(t, "OnApplicationQuit"), OnApplicationPause = Find(t, "OnApplicationPause")
+						OnEnable = Find(t, "OnEnable"), OnDisable = Find(t, "OnDisable"),
+						OnDestroy = Find(t, "OnDestroy"), OnApplicationQuit = Find(t, "OnApplicationQuit")
 					};
 				}
 				return m;
@@ -187,8 +179,7 @@ namespace UnityEngine
 		{
 			foreach (InvokeCall call in invokes.ToArray()) {
 				if (!invokes.Contains(call) || call.time > Time.time) continue;
-				if (call.repeat > 0f && !call.target.destroyed) call.time += call.repeat;
-				else invokes.Remove(call);
+				invokes.Remove(call);
 				if (call.target.destroyed) continue;
 				Messages.Msg m = Messages.Find(call.target.GetType(), call.method);
 				if (m == null || m.args != 0) Debug.LogError("Trying to Invoke method: " + call.target.GetType().Name + "." + call.method + " couldn't be called.");
@@ -278,17 +269,11 @@ namespace UnityEngine
 			foreach (Coroutine c in stopped) if (c.onDone != null) c.onDone();
 		}
 
-		internal static void ScheduleDestroy(Object obj, float delay)
-		{
-			destroys.Add(new KeyValuePair<Object, float>(obj, delay > 0f ? Time.time + delay : float.MinValue));
-		}
-
 		internal static void RunDestroys()
 		{
-			foreach (KeyValuePair<Object, float> d in destroys.ToArray()) {
-				if (d.Value > Time.time) continue;
+			foreach (Object d in destroys.ToArray()) {
 				destroys.Remove(d);
-				DestroyNow(d.Key);
+				DestroyNow(d);
 			}
 		}
 

@@ -13,10 +13,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool live)
 		{
 			this.name = name;
@@ -27,8 +23,6 @@ namespace UnityEngine
 
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return transformField; } }
 		public bool activeSelf { get { return activeSelfField; } }
 		public bool activeInHierarchy { get { return activeCache && !destroyed; } }
@@ -39,11 +33,6 @@ namespace UnityEngine
 			if (activeSelfField == value) return;
 			activeSelfField = value;
 			RefreshActive();
-		}
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in transform.children.ToArray()) t.gameObject.SetActiveRecursively(state);
-			SetActive(state);
 		}
 
 		// Announces a change of activeInHierarchy to the components (Awake, OnEnable, OnDisable) and the children.
@@ -83,7 +72,7 @@ namespace UnityEngine
 		{
 			if (componentType == typeof(Transform)) return transformField;
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in r.types) if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (r.type != null && GetComponent(r.type) == null) AddComponent(r.type);
 			Component c = CreateComponent(componentType);
 			var mb = c as MonoBehaviour;
 			if (mb != null && activeInHierarchy) mb.DoAwake();
@@ -102,7 +91,6 @@ namespace UnityEngine
 			foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
 			return null;
 		}
-		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
 		public Component[] GetComponents(Type type)
 		{
 			return components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
@@ -124,7 +112,6 @@ namespace UnityEngine
 		{
 			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c);
 		}
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			var found = new List<Component>();
@@ -137,21 +124,8 @@ namespace UnityEngine
 			found.AddRange(GetComponents(type));
 			foreach (Transform child in transformField.children) child.gameObject.CollectInChildren(type, includeInactive, found);
 		}
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = transformField; t != null; t = t.parentField) {
-				Component c = t.gameObject.activeInHierarchy ? t.gameObject.GetComponent(type) : null;
-				if (c != null) return c;
-			}
-			return null;
-		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -161,22 +135,8 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = transformField; t != null; t = t.parentField) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transformField.children.ToArray()) child.gameObject.BroadcastMessage(methodName, parameter, options);
-		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		// "/A/B" starts at a root object; "A/B" or "Name" may start anywhere. Only active objects are found.
 		public static GameObject Find(string name)
@@ -190,8 +150,7 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject FindWithTag(string tag)
+		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			GameObject[] all = FindGameObjectsWithTag(tag);
 			return all.Length > 0 ? all[0] : null;
@@ -200,16 +159,7 @@ namespace UnityEngine
 		{
 			return Engine.objects.FindAll(go => go.activeInHierarchy && go.tag == tag).ToArray();
 		}
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			var go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			go.AddComponent<BoxCollider>();
-			return go;
-		}
 	}
 
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return instanceId; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return instanceId; }
 		public override bool Equals(object other) { return (other == null || other is Object) && this == (Object)other; }
@@ -30,29 +29,16 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { if ((object)obj != null) Engine.ScheduleDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DontDestroyOnLoad(Object target) { }
+		public static void Destroy(Object obj) { if ((object)obj != null) Engine.destroys.Add(obj); }
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type)
 		{
-			Object[] all = FindObjectsOfType(type);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static T[] FindObjectsOfType<T>() where T : Object { return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o); }
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			var found = new List<Object>();
 			foreach (GameObject go in Engine.objects.ToArray()) {
 				if (!go.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(go)) found.Add(go);
-				foreach (Component c in go.components) if (type.IsInstanceOfType(c)) found.Add(c);
+				if (type.IsInstanceOfType(go)) return go;
+				foreach (Component c in go.components) if (type.IsInstanceOfType(c)) return c;
 			}
-			return found.ToArray();
+			return null;
 		}
 
 		public static Object Instantiate(Object original) { return Clone(original, null, null); }
@@ -89,7 +75,6 @@ namespace UnityEngine
 			go.tag = src.tag;
 			go.layer = src.layer;
 			go.activeSelfField = src.activeSelf;
-			go.hideFlags = src.hideFlags;
 			Transform ct = go.transform;
 			ct.localPositionField = t.localPosition;
 			ct.localRotationField = t.localRotation;
@@ -157,11 +142,7 @@ namespace UnityEngine
 	}
 
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { DontSave = 52 }
 
-	public class ScriptableObject : Object
-	{
-		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-	}
+	public class ScriptableObject : Object { }
 }

@@ -17,7 +17,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 	public tk2dSpriteAnimation anim;
 	public int clipId = 0;
 
-	public bool Playing { get; private set; }
+	public bool Playing { get { return false; } }
 
 	/// <summary>The index of the named clip in anim; -1 when there is none.</summary>
 	public int GetClipIdByName(string name)
@@ -28,6 +28,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 		return -1;
 	}
 
-	public void Play() { Playing = false; }
-	public void Stop() { Playing = false; }
+	public void Play() { }
+	public void Stop() { }
 }

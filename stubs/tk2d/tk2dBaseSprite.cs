@@ -15,7 +15,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour, tk2dRuntime.ISpriteCollect
 	public tk2dSpriteCollectionData Collection
 	{
 		get { return collection; }
-		set { collection = collectionInst = value; Rebuild(); }
 	}
 
 	public int spriteId
@@ -58,7 +57,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour, tk2dRuntime.ISpriteCollect
 		return id < 0 ? 0 : id;
 	}
 
-	public void SetSprite(int newSpriteId) { spriteId = newSpriteId; }
 	public void SetSprite(string spriteName) { spriteId = GetSpriteIdByName(spriteName); }
 	public void SetSprite(tk2dSpriteCollectionData newCollection, int newSpriteId)
 	{
