@@ -124,10 +124,9 @@ public class EtcMailBoxViewController : UIViewController , IContentsHeaderView
 		
 		//ソート
 	    var itemMailArrayList = new List<MailModel>(mailArray);
- 		// Sorts by createdAt descending; the long difference is cast to int, so each createdAt
- 		// must parse as a long.
+ 		// Sorts by createdAt descending; each createdAt must parse as a long.
  		itemMailArrayList.Sort(delegate(MailModel a, MailModel b) {
-	        return (int)(long.Parse(b.mail.createdAt) - long.Parse(a.mail.createdAt));
+	        return long.Parse(b.mail.createdAt).CompareTo(long.Parse(a.mail.createdAt));
 	    });
 
 		foreach(MailModel mail in itemMailArrayList)

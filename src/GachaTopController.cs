@@ -391,6 +391,11 @@ public class GachaTopController : UIViewController
 
 	private void GachaRun(GameUtility.GachaId id)
 	{
+		// 上限なら引かずにダイアログを表示
+		if (IsMonsterBoxFull()) {
+			DialogManager.Instance.ShowUnitBoxLimitDialog(UserManager.Instance.User.UnitCount - (UserManager.Instance.GetMonMax() - 1), UnitBoxLimitType.Gacha);
+			return;
+		}
 		GachaMasterModel model = MasterManager.Instance.GetGacha((int)id);
 		switch (id) {
 		case GameUtility.GachaId.NormalAndroid:

@@ -783,14 +783,12 @@ public sealed class GameAIKillUnit : GameAI
                         continue;
                     }
 
-                    // Any count that is not higher is added to the list, including lower counts
-                    // above zero, so results are not only the best ones.
                     if (answer.IsEmpty || number > answer.count)
                     {
                         answer = new ResultContainer(number);
                         answer.Attach(new GameAIResult(s.unit, from.col, from.row, x, y));
                     }
-                    else
+                    else if (number == answer.count)
                     {
                         answer.Attach(new GameAIResult(s.unit, from.col, from.row, x, y));
                     }
@@ -823,7 +821,7 @@ public sealed class GameAIKillUnit : GameAI
                 answer = new ResultContainer(number);
                 answer.Attach(s);
             }
-            else
+            else if (number == answer.count)
             {
                 answer.Attach(s);
             }

@@ -216,8 +216,8 @@ public sealed class GameAINoLeader : GameAI
             {0, 0},
         };
 
-        // If no player leader is on the board, leaderIndex stays Empty and this indexes with its
-        // values.
+        // 리더가 없으면 찾지 않는다
+        if (leaderIndex.IsEmpty) return;
         UnitController leaderUnitController = units[leaderIndex.col, leaderIndex.row].unit;
         for (int i = 0; i < 8; ++i)
         {

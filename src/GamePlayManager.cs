@@ -267,7 +267,7 @@ public class GamePlayManager : MonoBehaviour, WWWOperationDelegate {
 		resumeTotalCoin = totalCoin;
 		resumeTotalTicket = totalTicket;
 		resumeTotalExp = totalExp;
-		resumeTotalPawn = totalPawn;
+		resumeTotalPawn = new List<int>(totalPawn);
 		resumeTotalSlate = totalSlate;
 		resumeShowSlateCnt = showSlateCnt;
 		resumeTutorial = (int)Tutorial;

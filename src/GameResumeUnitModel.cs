@@ -144,10 +144,10 @@ public sealed class GameResumeUnitModel
 		hp = model.Hp;
 		maxHp = model.MaxHp;
 		status = model.Status;
-		statusCnt = model.StatusCnt;
-		statusVal = model.StatusVal;
+		statusCnt = (int[])model.StatusCnt.Clone();
+		statusVal = (int[])model.StatusVal.Clone();
 		leaderStatus = model.LeaderStatus;
-		leaderStatusVal = model.LeaderStatusVal;
+		leaderStatusVal = (int[,])model.LeaderStatusVal.Clone();
 		turnSequence = model.TurnSequence;
 		totalDmg = model.TotalDmg;
 		receiveMaxCombo = model.ReceiveMaxCombo;
@@ -166,12 +166,15 @@ public sealed class GameResumeUnitModel
 		rarityRank = model.RarityRank;
 		optIndex = model.OptIndex;
 		optSelectIndex = model.OptSelectIndex;
-		// With no field item, fieldItemId and fieldItemRestTerm keep their previous values, which
-		// are 0 on a new instance. A reused instance can therefore carry a stale item.
 		if (model.FieldItem != null)
 		{
 			fieldItemId = model.FieldItem.Id;
 			fieldItemRestTerm = model.FieldItem.RestTerm;
+		}
+		else
+		{
+			fieldItemId = 0;
+			fieldItemRestTerm = 0;
 		}
 		didMoveFieldItemGeted = model.DidMoveFieldItemGeted;
 		this.col = col;

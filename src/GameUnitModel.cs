@@ -453,14 +453,14 @@ public sealed class GameUnitModel {
 	}
 	
 	/// <summary>
-	/// Every direction the current mvRge allows is stretched to MOVE_RANGE_MAX; blocked directions
+	/// Every direction the master range (defRge) allows is stretched to MOVE_RANGE_MAX; blocked directions
 	/// stay 0. The centre is always 0.
 	/// </summary>
 	public void SetLongRge () {
 		SetRge (new int[,] {
-				{mvRge[0, 0] > 0 ? GameUtility.MOVE_RANGE_MAX : 0,										  mvRge[0, 1] > 0 ? GameUtility.MOVE_RANGE_MAX : 0, mvRge[0, 2] > 0 ? GameUtility.MOVE_RANGE_MAX : 0},
-				{mvRge[1, 0] > 0 ? GameUtility.MOVE_RANGE_MAX : 0,                                                                                 0, mvRge[1, 2] > 0 ? GameUtility.MOVE_RANGE_MAX : 0},
-				{mvRge[2, 0] > 0 ? GameUtility.MOVE_RANGE_MAX : 0, mvRge[2, 1] > 0 ? GameUtility.MOVE_RANGE_MAX : 0, mvRge[2, 2] > 0 ? GameUtility.MOVE_RANGE_MAX : 0}
+				{defRge[0, 0] > 0 ? GameUtility.MOVE_RANGE_MAX : 0,										  defRge[0, 1] > 0 ? GameUtility.MOVE_RANGE_MAX : 0, defRge[0, 2] > 0 ? GameUtility.MOVE_RANGE_MAX : 0},
+				{defRge[1, 0] > 0 ? GameUtility.MOVE_RANGE_MAX : 0,                                                                                 0, defRge[1, 2] > 0 ? GameUtility.MOVE_RANGE_MAX : 0},
+				{defRge[2, 0] > 0 ? GameUtility.MOVE_RANGE_MAX : 0, defRge[2, 1] > 0 ? GameUtility.MOVE_RANGE_MAX : 0, defRge[2, 2] > 0 ? GameUtility.MOVE_RANGE_MAX : 0}
 			});
 	}
 

@@ -65,10 +65,9 @@ public class GuildRecruitListViewController : UIViewController, IContentsHeaderV
 	{
 		mScrollController.Initialize();
 		
-		// Sorts newest first by accessedAt; the difference is cast to int, so two times further
-		// apart than the int range would overflow and sort wrongly. Sorting happens in place, so
-		// the caller's array is reordered.
-		System.Array.Sort(members, (x, y) => ((int)(y.accessedAt - x.accessedAt)));
+		// Sorts newest first by accessedAt. Sorting happens in place, so the caller's array is
+		// reordered.
+		System.Array.Sort(members, (x, y) => (y.accessedAt.CompareTo(x.accessedAt)));
 		MenuFactory factory = MenuFactory.Instance;
 		
 		// リストアイテムの作成.

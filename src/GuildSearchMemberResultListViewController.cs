@@ -64,9 +64,8 @@ public class GuildSearchMemberResultListViewController : UIViewController, ICont
 		this.mScrollController.Initialize();
 
 		MenuFactory factory = MenuFactory.Instance;
-		// Newest accessedAt first. The difference is cast to int, so it assumes the gap between
-		// two values fits in an int.
-		this.members.Sort((x, y) => (int)(y.accessedAt - x.accessedAt));
+		// Newest accessedAt first.
+		this.members.Sort((x, y) => y.accessedAt.CompareTo(x.accessedAt));
 		foreach ( GuildSimpleMemberListModel model in members)
 		{
 			GameObject itemObj = factory.CreateGuildMemberListItem();

@@ -384,8 +384,7 @@ public sealed class LargeUnitController : UnitController
             this.SetText(obj, new Vector3(0, -140, 0), 0, UnitController.layer5);
             msgCtl = obj.GetComponent<UnitMsgController>();
             msgCtl.Show(msg);
-            // The hide always runs after 1.6 s, whatever non-zero delay was passed.
-            if(!Mathf.Approximately(delayTime, 0)) Invoke("HideMsg", 1.6f);
+            if(!Mathf.Approximately(delayTime, 0)) Invoke("HideMsg", delayTime);
         }
     }
 

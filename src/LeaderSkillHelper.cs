@@ -279,7 +279,7 @@ public class LeaderSkillHelper {
 			if (stand == GameUtility.UnitStand.Player) {
 				GamePlayManager.Instance.Player.IsStaticLeaderSkill = true;
 			} else {
-				GamePlayManager.Instance.Player.IsStaticLeaderSkill = true;
+				GamePlayManager.Instance.Enemy.IsStaticLeaderSkill = true;
 			}
 		}
 	}

@@ -1433,7 +1433,7 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 			// includes the new name.
 			if (tut)
 			{
-				WWWLoginOperation op1 = WWWManager.GetOperation<WWWLoginOperation>(this);
+				WWWLoginOperation op1 = WWWManager.GetOperation<WWWLoginOperation>(manager);
 				manager.SetOperation(op1);
 
 				WWWUserOperation op2 = WWWManager.GetOperation<WWWUserOperation>(this);

@@ -467,7 +467,7 @@ public class PurchaseManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDe
         InitializeInventoryIfNeeded(
             delegate () {
                 // productIdList is non-null here because InitializeInventoryIfNeeded runs this
-                // only after the list request succeeds or was already started.
+                // only after the list request has succeeded.
                 RequestQueryInventory(productIdList.ToArray(),
             delegate (List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) {
                 foreach (GoogleSkuInfo info in skus) {
@@ -737,8 +737,8 @@ public class PurchaseManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDe
     /// </summary>
     private void RequestInitInventory(Action _whenSuccess, Action<WWW_ERROR_CODE> _whenFailed, Action whenIncompletePurchaseFound)
     {
-        // Both collections are created before the request returns. HasInventoryInitialized reports
-        // true from this point on, even though they are still empty or the request later fails.
+        // Both collections are created before the request returns; a failure drops them again, so
+        // HasInventoryInitialized reports false and the next call asks again.
         productIdList = new List<string>();
         productList = new Dictionary<string, PurchaseModel>();
 
@@ -757,6 +757,8 @@ public class PurchaseManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDe
 
 
         }, error => {
+            productIdList = null;
+            productList = null;
             if (_whenFailed != null) _whenFailed(error);
         }, null, true, false);    
     }

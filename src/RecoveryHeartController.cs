@@ -145,8 +145,7 @@ public class RecoveryHeartController : MonoBehaviour
 
     if (hideAnimationTimer < hideAnimationTime) {
 
-      // hideTimer1 and hideTimer2 start at 0 and 0.2 here, so after the first update neither is
-      // negative and this branch is not reached.
+      // A band holds while its timer is below 0: hideTimer2 starts 0.2 s behind hideTimer1.
       if (hideTimer1 < 0.0f) {
         alpha1 = 1.0f;
       }
@@ -224,9 +223,8 @@ public class RecoveryHeartController : MonoBehaviour
     
     hideAnimationTimer = 0.0f;
     hideTimer1         = 0.0f;
-    // Starting the second band 0.2 s ahead makes it fade out first, then the other band 0.2 s
-    // later.
-    hideTimer2         = hideDelayTime;
+    // The second band starts fading 0.2 s after the first.
+    hideTimer2         = -hideDelayTime;
     
     isHideAnimation = true;
   }

@@ -698,9 +698,8 @@ public class SoundManager : MonoBehaviour
 		float volumeTimer = 0;
 		while (volumeTimer < time)
 		{
-			// Both ends are already scaled by defaultVolume and are scaled again here, but the
-			// final line sets endVolume unscaled.
-			this.audio.volume = this.defaultVolume * Mathf.SmoothStep(startVolume, endVolume, volumeTimer/time);
+			// Both ends are already scaled by defaultVolume.
+			this.audio.volume = Mathf.SmoothStep(startVolume, endVolume, volumeTimer/time);
 			volumeTimer += Time.deltaTime;
 			yield return new WaitForEndOfFrame();
 		}

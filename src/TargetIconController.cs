@@ -87,8 +87,8 @@ public class TargetIconController : MonoBehaviour
             comboNumText.text = combo.ToString();
             comboNumText.Commit();
         }
-        // isCombo is not stored here, so a repeat call with isCombo true still redraws.
         this.combo = combo;
+        this.isCombo = isCombo;
     }
 
     void Awake()

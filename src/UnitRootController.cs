@@ -134,8 +134,7 @@ public class UnitRootController : GameMainSubController {
   #region ユニット配置
   /// <summary>
   /// Maps a 1-based position number to (col, row), row-major: 1..4 are col 0, 5..8 are col 1, and
-  /// so on; for example, 6 gives (1, 1). Entry 0 is a placeholder, which is why GetMiddleUnits
-  /// draws Random.Range(0, 16) and can land on (0, 0) through either entry 0 or entry 1.
+  /// so on; for example, 6 gives (1, 1). Entry 0 is a placeholder.
   /// </summary>
   private readonly GameUtility.Number2[] numberFromIndex = new GameUtility.Number2[] {
     GameUtility.Number2.zero, 
@@ -354,10 +353,9 @@ public class UnitRootController : GameMainSubController {
     //確実に生存しているキャラを上記概念から外れて存在させる
     while (notDeadList.Count > 0) {
       var aliveModel = notDeadList[0];
-      // Keeps redrawing cells across the whole board until a free one turns up. This never ends if
-      // no cell is free.
+      // Keeps redrawing cells 1..16 across the whole board until a free one turns up.
       while (true) {
-        int idx = Random.Range(0, GameUtility.FIELD_COL * GameUtility.FIELD_ROW);
+        int idx = Random.Range(1, GameUtility.FIELD_COL * GameUtility.FIELD_ROW + 1);
         GameUtility.Number2 n0 = this.numberFromIndex[idx];
         if (this.GetUnit(n0.col, n0.row) != null || models[n0.col, n0.row] != null) {
           continue;

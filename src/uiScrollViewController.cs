@@ -554,9 +554,9 @@ public class UIScrollViewController : UITouchController
     void InitializedScrollBar()
     {
         if(scrollBar != null){
-            // Integer division counts only full rows, so a partly filled last row adds no length
-            // here.
-            float length = isVflick ? cellSize.y * (cellArray.Count / cellNum) : cellSize.x * (cellArray.Count / cellNum);
+            // Rows are rounded up, as in GetContentsBottomPosition.
+            int rowNum = (cellArray.Count + cellNum - 1) / cellNum;
+            float length = isVflick ? cellSize.y * rowNum : cellSize.x * rowNum;
             scrollBar.Initialize(selectViewcollider.size,length,isVflick);
         }
     }

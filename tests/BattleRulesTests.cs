@@ -397,4 +397,23 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 		Assert.Equal(new[] { false, false, false, false, true, false }, ready);
 		Assert.Equal(0, u.SkillPoint);
 	}
+	/// <summary>A middle area places a living enemy whose drawn block is full in the one cell left free, (3,3).</summary>
+	[Fact]
+	public void MiddleAreaPlacesALivingEnemyInTheLastFreeCell()
+	{
+		var b = new BattleBoard();
+		for (int cell = 0; cell < 15; cell++) b.Player(Fire, cell / 4, cell % 4);
+		GameUnitModel[] enemies = GamePlayManager.Instance.Enemy.Units(0);
+		enemies[1].Dead = true;
+		try {
+			var placed = System.Threading.Tasks.Task.Run(() => Enumerable.Range(0, 8).Select(seed => {
+				UnityEngine.Random.seed = seed;
+				return ((GameUnitModel[,])BattleBoard.Call(b.Root, "GetMiddleUnits", false))[3, 3];
+			}).ToArray());
+			Assert.True(placed.Wait(10000), "the placement never ended");
+			Assert.All(placed.Result, m => Assert.Same(enemies[0], m));
+		} finally {
+			enemies[1].Dead = false;
+		}
+	}
 }

@@ -75,6 +75,18 @@ public class EnemyAITests : IClassFixture<BattleRulesTests.Floor>
 		Assert.Equal(move, Choose(b, type, false));
 	}
 
+	/// <summary>From (1,2) the enemy at (1,1) defeats two weak units, from (2,1) only the weak leader: the kill rule keeps the most.</summary>
+	[Fact]
+	public void KillRuleKeepsOnlyTheMovesThatDefeatTheMost()
+	{
+		var b = new BattleBoard();
+		b.Enemy(Imp, 1, 1);
+		b.Player(Pup, 1, 3).Model.Hp = 90;
+		b.Player(Pup, 0, 2).Model.Hp = 90;
+		b.Player(Pup, 3, 1, leader: true).Model.Hp = 90;
+		Assert.Equal("1>1,2", Choose(b, AI_TYPE.Leader, false));
+	}
+
 	[Fact]
 	public void OutOfReachNormalClosesInAndLargeFallsBackToARandomMove()
 	{

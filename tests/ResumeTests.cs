@@ -36,7 +36,17 @@ public class ResumeTests
 		Play.AddUnitCoin(30);
 		GameUnitModel leader = Play.Player.Units(0)[0];
 		leader.Hp -= 50;
+		leader.StatusCnt[0] = 2;
+		var item = new GameObject("item");
+		item.SetActive(false);
+		leader.FieldItem = item.AddComponent<FieldItemUnitController>();
+		BattleBoard.Set(leader.FieldItem, "model", new FieldItemMasterModel { id = 1, term = 3 });
 		DungeonTests.InPlay();
+		leader.FieldItem = null;   // the item used up by the next turn's snapshot
+		DungeonTests.InPlay();
+		// After the snapshot: a pawn picked up and the buff run on; neither is saved.
+		Play.AddPawn(2);
+		leader.StatusCnt[0] = 1;
 		CutOff();
 
 		Restart();
@@ -47,6 +57,7 @@ public class ResumeTests
 		Assert.Equal((1, 30), (Play.AreaIndex, Play.TotalCoin));
 		GameUnitModel resumed = Play.Player.Units(0)[0];
 		Assert.Equal((leader.Uid, leader.Hp, true), (resumed.Uid, resumed.Hp, resumed.Leader));
+		Assert.Equal((0, 2, 0), (Play.TotalPawn.Count, resumed.StatusCnt[0], resumed.resumeFieldItemId));
 		Assert.Equal(enemies, Play.Enemy.Units(1).Select(e => e.Id));
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
 	}
