@@ -35,14 +35,28 @@ namespace UnityEngine
 			RefreshActive();
 		}
 
-		// Announces a change of activeInHierarchy to the components (Awake, OnEnable, OnDisable) and the children.
+		// Marks the whole subtree with its new activeInHierarchy first, as the engine does, then announces
+		// the change to the components (Awake, OnEnable, OnDisable), parents before children.
 		internal void RefreshActive()
+		{
+			var changed = new List<GameObject>();
+			MarkActive(changed);
+			foreach (GameObject go in changed) go.Announce(go.activeCache);
+		}
+
+		void MarkActive(List<GameObject> changed)
 		{
 			if (destroyed) return;
 			Transform p = transformField.parentField;
 			bool now = activeSelfField && (p == null || p.gameObject.activeCache);
 			if (now == activeCache) return;
 			activeCache = now;
+			changed.Add(this);
+			foreach (Transform child in transformField.children) child.gameObject.MarkActive(changed);
+		}
+
+		void Announce(bool now)
+		{
 			foreach (Component c in components.ToArray()) {
 				var mb = c as MonoBehaviour;
 				if (mb == null || mb.destroyed || activeCache != now) continue;
@@ -54,7 +68,6 @@ namespace UnityEngine
 					Engine.StopCoroutines(mb, null);
 				}
 			}
-			foreach (Transform child in transformField.children.ToArray()) child.gameObject.RefreshActive();
 		}
 
 		internal Component CreateComponent(Type type)
