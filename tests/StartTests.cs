@@ -15,7 +15,7 @@ public class StartTests
 		try
 		{
 			World.Boot();
-			// The title's contents prefab is an engine asset that is not shipped: the scene stops there.
+			// The title's background prefab, the first it needs, is not shipped: the scene stops there.
 			World.Wait(() => log.ToString().Contains("TitleSceneController.CreateScene"));
 		}
 		finally
