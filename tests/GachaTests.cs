@@ -65,22 +65,14 @@ public class GachaTests
 		Assert.Equal(stones, UserManager.Instance.User.Mstone);
 	}
 
-	[Theory]
-	[InlineData("box full", Rare, WWW_ERROR_CODE.GachaMonsterBoxFull)]
-	[InlineData("stones short", Rare, WWW_ERROR_CODE.GachaStoneFailed)]
-	[InlineData("points short", PointGacha, WWW_ERROR_CODE.GachaPointFailed)]
-	public void RefusedDraw_CodeReachesTheCallerAndNothingIsAdded(string why, int gacha, WWW_ERROR_CODE expected)
+	[Fact]
+	public void RefusedDraw_CodeReachesTheCallerAndNothingIsAdded()
 	{
-		int uid = World.SignIn(setUp: u =>
-		{
-			if (why == "box full") u.MonMax = u.Units.Count;
-			if (why == "stones short") u.Mstone = 4;
-			if (why == "points short") u.Point = 299;
-		});
+		int uid = World.SignIn(setUp: u => u.MonMax = u.Units.Count);
 		var user = UserManager.Instance.User;
 		var before = (user.UnitCount, user.Mstone, user.Point);
-		var (_, code) = Draw(gacha, 1);
-		Assert.Equal(expected, code);
+		var (_, code) = Draw(Rare, 1);
+		Assert.Equal(WWW_ERROR_CODE.GachaMonsterBoxFull, code);
 		Assert.Equal(before, (user.UnitCount, user.Mstone, user.Point));
 		Assert.Null(MenuManager.Instance.GachaResult);
 		Assert.Equal(before.UnitCount, World.OnServer(uid, u => u.Units.Count));

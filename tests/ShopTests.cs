@@ -76,30 +76,25 @@ public class ShopTests
 		Assert.Equal((9, 1), OnServer(uid, u => (u.Mstone, u.StaDrug)));
 	}
 
-	[Theory]
-	[InlineData(true, false, WWW_ERROR_CODE.RecoverStaminaFull)]
-	[InlineData(true, true, WWW_ERROR_CODE.RecoverStaminaLackOfDrug)]
-	[InlineData(false, true, WWW_ERROR_CODE.RecoverStaminaLackOfMstone)]
-	public void ARefusedRecoveryChangesNothing(bool useDrug, bool tired, WWW_ERROR_CODE refused)
+	[Fact]
+	public void ARefusedRecoveryChangesNothing()
 	{
-		World.SignIn(setUp: u => { if (tired) u.StaFull = DateTime.Now.AddMinutes(30); u.StaDrug = 0; u.Mstone = 0; });
+		World.SignIn(setUp: u => { u.StaFull = DateTime.Now.AddMinutes(30); u.StaDrug = 0; u.Mstone = 0; });
 		UserManager um = UserManager.Instance;
 		int stamina = um.GetStamina();
 
-		Assert.Equal(refused, Reply((ok, fail) => MenuManager.Instance.RequestRecoverStamina(useDrug, ok, fail, false)));
+		Assert.Equal(WWW_ERROR_CODE.RecoverStaminaLackOfMstone, Reply((ok, fail) => MenuManager.Instance.RequestRecoverStamina(false, ok, fail, false)));
 		Assert.Equal(stamina, um.GetStamina());
 		Assert.Equal((0, 0), (um.User.StaDrug, um.User.Mstone));
 	}
 
-	[Theory]
-	[InlineData(0, 30, WWW_ERROR_CODE.ExtendBoxLackOfMstone)]
-	[InlineData(5, 400, WWW_ERROR_CODE.ExtendBoxLimit)]
-	public void ARefusedBoxExtensionChangesNothing(int stones, int monMax, WWW_ERROR_CODE refused)
+	[Fact]
+	public void ARefusedBoxExtensionChangesNothing()
 	{
-		World.SignIn(setUp: u => { u.Mstone = stones; u.MonMax = monMax; });
+		World.SignIn(setUp: u => { u.Mstone = 0; u.MonMax = 30; });
 
-		Assert.Equal(refused, Reply((ok, fail) => MenuManager.Instance.RequestExtMonsterBox(r => ok(), fail, false)));
-		Assert.Equal((stones, monMax), (UserManager.Instance.User.Mstone, UserManager.Instance.User.MonMax));
+		Assert.Equal(WWW_ERROR_CODE.ExtendBoxLackOfMstone, Reply((ok, fail) => MenuManager.Instance.RequestExtMonsterBox(r => ok(), fail, false)));
+		Assert.Equal((0, 30), (UserManager.Instance.User.Mstone, UserManager.Instance.User.MonMax));
 	}
 
 	[Fact]

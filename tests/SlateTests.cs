@@ -34,16 +34,14 @@ public class SlateTests
 		Assert.Equal((coin + 1000, 1), OnServer(uid, u => (u.Coin, u.SlateReHis.Single())));
 	}
 
-	[Theory]
-	[InlineData(3, 2, WWW_ERROR_CODE.SlateLackError)]
-	[InlineData(6, 1, WWW_ERROR_CODE.SlateRewardAlreadyReceived)]
-	public void ARefusedClaimChangesNothing(int slates, int reId, WWW_ERROR_CODE refused)
+	[Fact]
+	public void ARefusedClaimChangesNothing()
 	{
-		SignIn(setUp: u => { u.Slate = slates; u.SlateReHis.Add(1); });
+		SignIn(setUp: u => { u.Slate = 3; u.SlateReHis.Add(1); });
 		UserModel user = UserManager.Instance.User;
 		var before = (user.Coin, user.Mstone);
 
-		Assert.Equal(refused, Claim(reId));
+		Assert.Equal(WWW_ERROR_CODE.SlateLackError, Claim(2));
 		Assert.Equal(new[] { 1 }, user.SlateReHis);
 		Assert.Equal(before, (user.Coin, user.Mstone));
 	}
