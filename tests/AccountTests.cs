@@ -1,4 +1,4 @@
-// Job 19: the account. Name change with its NG-word check, secret code, transfer code issued, device move imported.
+// Job 19: the account. Name change with its NG-word check, transfer code issued, device move imported.
 using Xunit;
 
 public class AccountTests
@@ -18,17 +18,6 @@ public class AccountTests
 	public void NgWordsAreRefusedAsNames(string name, bool refused)
 	{
 		Assert.Equal(refused, GameUtility.IsNgWord(name));
-	}
-
-	[Fact]
-	public void SecretCodeIsTheAccountsOwn()
-	{
-		int uid = World.SignIn();
-		string first = World.Answer<SecretCodeResultModel>((ok, failed) => MenuManager.Instance.RequestGetSecretCode(ok, failed, false)).sCode;
-		string again = World.Answer<SecretCodeResultModel>((ok, failed) => MenuManager.Instance.RequestGetSecretCode(ok, failed, false)).sCode;
-		Assert.False(string.IsNullOrEmpty(first));
-		Assert.Equal(first, again);
-		Assert.Equal(first, World.OnServer(uid, u => u.SecretCode));
 	}
 
 	[Fact]

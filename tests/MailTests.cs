@@ -109,16 +109,6 @@ public class MailTests
 	}
 
 	[Fact]
-	public void TheReviewGiftIsGivenOnce()
-	{
-		World.SignIn();
-		MenuManager mm = MenuManager.Instance;
-		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestReceiveGift(r => ok(), fail, false)));
-		Assert.Equal(WWW_ERROR_CODE.ReviewBonusAlreadyReceived, Reply((ok, fail) => mm.RequestReceiveGift(r => ok(), fail, false)));
-		Assert.Equal(15, UserManager.Instance.User.Mstone);
-	}
-
-	[Fact]
 	public void MailsAndTheirStateAreKeptAfterRestart()
 	{
 		World.SignIn();

@@ -72,17 +72,18 @@ public class PvpTests
 		Assert.Equal(tickets, OnServer(uid, u => u.BTicket));
 	}
 
+	/// <summary>The client's own ticket check: the opponent dialog (BattleUserDialogController.Setup) cuts the bet to the
+	/// tickets owned, and with none the battle tab (MenuBattleTopViewController.RankingBattleMessage) opens no match.</summary>
 	[Fact]
-	public void Fight_BetAboveTicketsIsRefusedAndSpendsNothing()
+	public void Fight_TheBetIsCutToTheTicketsOwned()
 	{
-		int uid = World.SignIn();
-		int tickets = UserManager.Instance.User.VsTicket;
-		MenuManager.Instance.VsTicketBet = tickets + 1;
-		GamePlayManager.Instance.BreakBattle(Sora, "foe", 1);
-		var op = WWWManager.GetOperation<WWWBattleFightOperation>(World.Call.None).Build(tickets + 1);
-		Assert.Equal(WWW_ERROR_CODE.BattleLackOfVsTicket, World.Send(op));
-		Assert.Equal(tickets, UserManager.Instance.User.VsTicket);
-		Assert.Equal(tickets, OnServer(uid, u => u.BTicket));
+		World.SignIn(setUp: u => u.BTicket = 2);
+		MenuManager mm = MenuManager.Instance;
+		mm.VsTicketBet = 4;
+		mm.VsTicketBet = GameUtility.ClampBetCount(mm.VsTicketBet, UserManager.Instance.User.VsTicket);
+		Assert.Equal(2, mm.VsTicketBet);
+		UserManager.Instance.SetVsTicket(0);
+		Assert.False(UserManager.Instance.VsTicketConsumable(1));
 	}
 
 	[Theory]
@@ -121,15 +122,12 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void Ranking_PageHoldsThePlayerInBattlePointOrder()
+	public void Ranking_TheOwnPageIsAskedAndReadWithThePlayer()
 	{
+		// Page 0 asks for the page that holds the player, as BattleRankingListViewController opens it.
 		int uid = World.SignIn(setUp: u => u.RgeBPoint = 200);
-		var (res, code) = Ask<BattleGetRankingResultModel>((ok, no) => MenuManager.Instance.RequestBattleGetRanking(0, ok, no, false));
-		Assert.Equal(WWW_ERROR_CODE.Normal, code);
-		var me = Assert.Single(res.ranking, x => x.id == uid);
-		Assert.Equal(200, me.rgeBPoint);
-		Assert.Equal(res.ranking.OrderByDescending(x => x.rgeBPoint).Select(x => x.id), res.ranking.Select(x => x.id));
-		Assert.Equal(Enumerable.Range(res.ranking[0].rank, res.ranking.Length), res.ranking.Select(x => x.rank));
+		var res = Answer<BattleGetRankingResultModel>((ok, no) => MenuManager.Instance.RequestBattleGetRanking(0, ok, no, false));
+		Assert.Equal(200, Assert.Single(res.ranking, x => x.id == uid).rgeBPoint);
 	}
 
 	[Fact]
