@@ -45,22 +45,20 @@ public class TutorialTests
 	}
 
 	/// <summary>A returning player's login sets the tutorial step the server keeps; TitleController.LoginComplite sends
-	/// the player to the tutorial scene until the first dungeon is done, and to the menu from DeckEditStart on.</summary>
-	[Theory]
-	[InlineData(300, GameUtility.TutorialState.BreakDungeon1, false)]
-	[InlineData(400, GameUtility.TutorialState.DeckEditStart, true)]
-	public void LoginTakesUpTutorialWhereServerLeftIt(int serverStep, GameUtility.TutorialState state, bool toMenu)
+	/// the player to the menu from DeckEditStart on (back to the tutorial scene before it: TitleTests).</summary>
+	[Fact]
+	public void LoginTakesUpTutorialWhereServerLeftIt()
 	{
 		World.Boot();
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
 		int uid = WWWManager.Instance.Uid;
-		World.OnServer(uid, u => u.Tutorial = serverStep);
+		World.OnServer(uid, u => u.Tutorial = 400);
 
 		World.Boot(keepSave: true);
 		Assert.Equal(uid, SaveManager.Instance.LoadUid());
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
 		Assert.Equal(uid, WWWManager.Instance.Uid);
-		Assert.Equal(state, GameManager.Instance.GetTutorialState());
-		Assert.Equal(toMenu, GameManager.Instance.IsFinishTutorial(GameUtility.TutorialState.DeckEditStart));
+		Assert.Equal(GameUtility.TutorialState.DeckEditStart, GameManager.Instance.GetTutorialState());
+		Assert.True(GameManager.Instance.IsFinishTutorial(GameUtility.TutorialState.DeckEditStart));
 	}
 }
