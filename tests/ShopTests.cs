@@ -133,4 +133,47 @@ public class ShopTests
 			World.Tick(2);
 		}
 	}
+
+	/// <summary>A purchase that the test's own call pays, with a receipt the server accepts.</summary>
+	static Purchase PaidPurchase(string product)
+	{
+		GoogleIAB.TestPurchaseResult = new GooglePurchase { originalJson = "{\"productId\":\"" + product + "\",\"orderId\":\"paid-1\"}", signature = "paid" };
+		World.Server.VerifyReceipt = (data, signature) => signature == "paid";
+		try
+		{
+			return new Purchase(product);
+		}
+		finally
+		{
+			World.Server.VerifyReceipt = null;
+			GoogleIAB.TestPurchaseResult = null;
+			GoogleIAB.consumeProduct(product);
+			World.Tick(2);
+		}
+	}
+
+	/// <summary>
+	/// The continue purchase of a player without stones, as PurchaseHelper.StartRetryPurchase runs it
+	/// past its dialogs (prefabs): the retry product is valid, the list of the player's age band marks
+	/// what would pass its monthly limit (under 16: 5000 yen, 4800 paid), and the paid stone continues.
+	/// </summary>
+	[Fact]
+	public void TheContinueBuysItsStoneWithinTheMonthlyLimitOfAnUnder16Player()
+	{
+		World.SignIn(setUp: u => { u.Mstone = 0; u.Paid.Add((DateTime.Now, 4800)); });
+		PurchaseManager pm = PurchaseManager.Instance;
+		DungeonTests.Break(1000001, 2000001);
+		DungeonTests.InPlay();
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => pm.InitializeInventoryIfNeeded(ok, fail)));
+		Assert.True(pm.IsProductValid(GameUtility.RETRY_PRODUCT_ID));
+		Func<PurchaseModel[]> list = () => Answer<PurchaseGetListResultModel>((ok, fail) =>
+			pm.RequestPurchaseGetList(GameUtility.AgeType.Under16, ok, fail, null, true, false)).purchases;
+		Assert.Equal(new[] { (GameUtility.RETRY_PRODUCT_ID, true), ("stone_006", false), ("stone_012", false) }, Array.ConvertAll(list(), p => (p.key, p.CanMakePurchase)));
+
+		Assert.Equal(1, PaidPurchase(GameUtility.RETRY_PRODUCT_ID).Paid.mstone);
+		Assert.Equal(1, UserManager.Instance.MStone);
+		Assert.False(list()[0].CanMakePurchase);
+		Assert.Equal(WWW_ERROR_CODE.Normal, Run(d => GamePlayManager.Instance.StartContinue(d)));
+	}
 }

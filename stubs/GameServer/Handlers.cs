@@ -164,7 +164,16 @@ public sealed partial class GameServer
 		}, false);
 
 		// ---- shop ----
-		On("getPurchaseList", r => new JsonObject { ["purchases"] = A("purchases").DeepClone() });
+		On("getPurchaseList", r => {
+			// The path ends with the monthly limit of the player's age band (0 for none): a product that would take
+			// what the user paid this month past it is not purchasable (status 0).
+			var now = DateTime.Now;
+			int limit = int.TryParse(r.X(1), out var l) ? l : 0;
+			int paid = r.U.Paid.Where(p => p.At.Year == now.Year && p.At.Month == now.Month).Sum(p => p.Yen);
+			var list = A("purchases").DeepClone().AsArray();
+			foreach (var p in list) if (limit > 0 && paid + I(p, "price") > limit) p["status"] = 0;
+			return new JsonObject { ["purchases"] = list };
+		});
 		On("adrPurchaseMstone", Purchase);
 		On("iosPurchaseMstone", Purchase);
 
@@ -470,6 +479,7 @@ public sealed partial class GameServer
 		string order = (string)receipt["orderId"] ?? signed;
 		if (!r.U.Orders.Add(order)) throw new ApiError(Err.PurchaseAlreadyDone);
 		r.U.Mstone += I(product, "mstone");
+		r.U.Paid.Add((DateTime.Now, I(product, "price")));
 		var bonus = product["bonus"];
 		bool bFlg = bonus != null && string.CompareOrdinal(Date(DateTime.Now), (string)bonus["endAt"]) < 0;
 		if (bFlg) PostMail(r.U, 5, I(bonus, "bId"), I(bonus, "prm"), "", "");

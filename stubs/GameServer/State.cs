@@ -73,6 +73,8 @@ public sealed class User
 	public int GuildSt;
 	public string SecretCode, MdCode, MdData, MdHash;
 	public HashSet<string> Orders = new();
+	/// <summary>The stone purchases paid: when, and the price in yen.</summary>
+	public List<(DateTime At, int Yen)> Paid = new();
 
 	public Unit GetUnit(int muid) => Units.FirstOrDefault(x => x.Muid == muid);
 }
