@@ -176,4 +176,21 @@ public class ShopTests
 		Assert.False(list()[0].CanMakePurchase);
 		Assert.Equal(WWW_ERROR_CODE.Normal, Run(d => GamePlayManager.Instance.StartContinue(d)));
 	}
+
+	[Fact]
+	public void APaidBonusPackSendsItsBonusAsAPurchaseBonusMail()
+	{
+		World.SignIn();
+		Assert.True(PaidPurchase("stone_012").Paid.HasBonus);
+
+		MenuManager mm = MenuManager.Instance;
+		mm.OnInitialize();
+		bool done = false;
+		mm.CheckMail(() => done = true, false);
+		World.Wait(() => done);
+		// The mail with the bonus (the unit 3000011) is read as a purchase bonus.
+		var bonus = new List<int>();
+		foreach (MailModel m in mm.Mails.Values) if (m.mail.bonusId == 3000011 && m.mail.cnt == 1) bonus.Add(m.mail.type);
+		Assert.Equal(new[] { (int)GameUtility.MailType.PurchaseBonus }, bonus);
+	}
 }

@@ -468,7 +468,7 @@ public sealed partial class GameServer
 
 	/// <summary>A stone purchase: refused as an invalid receipt unless <see cref="VerifyReceipt"/> accepts it;
 	/// then the product named by signed_data's productId gives its stones once per orderId, and its bonus,
-	/// until the bonus ends, by mail (type 5).</summary>
+	/// until the bonus ends, by mail (type 6, a purchase bonus: the client gives it its title and text).</summary>
 	JsonNode Purchase(Req r)
 	{
 		string signed = r.S("signed_data");
@@ -482,7 +482,7 @@ public sealed partial class GameServer
 		r.U.Paid.Add((DateTime.Now, I(product, "price")));
 		var bonus = product["bonus"];
 		bool bFlg = bonus != null && string.CompareOrdinal(Date(DateTime.Now), (string)bonus["endAt"]) < 0;
-		if (bFlg) PostMail(r.U, 5, I(bonus, "bId"), I(bonus, "prm"), "", "");
+		if (bFlg) PostMail(r.U, 6, I(bonus, "bId"), I(bonus, "prm"), "", "");
 		return new JsonObject { ["mstone"] = r.U.Mstone, ["bFlg"] = bFlg ? 1 : 0 };
 	}
 
