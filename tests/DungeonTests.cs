@@ -102,17 +102,20 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void QuitEndsTheRunWithoutClearingTheFloor()
+	public void QuitEndsTheRunWithoutClearingTheFloorAndKeepsTheEnemiesMet()
 	{
-		World.SignIn();
-		Break(1000001, 2000001);
+		World.SignIn(setUp: u => u.Dungeons[1000001][2000002] = new FloorState());
+		Break(1000001, 2000002);
 		InPlay();
 
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.QuitRequest(d)));
 
 		World.LoadUser();
 		Assert.Equal("", Um.DHash);
-		Assert.False(Um.GetDungeon(1000001).GetFloor(2000001).Cleared);
+		Assert.False(Um.GetDungeon(1000001).GetFloor(2000002).Cleared);
+		// Quit in the first area: its enemies stay in the album, not the second area's.
+		Assert.Equal(new[] { GameUtility.BookStatus.Checked, GameUtility.BookStatus.Checked, GameUtility.BookStatus.None },
+			new[] { 3000006, 3000009, 3000007 }.Select(Um.GetBookStatus));
 	}
 
 	[Fact]

@@ -99,6 +99,9 @@ public sealed partial class GameServer
 		});
 		On("quitDungeon", r => {
 			if (r.U.Run == null || r.U.Run.Hash != r.S("hash")) throw new ApiError(Err.DungeonEscapeFailure);
+			// area is the one the player quit or fell in (1, 2, …): the enemies of the areas up to it enter the book as Checked (1).
+			foreach (var e in floorM[r.U.Run.Floor].Floor["areas"].AsArray().Take(r.I("area")).SelectMany(a => a["units"].AsArray()))
+				if (unitM.ContainsKey(I(e, "id"))) r.U.Books.TryAdd(I(e, "id"), 1);
 			r.U.Run = null;
 			r.U.ContHash = null;
 			return null;
