@@ -209,4 +209,22 @@ public class DungeonTests
 		Assert.Equal((lv, exp + 10, nowLvExp, nextLvExp), (Um.User.Lv, Um.User.Exp, Um.User.NowLvExp, Um.User.NextLvExp));
 		Assert.Equal((staMax, full), (Um.GetStaminaMax(), Um.IsStaminaMax()));
 	}
+
+	/// <summary>Every fifth clear in the battle period starts the BP fever (30 minutes, the server's table):
+	/// SaveResult sets its end, and the game scene shows it (HasBpFeverStarted).</summary>
+	[Fact]
+	public void TheFifthClearInTheBattlePeriodStartsTheBpFever()
+	{
+		World.SignIn(setUp: u => u.Clears = 4);
+		Assert.True(Um.IsBattlePeriod());
+		Break(1000001, 2000001);
+		InPlay();
+
+		Clear();
+
+		Assert.True(Play.HasBpFeverStarted());
+		Assert.True(GameManager.Instance.IsBpFever);
+		// The server's dates are in whole seconds.
+		Assert.InRange(GameManager.Instance.GetBpFeverTimeLeft().TotalSeconds, 30 * 60 - 2, 30 * 60 + 2);
+	}
 }

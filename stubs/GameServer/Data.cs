@@ -176,7 +176,7 @@ public sealed partial class GameServer
 	static JsonArray UnitsJ(IEnumerable<Unit> xs) => Arr(xs.Select(x => (JsonNode)UnitJ(x)));
 
 	/// <summary>The player's battle period (rewardRge): it runs from yesterday for 30 days.</summary>
-	static JsonObject Period() => new() { ["beginAt"] = Date(DateTime.Today.AddDays(-1)), ["endAt"] = Date(DateTime.Today.AddDays(30)) };
+	static (DateTime Begin, DateTime End) Period() => (DateTime.Today.AddDays(-1), DateTime.Today.AddDays(30));
 
 	/// <summary>The LoadUserModel of getUserData.</summary>
 	JsonObject UserData(User u)
@@ -190,7 +190,7 @@ public sealed partial class GameServer
 			["name"] = u.Name, ["lv"] = u.Lv, ["exp"] = u.Exp, ["attr"] = u.Attr, ["costMax"] = CostMax(u.Lv), ["staMax"] = StaMax(u.Lv),
 			["staRecTime"] = u.StaFull > now ? Date(u.StaFull) : "", ["staDrug"] = u.StaDrug, ["coin"] = u.Coin, ["point"] = u.Point,
 			["mstone"] = u.Mstone, ["reviews"] = u.Reviews, ["slate"] = u.Slate, ["bTicket"] = u.BTicket, ["bDeck"] = Arr(u.Deck),
-			["nowLvExp"] = PlayerLvExp(u.Lv), ["nextLvExp"] = PlayerLvExp(u.Lv + 1), ["rewardRge"] = Period(),
+			["nowLvExp"] = PlayerLvExp(u.Lv), ["nextLvExp"] = PlayerLvExp(u.Lv + 1), ["rewardRge"] = new JsonObject { ["beginAt"] = Date(Period().Begin), ["endAt"] = Date(Period().End) },
 			["slateReHis"] = Arr(u.SlateReHis), ["synBonuses"] = new JsonArray(),
 			["lmsg"] = News, ["nLmsg"] = "", ["nLmsgDate"] = "", ["imsg"] = new JsonArray(), ["gmsg"] = "", ["nGmsg"] = "", ["nGmsgDate"] = "",
 			["emsg"] = "", ["emsgBegin"] = "", ["emsgEnd"] = "",

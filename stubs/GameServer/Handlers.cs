@@ -401,11 +401,16 @@ public sealed partial class GameServer
 		SaveDeck(u, r.Ints("deck"));
 		Tutorial(r);
 		int gainLv = u.Lv - oldLv;
+		// Every bpFeverClears-th clear in the battle period starts the BP fever for bpFeverMinutes, to the period's end at most.
+		var (begin, end) = Period();
+		var now = DateTime.Now;
+		bool fever = ++u.Clears % Rule("bpFeverClears") == 0 && begin <= now && now < end;
+		var feverEnd = new[] { now.AddMinutes(Rule("bpFeverMinutes")), end }.Min();
 		var bonuses = gainLv == 0 ? new JsonArray() : new JsonArray(
 			new JsonObject { ["bonusId"] = 6001, ["cnt"] = StaMax(u.Lv) - StaMax(oldLv) },
 			new JsonObject { ["bonusId"] = 6002, ["cnt"] = CostMax(u.Lv) - CostMax(oldLv) });
 		return new JsonObject {
-			["bpBonusFlg"] = 0, ["bpBonusEnd"] = "", ["gainLv"] = gainLv, ["bonuses"] = bonuses, ["gainExp"] = gainExp, ["gainCoin"] = gainCoin,
+			["bpBonusFlg"] = fever ? 1 : 0, ["bpBonusEnd"] = fever ? Date(feverEnd) : "", ["gainLv"] = gainLv, ["bonuses"] = bonuses, ["gainExp"] = gainExp, ["gainCoin"] = gainCoin,
 			["gainSlate"] = gainSlate, ["gainMstone"] = gainMstone, ["gainBTicket"] = 0, ["lv"] = u.Lv, ["exp"] = u.Exp, ["coin"] = u.Coin,
 			["slate"] = u.Slate, ["mstone"] = u.Mstone, ["bTicket"] = u.BTicket, ["staMax"] = StaMax(u.Lv), ["costMax"] = CostMax(u.Lv),
 			["upExp"] = Arr(Enumerable.Range(oldLv, gainLv + 2).Select(PlayerLvExp)), ["nDungId"] = nDung, ["nFid"] = nFid, ["units"] = UnitsJ(units) };

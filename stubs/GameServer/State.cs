@@ -52,6 +52,8 @@ public sealed class User
 	/// <summary>GameUtility.TutorialState: 0 at the start, the last step reported, -1 when finished.</summary>
 	public int Tutorial;
 	public int Lv = 1, Exp, Point, Mstone, Reviews, Slate, BTicket, StaDrug, MonMax, NextMuid = 1, LgCnt;
+	/// <summary>The floors cleared, each clear counted.</summary>
+	public int Clears;
 	public long Coin;
 	/// <summary>When stamina is full again (6 minutes a point).</summary>
 	public DateTime StaFull, AccessedAt, LastLogin;
