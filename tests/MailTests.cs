@@ -148,4 +148,27 @@ public class MailTests
 		Assert.Equal(Enumerable.Range(900001, 100), mm.Mails.Keys.OrderBy(x => x));
 		Assert.Equal(Enumerable.Range(900001, 100), SaveManager.Instance.LoadMailIndex().OrderBy(x => x));
 	}
+
+	/// <summary>
+	/// A new player's first logins are the welcome bonus's days (CheckLoginBonus opens its dialog on LgwCnt,
+	/// which shows LgwItems); the fifth is also a total-login day (CheckTotalLoginBonus shows LgItems from the
+	/// one reached). Each bonus arrives by mail.
+	/// </summary>
+	[Fact]
+	public void ANewPlayerGetsTheWelcomeBonusAndTheTotalLoginBonusOnItsDay()
+	{
+		int uid = World.SignIn();
+		UserModel user = UserManager.Instance.User;
+		Assert.Equal((1, 7, 0), (user.LgwCnt, user.LgwItems.Length, user.LgItems.Length));
+		Assert.Contains(CheckMail().Mails.Values, m => m.mail.type == 7 && m.mail.bonusId == user.LgwItems[0].bonusType && m.mail.cnt == user.LgwItems[0].cnt);
+
+		OnServer(uid, u => { u.LgCnt = 4; u.LastLogin = u.LastLogin.AddDays(-1); });
+		World.Boot(keepSave: true);
+		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
+		World.LoadUser();
+		user = UserManager.Instance.User;
+		Assert.Equal((5, 5), (user.LgCnt, user.LgwCnt));
+		Assert.Equal(new[] { 5, 10 }, user.LgItems.Select(x => x.days));
+		Assert.Contains(CheckMail().Mails.Values, m => m.mail.type == 7 && m.mail.bonusId == user.LgItems[0].bonusType1 && m.mail.cnt == user.LgItems[0].cnt1);
+	}
 }

@@ -42,6 +42,7 @@ public sealed partial class GameServer
 		foreach (string kind in new[] { "battleRewards", "classRewards", "guildRewards" })
 			foreach (JsonObject r in A(kind)) Fill(r, "reward", 0);
 		foreach (JsonObject l in A("loginItems")) Fill(l, "loginItem", 0);
+		foreach (JsonObject l in A("totalLoginItems")) Fill(l, "loginItem", 0);
 		foreach (JsonObject g in A("gachas")) gachaM[I(g, "id")] = g;
 		foreach (string kind in dungeonKinds) {
 			n = 0;
@@ -131,6 +132,12 @@ public sealed partial class GameServer
 	/// <summary>The daily login bonus of a login count (1, 2, …): the login items in turn.</summary>
 	JsonNode LoginItem(int cnt) => A("loginItems")[(cnt - 1) % A("loginItems").Count];
 
+	/// <summary>The welcome bonus day of a login count: the count while a welcome item has that day, else 0.</summary>
+	int WelcomeDay(int cnt) => A("welcomeItems").Any(x => I(x, "days") == cnt) ? cnt : 0;
+
+	/// <summary>On a total-login day (a login count that a total-login item has), that item and the next; else none.</summary>
+	JsonArray TotalLoginItems(int cnt) => Arr(A("totalLoginItems").SkipWhile(x => I(x, "days") != cnt).Take(2).Select(x => x.DeepClone()));
+
 	Mail PostMail(User u, int type, int bonusId, int cnt, string title, string msg, int sUid = 0)
 	{
 		var m = new Mail { Id = nextMail++, Type = type, BonusId = bonusId, Cnt = cnt, Title = title ?? "", Msg = msg ?? "", SUid = sUid, CreatedAt = DateTime.Now };
@@ -195,10 +202,11 @@ public sealed partial class GameServer
 			["lmsg"] = News, ["nLmsg"] = "", ["nLmsgDate"] = "", ["imsg"] = new JsonArray(), ["gmsg"] = "", ["nGmsg"] = "", ["nGmsgDate"] = "",
 			["emsg"] = "", ["emsgBegin"] = "", ["emsgEnd"] = "",
 			["fGacha"] = new JsonObject { ["id"] = 12131024, ["bonuses"] = new JsonArray() }, ["rGacha"] = Bonuses(), ["rEGacha"] = Bonuses(), ["eGacha"] = null,
-			// The login items are the daily bonus in turn (lgcItems: today's and the next); there is no total-login bonus.
-			["lgwCnt"] = 0, ["lgwItems"] = new JsonArray(), ["lgcCnt"] = u.LgCnt,
+			// The login items are the daily bonus in turn (lgcItems: today's and the next); in the first logins the welcome
+			// items (lgwCnt: the day), and on a total-login day its item and the next (lgItems).
+			["lgwCnt"] = WelcomeDay(u.LgCnt), ["lgwItems"] = A("welcomeItems").DeepClone(), ["lgcCnt"] = u.LgCnt,
 			["lgcItems"] = u.LgCnt == 0 ? new JsonArray() : new JsonArray(LoginItem(u.LgCnt).DeepClone(), LoginItem(u.LgCnt + 1).DeepClone()),
-			["lgCnt"] = u.LgCnt, ["lgItems"] = new JsonArray(),
+			["lgCnt"] = u.LgCnt, ["lgItems"] = TotalLoginItems(u.LgCnt),
 			["ver"] = A("ver").DeepClone(),
 			["books"] = Arr(u.Books.Select(b => (JsonNode)new JsonObject { ["mid"] = b.Key, ["status"] = b.Value })),
 			["units"] = UnitsJ(u.Units), ["monMax"] = u.MonMax,

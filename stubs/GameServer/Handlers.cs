@@ -194,6 +194,9 @@ public sealed partial class GameServer
 			// A new day: the login count goes up and that day's login bonus arrives by mail (type 7).
 			u.LgCnt++;
 			u.DailyBPoint = 0;
+			// So do the day's welcome bonus in the first logins, and the total-login bonus on its day.
+			foreach (var w in A("welcomeItems").Where(x => I(x, "days") == u.LgCnt)) PostMail(u, 7, I(w, "bonusType"), I(w, "cnt"), "", "");
+			foreach (var t in A("totalLoginItems").Where(x => I(x, "days") == u.LgCnt)) PostMail(u, 7, I(t, "bonusType1"), I(t, "cnt1"), "", "");
 			var item = LoginItem(u.LgCnt);
 			PostMail(u, 7, I(item, "bonusType1"), I(item, "cnt1"), "", "");
 			u.LastLogin = now;
