@@ -102,17 +102,20 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void QuitEndsTheRunWithoutClearingTheFloor()
+	public void QuitEndsTheRunWithoutClearingTheFloorAndKeepsTheEnemiesMet()
 	{
-		World.SignIn();
-		Break(1000001, 2000001);
+		World.SignIn(setUp: u => u.Dungeons[1000001][2000002] = new FloorState());
+		Break(1000001, 2000002);
 		InPlay();
 
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.QuitRequest(d)));
 
 		World.LoadUser();
 		Assert.Equal("", Um.DHash);
-		Assert.False(Um.GetDungeon(1000001).GetFloor(2000001).Cleared);
+		Assert.False(Um.GetDungeon(1000001).GetFloor(2000002).Cleared);
+		// Quit in the first area: its enemies stay in the album, not the second area's.
+		Assert.Equal(new[] { GameUtility.BookStatus.Checked, GameUtility.BookStatus.Checked, GameUtility.BookStatus.None },
+			new[] { 3000006, 3000009, 3000007 }.Select(Um.GetBookStatus));
 	}
 
 	[Fact]
@@ -205,5 +208,23 @@ public class DungeonTests
 		World.LoadUser();
 		Assert.Equal((lv, exp + 10, nowLvExp, nextLvExp), (Um.User.Lv, Um.User.Exp, Um.User.NowLvExp, Um.User.NextLvExp));
 		Assert.Equal((staMax, full), (Um.GetStaminaMax(), Um.IsStaminaMax()));
+	}
+
+	/// <summary>Every fifth clear in the battle period starts the BP fever (30 minutes, the server's table):
+	/// SaveResult sets its end, and the game scene shows it (HasBpFeverStarted).</summary>
+	[Fact]
+	public void TheFifthClearInTheBattlePeriodStartsTheBpFever()
+	{
+		World.SignIn(setUp: u => u.Clears = 4);
+		Assert.True(Um.IsBattlePeriod());
+		Break(1000001, 2000001);
+		InPlay();
+
+		Clear();
+
+		Assert.True(Play.HasBpFeverStarted());
+		Assert.True(GameManager.Instance.IsBpFever);
+		// The server's dates are in whole seconds.
+		Assert.InRange(GameManager.Instance.GetBpFeverTimeLeft().TotalSeconds, 30 * 60 - 2, 30 * 60 + 2);
 	}
 }

@@ -99,6 +99,9 @@ public sealed partial class GameServer
 		});
 		On("quitDungeon", r => {
 			if (r.U.Run == null || r.U.Run.Hash != r.S("hash")) throw new ApiError(Err.DungeonEscapeFailure);
+			// area is the one the player quit or fell in (1, 2, …): the enemies of the areas up to it enter the book as Checked (1).
+			foreach (var e in floorM[r.U.Run.Floor].Floor["areas"].AsArray().Take(r.I("area")).SelectMany(a => a["units"].AsArray()))
+				if (unitM.ContainsKey(I(e, "id"))) r.U.Books.TryAdd(I(e, "id"), 1);
 			r.U.Run = null;
 			r.U.ContHash = null;
 			return null;
@@ -164,7 +167,16 @@ public sealed partial class GameServer
 		}, false);
 
 		// ---- shop ----
-		On("getPurchaseList", r => new JsonObject { ["purchases"] = A("purchases").DeepClone() });
+		On("getPurchaseList", r => {
+			// The path ends with the monthly limit of the player's age band (0 for none): a product that would take
+			// what the user paid this month past it is not purchasable (status 0).
+			var now = DateTime.Now;
+			int limit = int.TryParse(r.X(1), out var l) ? l : 0;
+			int paid = r.U.Paid.Where(p => p.At.Year == now.Year && p.At.Month == now.Month).Sum(p => p.Yen);
+			var list = A("purchases").DeepClone().AsArray();
+			foreach (var p in list) if (limit > 0 && paid + I(p, "price") > limit) p["status"] = 0;
+			return new JsonObject { ["purchases"] = list };
+		});
 		On("adrPurchaseMstone", Purchase);
 		On("iosPurchaseMstone", Purchase);
 
@@ -182,6 +194,9 @@ public sealed partial class GameServer
 			// A new day: the login count goes up and that day's login bonus arrives by mail (type 7).
 			u.LgCnt++;
 			u.DailyBPoint = 0;
+			// So do the day's welcome bonus in the first logins, and the total-login bonus on its day.
+			foreach (var w in A("welcomeItems").Where(x => I(x, "days") == u.LgCnt)) PostMail(u, 7, I(w, "bonusType"), I(w, "cnt"), "", "");
+			foreach (var t in A("totalLoginItems").Where(x => I(x, "days") == u.LgCnt)) PostMail(u, 7, I(t, "bonusType1"), I(t, "cnt1"), "", "");
 			var item = LoginItem(u.LgCnt);
 			PostMail(u, 7, I(item, "bonusType1"), I(item, "cnt1"), "", "");
 			u.LastLogin = now;
@@ -389,11 +404,16 @@ public sealed partial class GameServer
 		SaveDeck(u, r.Ints("deck"));
 		Tutorial(r);
 		int gainLv = u.Lv - oldLv;
+		// Every bpFeverClears-th clear in the battle period starts the BP fever for bpFeverMinutes, to the period's end at most.
+		var (begin, end) = Period();
+		var now = DateTime.Now;
+		bool fever = ++u.Clears % Rule("bpFeverClears") == 0 && begin <= now && now < end;
+		var feverEnd = new[] { now.AddMinutes(Rule("bpFeverMinutes")), end }.Min();
 		var bonuses = gainLv == 0 ? new JsonArray() : new JsonArray(
 			new JsonObject { ["bonusId"] = 6001, ["cnt"] = StaMax(u.Lv) - StaMax(oldLv) },
 			new JsonObject { ["bonusId"] = 6002, ["cnt"] = CostMax(u.Lv) - CostMax(oldLv) });
 		return new JsonObject {
-			["bpBonusFlg"] = 0, ["bpBonusEnd"] = "", ["gainLv"] = gainLv, ["bonuses"] = bonuses, ["gainExp"] = gainExp, ["gainCoin"] = gainCoin,
+			["bpBonusFlg"] = fever ? 1 : 0, ["bpBonusEnd"] = fever ? Date(feverEnd) : "", ["gainLv"] = gainLv, ["bonuses"] = bonuses, ["gainExp"] = gainExp, ["gainCoin"] = gainCoin,
 			["gainSlate"] = gainSlate, ["gainMstone"] = gainMstone, ["gainBTicket"] = 0, ["lv"] = u.Lv, ["exp"] = u.Exp, ["coin"] = u.Coin,
 			["slate"] = u.Slate, ["mstone"] = u.Mstone, ["bTicket"] = u.BTicket, ["staMax"] = StaMax(u.Lv), ["costMax"] = CostMax(u.Lv),
 			["upExp"] = Arr(Enumerable.Range(oldLv, gainLv + 2).Select(PlayerLvExp)), ["nDungId"] = nDung, ["nFid"] = nFid, ["units"] = UnitsJ(units) };
@@ -459,7 +479,7 @@ public sealed partial class GameServer
 
 	/// <summary>A stone purchase: refused as an invalid receipt unless <see cref="VerifyReceipt"/> accepts it;
 	/// then the product named by signed_data's productId gives its stones once per orderId, and its bonus,
-	/// until the bonus ends, by mail (type 5).</summary>
+	/// until the bonus ends, by mail (type 6, a purchase bonus: the client gives it its title and text).</summary>
 	JsonNode Purchase(Req r)
 	{
 		string signed = r.S("signed_data");
@@ -470,9 +490,10 @@ public sealed partial class GameServer
 		string order = (string)receipt["orderId"] ?? signed;
 		if (!r.U.Orders.Add(order)) throw new ApiError(Err.PurchaseAlreadyDone);
 		r.U.Mstone += I(product, "mstone");
+		r.U.Paid.Add((DateTime.Now, I(product, "price")));
 		var bonus = product["bonus"];
 		bool bFlg = bonus != null && string.CompareOrdinal(Date(DateTime.Now), (string)bonus["endAt"]) < 0;
-		if (bFlg) PostMail(r.U, 5, I(bonus, "bId"), I(bonus, "prm"), "", "");
+		if (bFlg) PostMail(r.U, 6, I(bonus, "bId"), I(bonus, "prm"), "", "");
 		return new JsonObject { ["mstone"] = r.U.Mstone, ["bFlg"] = bFlg ? 1 : 0 };
 	}
 

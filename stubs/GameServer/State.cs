@@ -52,6 +52,8 @@ public sealed class User
 	/// <summary>GameUtility.TutorialState: 0 at the start, the last step reported, -1 when finished.</summary>
 	public int Tutorial;
 	public int Lv = 1, Exp, Point, Mstone, Reviews, Slate, BTicket, StaDrug, MonMax, NextMuid = 1, LgCnt;
+	/// <summary>The floors cleared, each clear counted.</summary>
+	public int Clears;
 	public long Coin;
 	/// <summary>When stamina is full again (6 minutes a point).</summary>
 	public DateTime StaFull, AccessedAt, LastLogin;
@@ -73,6 +75,8 @@ public sealed class User
 	public int GuildSt;
 	public string SecretCode, MdCode, MdData, MdHash;
 	public HashSet<string> Orders = new();
+	/// <summary>The stone purchases paid: when, and the price in yen.</summary>
+	public List<(DateTime At, int Yen)> Paid = new();
 
 	public Unit GetUnit(int muid) => Units.FirstOrDefault(x => x.Muid == muid);
 }
