@@ -353,7 +353,8 @@ public class UnitRootController : GameMainSubController {
     //確実に生存しているキャラを上記概念から外れて存在させる
     while (notDeadList.Count > 0) {
       var aliveModel = notDeadList[0];
-      // Keeps redrawing cells 1..16 across the whole board until a free one turns up.
+      // Keeps redrawing cells 1..16 across the whole board until a free one turns up. This never ends
+      // if no cell is free.
       while (true) {
         int idx = Random.Range(1, GameUtility.FIELD_COL * GameUtility.FIELD_ROW + 1);
         GameUtility.Number2 n0 = this.numberFromIndex[idx];

@@ -397,6 +397,7 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 		Assert.Equal(new[] { false, false, false, false, true, false }, ready);
 		Assert.Equal(0, u.SkillPoint);
 	}
+
 	/// <summary>A middle area places a living enemy whose drawn block is full in the one cell left free, (3,3).</summary>
 	[Fact]
 	public void MiddleAreaPlacesALivingEnemyInTheLastFreeCell()

@@ -8,7 +8,7 @@ using static World;
 public class MailTests
 {
 	/// <summary>The menu's start (MenuSceneController → MenuManager.OnInitialize), then the mail check without its loading dialog.</summary>
-	static MenuManager CheckMail()
+	internal static MenuManager CheckMail()
 	{
 		MenuManager mm = MenuManager.Instance;
 		mm.OnInitialize();

@@ -78,10 +78,7 @@ public class PvpTests
 	public void Fight_TheBetIsCutToTheTicketsOwned()
 	{
 		World.SignIn(setUp: u => u.BTicket = 2);
-		MenuManager mm = MenuManager.Instance;
-		mm.VsTicketBet = 4;
-		mm.VsTicketBet = GameUtility.ClampBetCount(mm.VsTicketBet, UserManager.Instance.User.VsTicket);
-		Assert.Equal(2, mm.VsTicketBet);
+		Assert.Equal(2, GameUtility.ClampBetCount(4, UserManager.Instance.User.VsTicket));
 		UserManager.Instance.SetVsTicket(0);
 		Assert.False(UserManager.Instance.VsTicketConsumable(1));
 	}

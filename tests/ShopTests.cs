@@ -178,14 +178,8 @@ public class ShopTests
 		World.SignIn();
 		Assert.True(PaidPurchase("stone_012").Paid.HasBonus);
 
-		MenuManager mm = MenuManager.Instance;
-		mm.OnInitialize();
-		bool done = false;
-		mm.CheckMail(() => done = true, false);
-		World.Wait(() => done);
 		// The mail with the bonus (the unit 3000011) is read as a purchase bonus.
-		var bonus = new List<int>();
-		foreach (MailModel m in mm.Mails.Values) if (m.mail.bonusId == 3000011 && m.mail.cnt == 1) bonus.Add(m.mail.type);
-		Assert.Equal(new[] { (int)GameUtility.MailType.PurchaseBonus }, bonus);
+		MailModel bonus = Assert.Single(MailTests.CheckMail().Mails.Values, m => m.mail.bonusId == 3000011 && m.mail.cnt == 1);
+		Assert.Equal((int)GameUtility.MailType.PurchaseBonus, bonus.mail.type);
 	}
 }
