@@ -606,6 +606,7 @@ public class BriterenInputManager : MonoBehaviour
 				// Touch end
 				else if(t.phase == TouchPhase.Ended)
 				{
+					bool wasTracked = mainFingerId >= 0;
 					// Lifting finger 0 also ends the second finger's pinch tracking.
 					if(fingerId == 0) {
 						mainFingerId = -1;
@@ -614,7 +615,7 @@ public class BriterenInputManager : MonoBehaviour
 						subFingerId = -1;
 					}
 					
-					if(fingerId == 0)
+					if(fingerId == 0 && wasTracked)
 					{
 						if( inputTouchUpEvent != null ) inputTouchUpEvent(t.position);
 						
