@@ -89,8 +89,10 @@ public class ComboTextController : GameTextController
         startSize = size;
 
         isHideAnimation = true;
-        // A new combo restarts the hold time, but a fade already under way keeps its timer.
+        // A new combo restarts the hold time and any fade already under way.
         hideInterval = 0f;
+        fadeOutTimer = 0f;
+        SetAlpha(1f);
     }
 
 	private void SetAlpha(float alpha)
