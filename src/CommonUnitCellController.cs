@@ -30,9 +30,10 @@ public class CommonUnitCellController : MonoBehaviour
 		{
 			// The object is toggled only on a change, so setting the same value again does not
 			// re-pick the sprite.
-			if (isDecked != value)
+			if (isDecked != value || isExplore)
 			{
 				isDecked = value;
+				isExplore = false;
 				deckedMarkObj.SetActive(value);
 
 				if (value)
@@ -50,10 +51,11 @@ public class CommonUnitCellController : MonoBehaviour
 	{
 		set
 		{
-			// This setter shares the decked-mark flag and object with DeckedMark; the explore icon
+			// This setter shares the decked-mark object with DeckedMark; the explore icon
 			// replaces the decked icon on the same sprite.
-			if (isDecked != value)
+			if (isExplore != value)
 			{
+				isExplore = value;
 				isDecked = value;
 				deckedMarkObj.SetActive(value);
 				
