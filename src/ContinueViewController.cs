@@ -103,6 +103,7 @@ public class ContinueViewController: MonoBehaviour, IGameOverlayView {
 	
 	public void Hide( GameOverlayViewController.OverlayViewHandler callback ) {
 		this.hideCallBack = callback;
+		isShowAnimation = false;
 		animationTimer = 0f;
 		isHideAnimation = true;
 	}
