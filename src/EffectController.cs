@@ -79,9 +79,9 @@ public class EffectController : MonoBehaviour
         // アニメーションコントローラーの取得
         this.animControllers = GetComponentsInChildren<AnimationController>();
 
-        // GetComponentsInChildren returns an empty array rather than null, so with this check
-        // animSprites is never filled here.
-        if (this.animControllers == null)
+        // GetComponentsInChildren returns an empty array rather than null, so animSprites is
+        // filled when no AnimationController is found.
+        if (this.animControllers == null || this.animControllers.Length == 0)
         {
             this.animSprites = GetComponentsInChildren<tk2dAnimatedSprite>();
         }
