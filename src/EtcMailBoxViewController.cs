@@ -150,6 +150,7 @@ public class EtcMailBoxViewController : UIViewController , IContentsHeaderView
 		// Cells start hidden so the slide-in animation can reveal them.
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex());
 
+		noticeLabelObj.SetActive(false);
 		if(mScrollController.CellArray.Count == 0)
 		{
 			noticeLabelObj.SetActive(true);
