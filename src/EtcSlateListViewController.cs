@@ -58,8 +58,7 @@ public class EtcSlateListViewController : UIViewController , IContentsHeaderView
 		noticeLabelObj.SetActive(false);
 
 		textBoxTitle.Text = StringUtility.OWNED_SLATE_TITLE;
-		// The owned slate count is set only on the first Initialize and is not refreshed after a
-		// reward is received.
+		// The owned slate count is set here and refreshed on each Initialize.
 		textBoxNumber.Text = UserManager.Instance.User.Slate.ToString();
 
 		assetHelper = AssetBundleHelper.Create(gameObject);
@@ -75,6 +74,7 @@ public class EtcSlateListViewController : UIViewController , IContentsHeaderView
 			Init();
 			isInitialized = true;
 		}
+		textBoxNumber.Text = UserManager.Instance.User.Slate.ToString();
 		headerView.Show(true);
 		mScrollController.OnLock();
 		alphaAnimation.StartAppear();
