@@ -385,9 +385,9 @@ public class EvoPawnController : MonoBehaviour
     {
         if (pawnAnimationTimer < pawnAnimationTime)
         {
-            // Cos goes 1 → 0, so the Lerp runs backwards: scale 1.0 → 1.2 and height 0 → 60,
-            // ending where the previous step began.
-            float rate = (Mathf.Cos(90.0f * pawnAnimationTimer / pawnAnimationTime * Mathf.Deg2Rad));
+            // Rate goes 0 → 1: scale 1.2 → 1.0 and height 60 → 0, carrying on from where the
+            // previous step ended.
+            float rate = (1.0f - Mathf.Cos(90.0f * pawnAnimationTimer / pawnAnimationTime * Mathf.Deg2Rad));
 
             float pawnDestScale = Mathf.Lerp(1.2f, 1.0f, rate);
             float shadowDestScale = Mathf.Lerp(0.7f, 1.0f, rate);
