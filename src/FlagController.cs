@@ -127,8 +127,8 @@ public class FlagController : MonoBehaviour
     /// </summary>
     public void Show(bool animated)
     {
-        // A second Show while one is running is ignored. A running hide is not cancelled, so it
-        // can deactivate the flag afterwards.
+        // A second Show while one is running is ignored. A running hide is cancelled.
+        isHideAnimation = false;
         if(isShowAnimation){return;}
         if(!gameObject.activeSelf)
         {
@@ -158,6 +158,7 @@ public class FlagController : MonoBehaviour
         if(animated)
         {
             whenEnd = _whenEnd;;
+            isShowAnimation = false;
             // 初期状態を設定しておく
             state = 0;
             animationTimer = 0;
