@@ -41,8 +41,8 @@ public sealed class GameAILowHp : GameAI
 					}
 					else if( lowHp <= container.lowHp ) {
 						// より低い
-						if( container.count == count ) container.Attach( new GameAIResult( seed.unit, current.col, current.row, n, m ) );
-						else if( count > container.count ) {
+						if( lowHp == container.lowHp && container.count == count ) container.Attach( new GameAIResult( seed.unit, current.col, current.row, n, m ) );
+						else if( lowHp < container.lowHp || count > container.count ) {
 							container = new ResultContainer( count, lowHp );
 							container.Attach( new GameAIResult( seed.unit, current.col, current.row, n, m ) );
 						}
@@ -70,8 +70,8 @@ public sealed class GameAILowHp : GameAI
 			}
 			else if( lowHp <= container.lowHp ) {
 				// より低い
-				if( container.count == count ) container.Attach( seed );
-				else if( count > container.count ) {
+				if( lowHp == container.lowHp && container.count == count ) container.Attach( seed );
+				else if( lowHp < container.lowHp || count > container.count ) {
 					container = new ResultContainer( count, lowHp );
 					container.Attach( seed );
 				}
