@@ -333,6 +333,7 @@ public class GameCutInController : MonoBehaviour, IAnimationReceiver
                 areaText.Commit();
                 // areaObj stays active after the caption ends, and it is left fully transparent.
                 isAreaAnimation = false;
+                FinishCallBack();
             }
         }
     }
