@@ -147,6 +147,7 @@ public class GameInfoController : MonoBehaviour
             this.showed             = false;
             this.moveVector         = this.endPoint - this.stopPoint;
             this.animationTimer     = 0f;
+            this.isShowAnimation    = false;
             this.isHideAnimation    = true;
         }
 
