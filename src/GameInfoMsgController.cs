@@ -107,6 +107,7 @@ public class GameInfoMsgController : MonoBehaviour
             this.gameObject.SetActive( true );
             this.animationTimer = 0f;
             this.isShowAnimation = true;
+            this.isHideAnimation = false;
             this.isShowed        = true;
         }
 
