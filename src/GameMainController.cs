@@ -1782,11 +1782,13 @@ public class GameMainController : MonoBehaviour, IGameTutorial, IGameMain, WWWMa
     }
 
     private void DoStartTurnAfterDelay() {
-        // tutorialHelper is always set in Awake, so the AI is rebuilt for the area at every turn
-        // start.
+        // tutorialHelper is set in Awake only while the tutorial plays; then, outside battle, the AI
+        // is rebuilt for the area at every turn start.
         if (tutorialHelper != null) {
             tutorialHelper.StartCheck();
-            aiController.Build(GamePlayManager.Instance.Area.ai);
+            if (!IsBattle) {
+                aiController.Build(GamePlayManager.Instance.Area.ai);
+            }
         }
         if (CurrentTurn == GameUtility.UnitStand.Player) {
             GamePlayManager.Instance.ResumeSave(unitRoot, fieldRoot, true);
