@@ -186,8 +186,8 @@ public class GameManager : MonoBehaviour
         else if (ScreenAspect < DefaultAspect)
         {
             // Here the screen is taller than the default, and y is scaled by the aspect ratio.
-            // Example: an aspect of 0.5 gives y = 960 * 0.5 / 0.6667 = 720.
-            ret.y = DefaultScreenY * screenAspect / DefaultAspect;
+            // Example: an aspect of 0.5 gives y = 960 * 0.6667 / 0.5 = 1280.
+            ret.y = DefaultScreenY * DefaultAspect / screenAspect;
         }
         return ret;
     }
