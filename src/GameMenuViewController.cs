@@ -177,7 +177,12 @@ public class GameMenuViewController : MonoBehaviour, IGameOverlayView, WWWManage
 			mesh.text = string.Format("エリア数{0}/{1}", (GamePlayManager.Instance.AreaIndex + 1).ToString(), GamePlayManager.Instance.AreaNum);
 		}
 		
-		slideAnim.Show(0, animated, null);
+		slideAnim.Show(0, animated, ()=>{
+			if(callback != null)
+			{
+				callback();
+			}
+		});
 	}
 	
 	/// <summary>
