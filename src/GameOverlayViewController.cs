@@ -247,6 +247,7 @@ public class GameOverlayViewController : MonoBehaviour
 	private void ShowMask(bool animated = true)
 	{
 		mask.SetActive(true);
+		isMaskHide = false;
 
 		if (animated)
 		{
