@@ -776,7 +776,7 @@ public class GamePlayManager : MonoBehaviour, WWWOperationDelegate {
 		foreach (var unit in playerUnits) {
 			unit.Continue();
 		}
-		var enemyUnits = player.Units(AreaIndex);
+		var enemyUnits = enemy.Units(AreaIndex);
 		foreach (var unit in enemyUnits) {
 			unit.Continue();
 		}
