@@ -231,6 +231,9 @@ public sealed class GameUnitModel {
 		this.bfY = model.bfY;
 		this.lv = model.lv;
 		this.atk = model.atk;
+		if (model.stand == GameUtility.UnitStand.Player) {
+			this.critical = GuildManager.Instance.GetBuff(GameUtility.NurtureType.Crit);
+		}
 		this.def = model.def;
 		this.coinUp = model.coinUp;
 		this.expUp = model.expUp;
