@@ -1414,7 +1414,7 @@ public static class GameUtility
 	public static float GetBetweenVectorAngle(Vector3 a, Vector3 b)
 	{
 		return Mathf.Acos(
-			Vector2.Dot(a, b)
+			Vector3.Dot(a, b)
 			/
 			(a.magnitude * b.magnitude)
 		);
