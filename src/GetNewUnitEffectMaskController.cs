@@ -52,8 +52,9 @@ public class GetNewUnitEffectMaskController : MonoBehaviour
                 
                 if (whenEnd != null)
                 {
-                    whenEnd();
+                    System.Action callback = whenEnd;
                     whenEnd = null;
+                    callback();
                 }
             }
         }
