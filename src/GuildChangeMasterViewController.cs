@@ -96,6 +96,7 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 		mSlideAnimController.SetCell(mScrollController.CellArray);
 
 		// リスト0件処理.
+		noticeLabelObj.SetActive(false);
 		if (mScrollController.CellArray.Count == 0)
 		{
 			noticeLabelObj.SetActive(true);
