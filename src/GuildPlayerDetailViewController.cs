@@ -154,6 +154,7 @@ public class GuildPlayerDetailViewController : UIViewController
 		}
 		else
 		{
+			unitModels[1] = null;
 			unitProperties[1].Clear();
 			unitObjs[1].SetActive(false);
 		}
@@ -166,6 +167,7 @@ public class GuildPlayerDetailViewController : UIViewController
 		}
 		else
 		{
+			unitModels[2] = null;
 			unitProperties[2].Clear();
 			unitObjs[2].SetActive(false);
 		}
@@ -178,6 +180,7 @@ public class GuildPlayerDetailViewController : UIViewController
 		}
 		else
 		{
+			unitModels[3] = null;
 			unitProperties[3].Clear();
 			unitObjs[3].SetActive(false);
 		}
