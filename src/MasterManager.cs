@@ -753,11 +753,12 @@ public class MasterManager : MonoBehaviour, WWWOperationDelegate
 		SetAssetBundleData(model);
 	}
 	/// <summary>
-	/// asset is dereferenced without a null check. Each category is replaced only when present, yet
+	/// A null asset leaves everything untouched. Each category is replaced only when present, yet
 	/// the Asset version is updated even if every category is null.
 	/// </summary>
 	private void SetAssetBundleData( WWWAssetBundleAdapter asset )
 	{
+		if( asset == null ){ return; }
 		if( asset.units != null )
 		{
 			assetBundleUnitDictionary.Clear();
