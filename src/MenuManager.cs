@@ -40,9 +40,10 @@ public class MenuManager : MonoBehaviour, WWWManagerDelegate, WWWOperationDelega
 				
 				if(gm)
 				{
-					// The ?? operator skips Unity's overridden null check, so a destroyed
-					// component still counts as present here.
-					instance = gm.GetComponent<MenuManager>() ?? gm.AddComponent<MenuManager>();
+					// Unity's overridden null check treats a missing or destroyed component
+					// as null, so a new one is added in that case.
+					instance = gm.GetComponent<MenuManager>();
+					if (instance == null) instance = gm.AddComponent<MenuManager>();
 				}
 			}
 			return instance;
