@@ -227,12 +227,13 @@ public class MenuShopTopViewController : UIViewController
 	//スタミナショップビューを生成する
 	void CreateShopStaminaView()
 	{
-		// This dialog does not return, so the recover dialog below still opens after it.
+		// When stamina is full, only this dialog is shown and the recover dialog below is not opened.
 		if (UserManager.Instance.IsStaminaMax())
 		{
 			DialogManager.Instance.ShowSimpleDialog(
 				StringUtility.STAMINA_RECOVER_ERROR_FULL,
 				StringUtility.OK);
+			return;
 		}
 		var explain = string.Format(StringUtility.STAMINA_RECOVER_EXPLAIN, GameUtility.COST_RECOVER_STAMINA_STONE, UserManager.Instance.GetStaDrugInView());
 		DialogManager.Instance.Show3ButtonDialog(
@@ -281,6 +282,7 @@ public class MenuShopTopViewController : UIViewController
 			DialogManager.Instance.ShowSimpleDialog(
 				StringUtility.ERROR_MONSTER_BOX_LIMIT,
 				StringUtility.YES);
+			return;
 		}
 		else if(UserManager.Instance.StoneConsumable(GameUtility.COST_EXT_MONSTER_BOX_STONE) == false)
 		{
@@ -288,6 +290,7 @@ public class MenuShopTopViewController : UIViewController
 			DialogManager.Instance.ShowSimpleDialog(
 				StringUtility.ERROR_LACK_OF_MSTONE,
 				StringUtility.YES);
+			return;
 		}
 
 
