@@ -13,13 +13,15 @@ public static class MenuUtility{
 	}
 	public static string MkString<T>( this IEnumerable<T> e, string left, string sep, string right ){
 		StringBuilder builder = new StringBuilder( left );
+		bool any = false;
 		foreach( var item in e ){
+			any = true;
 			builder.Append( sep );
 			builder.Append( item );
 		}
 		builder.Append( right );
 		// Strips the separator written before the first item.
-		builder.Remove( left.Length , sep.Length );
+		if( any )builder.Remove( left.Length , sep.Length );
 		return builder.ToString();
 	}
 	
