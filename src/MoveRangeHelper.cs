@@ -592,7 +592,12 @@ public class MoveRangeHelper
 		{
 			switch( map[ col, row ] )
 			{
-			case ObjType.None: case ObjType.Player: case ObjType.Enemy: return CanMoveType.Ok;
+			case ObjType.None: case ObjType.CanMove: return CanMoveType.Ok;
+			case ObjType.Player: return CanMoveType.Next;
+			case ObjType.Enemy:
+				// 飛行時は通過できる
+				if( ( ability & GameUtility.Ability.Flying ) > 0 ) return CanMoveType.Next;
+				break;
 			case ObjType.CanNotMove:
 				// 飛行時は通過できる
 				if( ( ability & GameUtility.Ability.Flying ) > 0 ) return CanMoveType.Ok;
