@@ -171,6 +171,13 @@ public class OverlayManager : MonoBehaviour
             {
                 start(obj =>
                 {
+                    if (obj == null)
+                    {
+                        this.isIn = false;
+                        this.hideCallback = whenEnd;
+                        FadeOut();
+                        return;
+                    }
                     if (obj != null)
                         obj.transform.parent = this.Anchor.transform;
                     PushView(obj, whenEnd);
