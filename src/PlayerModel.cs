@@ -131,8 +131,6 @@ public sealed class PlayerModel
 				unit.AreaReset();
 			}
 		}
-		// Replaces the array instead of clearing it, so an array captured earlier by ResumeSave
-		// keeps its values.
 		usedSkills = new bool[ 2 ];
 	}
 	
@@ -155,9 +153,9 @@ public sealed class PlayerModel
 	
 	public void ResumeSave(UnitRootController unitRoot)
 	{
-		// This copies the array reference, not its contents; later SetUsedSkill calls change what
-		// gets written to disk until AreaReset assigns a new array.
-		resumeUsedSkills = usedSkills;
+		// This copies the array contents, so later SetUsedSkill calls do not change what gets
+		// written to disk.
+		resumeUsedSkills = (bool[])usedSkills.Clone();
 		resumeLeaderSkillInterval = leaderSkillInterval;
 		foreach ( var unitList in units )
 		{
