@@ -34,8 +34,8 @@ public class RewardSlotItemController : MonoBehaviour {
 	/// <param name="id">Id.</param>
 	/// <param name="count">Count.</param>
 	public void Setup(GameUtility.RewardType type, int id, int count) {
-		// The None slot only hides both roots; the caller must re-enable itemRoot or unitCellObj
-		// before reusing the slot for another type.
+		// The None slot only hides both roots; the Monster and item branches re-enable
+		// their own root when the slot is reused for another type.
 		if (type == GameUtility.RewardType.None) {
 			//None
 			itemRoot.SetActive(false);
@@ -47,13 +47,15 @@ public class RewardSlotItemController : MonoBehaviour {
 
 			//Slot
 			UnitMasterModel unitMaster = MasterManager.Instance.GetUnit (id);
-			// unitCellObj is never reactivated here, so a slot that was set to None or an item
-			// stays hidden for a later monster.
+			// unitCellObj is reactivated here, since a slot that was set to None or an item
+			// had hidden it.
+			unitCellObj.SetActive(true);
 			unitCell.SetupMaster (unitMaster);
 		}
 		else {
 			//Item
 			unitCellObj.SetActive(false);
+			itemRoot.SetActive(true);
 
 			//Sprite
 			if (type == GameUtility.RewardType.Coin) {
