@@ -451,7 +451,7 @@ public class SceneManager : MonoBehaviour
 											// WWWManagerの通信処理をリセットする
 											WWWManager.Instance.Clear();
 											// 再接続
-											nextScene.DownLoadAssetBundle(DidDownloadAssetBundle);
+											(nextScene ?? activeScene).DownLoadAssetBundle(DidDownloadAssetBundle);
 										});
         };
 
@@ -473,7 +473,7 @@ public class SceneManager : MonoBehaviour
         {
             ShowLoadDialog(dialogMsg);
             // The second argument marks this download as a retry.
-            nextScene.DownLoadData(DidDownloadData, true);
+            (nextScene ?? activeScene).DownLoadData(DidDownloadData, true);
         };
 
         if (DialogManager.Instance.IsShowDialog)
