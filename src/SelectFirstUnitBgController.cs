@@ -166,6 +166,7 @@ public class SelectFirstUnitBgController : MonoBehaviour
 		}
 
 		// アニメーションならスタート
+		isHideAnimation = false;
 		if (animated) {
 			animationTimer = 0f;
 			isShowAnimation = true;
