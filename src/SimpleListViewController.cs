@@ -65,6 +65,7 @@ public class SimpleListViewController : MonoBehaviour {
 	{
 		// A text box and a button are exclusive; showing one hides the other.
 		Button = false;
+		TextBox = true;
 		textBoxTitle.Text = title;
 		textBoxLabel.Text = label;
 	}
