@@ -120,9 +120,8 @@ public class SkillDialogViewController : UITouchController
 	{
 		if (IsTouchOK() && !buttonDown && Input.GetMouseButtonDown(0))
 		{
-			// Taps are skipped when the dialog's layer value overlaps the camera's culling mask;
-			// the check compares the raw layer number with the mask bits.
-			if((gameObject.layer & viewCamera.cullingMask) > 0)	return;
+			// Taps are skipped when the camera's culling mask does not include the dialog's layer.
+			if(((1 << gameObject.layer) & viewCamera.cullingMask) == 0)	return;
 
 			Ray ray = viewCamera.ScreenPointToRay(Input.mousePosition);
 			RaycastHit hit;
