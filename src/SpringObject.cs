@@ -41,9 +41,9 @@ public class SpringObject {
 		Vector3 result = Vector3.zero;
 		result.y -= this.mass*gravity;
 		result -= this.velocity*damp;
-		// Force acts along the position's own direction, scaled by how far the distance from
+		// Force acts along the direction from startPoint to position, scaled by how far the distance from
 		// startPoint differs from length.
-		result += position.normalized * ((length - (this.startPoint - position).magnitude)*k);
+		result += (position - this.startPoint).normalized * ((length - (this.startPoint - position).magnitude)*k);
 		return result;
 	}
 }
