@@ -278,6 +278,9 @@ public class UISlideAnimController_bk : MonoBehaviour
 				for(int i =0;i<objcts.Count;i++) {
 					ContainerUnit unit = (ContainerUnit)objcts[i];
 					unit.StartShowAnimation();
+					if (objcts.Count > 1) {
+						unit.SetAlpha(1);
+					}
 				}
 				animationTimer = 0;
 				isShowAnimation = true;
