@@ -374,7 +374,7 @@ public class UITabController : MonoBehaviour {
 		UIViewController vc = tView.ContentsViewController;
 		
 		// アニメーション中なら飛ばす
-		if(vc.IsAnimation() || vc.Navigation.IsViewAnimPlaying()) {
+		if(vc.IsAnimation() || (vc.Navigation != null && vc.Navigation.IsViewAnimPlaying())) {
 			return;
 		}
 
