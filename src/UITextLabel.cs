@@ -133,7 +133,7 @@ public class UITextLabel : UITouchController {
 	/// <summary>
 	/// 無効化プロパティ
 	/// </summary>
-	public bool Disabled {get{return labelCollider.enabled;} set{labelCollider.enabled = value;}}
+	public bool Disabled {get{return !labelCollider.enabled;} set{labelCollider.enabled = !value;}}
 
 	/// <summary>
 	/// 初期化が必要かどうかのフラグ
