@@ -665,6 +665,9 @@ public class UnitCompositionViewController : UIViewController {
 	}
 
 	private void OnCreateUnitAnim(int id) {
+		if(unitAnim != null) {
+			unitFactory.DestroyUnitAnim(unitAnim);
+		}
 		unitAnim = unitFactory.CreateUnitAnim(baseUnitModel.Id, true, unitAnimRoot, GameUtility.MENU_UNIT_ANIM_SCALE);
 		if(unitAnim != null) {
 			AnimationController anim = unitAnim.GetComponent<AnimationController>();
