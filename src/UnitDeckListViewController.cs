@@ -572,6 +572,9 @@ public class UnitDeckListViewController : UIViewController, IContentsHeaderView
                 // uid が無効な場合は空の値とする
                 deckEditButtonObjs[i].SetActive(true);
                 unitPropertiesObj[i].SetActive(false);
+                if (i == 0) {
+                    leaderSkillExplain.Text = StringUtility.NONE;
+                }
             } else {
                 // uid が有効ならデッキ編集ボタンを無効にし、
                 // ユニットの情報を表示する
@@ -590,8 +593,7 @@ public class UnitDeckListViewController : UIViewController, IContentsHeaderView
                     unitProperties[i].Setup(unit_model);
                 }
 
-                // Only slot 0 sets the leader skill text. If slot 0 is empty, the text from the
-                // previously shown deck stays on screen.
+                // Only slot 0 sets the leader skill text. If slot 0 is empty, the text shows none.
                 if (i == 0) {
                     if (unit_model.HasLSkill()) {
                         leaderSkillExplain.Text = unit_model.LSkillComment;
