@@ -133,7 +133,7 @@ public class UnitExploreDialogController : UIDialogViewController, IAnimationRec
 							{
 								// Only the last item's animation reveals the experience label and
 								// then re-enables the buttons. With zero rewards nothing is
-								// animated, so the buttons stay disabled.
+								// animated, so the buttons are enabled after the loop.
 								if(index == currentCount - 1)
 								{
 									expLabelObj.SetActive(true);
@@ -166,6 +166,15 @@ public class UnitExploreDialogController : UIDialogViewController, IAnimationRec
 						MenuFactory.Instance.DestroyLoginStar(anim.gameObject);
 					});
 				});
+			}
+
+			if(currentCount == 0)
+			{
+				// ボタンを押せるようにする
+				foreach(var button in buttons)
+				{
+					button.Disable = false;
+				}
 			}
 
 			SoundManager.Instance.PlayOneShot(seBonusLogin);
