@@ -279,6 +279,7 @@ public class UnitFactory : AbstractFactory, WWWOperationDelegate
 			// A repeat download of an already processed id only runs the callback, so the cache
 			// and pool are not filled twice.
 			if(CachedKey(id)){
+				asset.Unload(false);
 				if(callBack != null)
 					callBack(id,type);
 			
