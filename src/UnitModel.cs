@@ -149,20 +149,20 @@ public sealed class UnitModel
         Exp += exp;
         if (0 < exp)
         {
-            // Raises lv directly, not through Lv, so hp, atk and def are not recalculated here.
+            // Raises the level through Lv, so hp, atk and def are recalculated here.
             // Several levels can be gained in one call, and it stops at MaxLv.
             while (!IsMaxLv && GetExpLeft() <= 0)
             {
-                lv++;
+                Lv++;
             }
         }
         else
         {
             // A negative gain walks the level back down until Exp is within the range of the
-            // current level. This also skips the stat refresh.
+            // current level. This also refreshes the stats.
             while (Exp < GetMaster2ExpOfLv(Lv))
             {
-                lv--;
+                Lv--;
             }
         }
     }
