@@ -76,6 +76,7 @@ public class UnitMsgController : MonoBehaviour {
 			gameObject.SetActive(true);
 			animationTimer = 0;
 			isShowAnimation = true;
+			isHideAnimation = false;
 			isShowed = true;
 		}
 		//メッセージをセット
