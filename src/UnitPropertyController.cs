@@ -24,9 +24,11 @@ public class UnitPropertyController : MonoBehaviour
 	
 	public GameObject hpLabelObj;
 	UIShadowTextController hpLabel;
+	Color hpLabelColor;
 	
 	public GameObject atkLabelObj;
 	UIShadowTextController atkLabel;
+	Color atkLabelColor;
 	
 	public GameObject nextExpLabelObj;
 	UIShadowTextController nextExpLabel;
@@ -80,10 +82,16 @@ public class UnitPropertyController : MonoBehaviour
 
 		if (hpLabelObj != null) {
 			hpLabel = hpLabelObj.GetComponent<UIShadowTextController>();
+			if (hpLabel != null) {
+				hpLabelColor = hpLabel.color;
+			}
 		}
 
 		if (atkLabelObj != null) {
 			atkLabel = atkLabelObj.GetComponent<UIShadowTextController>();
+			if (atkLabel != null) {
+				atkLabelColor = atkLabel.color;
+			}
 		}
 		
 		if (nextExpLabelObj != null) {
@@ -158,11 +166,13 @@ public class UnitPropertyController : MonoBehaviour
 		if (hpLabel != null) {
 			hpLabelObj.SetActive (true);
 			hpLabel.Text = model.Hp.ToString();
+			hpLabel.color = hpLabelColor;
 		}
 
 		if (atkLabel != null) {
 			atkLabelObj.SetActive (true);
             atkLabel.Text = string.Format(StringUtility.ATK_CNT_FORMAT, model.Atk, model.AtkCnt);
+            atkLabel.color = atkLabelColor;
 		}
 		
 		if (nextExpLabel != null) {
