@@ -107,10 +107,9 @@ public class UnitRootController : GameMainSubController {
 
   #region カウンティングセマフォ
   /// <summary>
-  /// Indexed directly by hKey, so it has an entry for every ushort key except 65535, and that last
-  /// key would index past the end of the array.
+  /// Indexed directly by hKey, so it has an entry for every ushort key, 0 through 65535.
   /// </summary>
-  private ushort[] countingSemaphore = new ushort[ushort.MaxValue];
+  private ushort[] countingSemaphore = new ushort[ushort.MaxValue + 1];
   #endregion
 
   #region 攻撃終了コールバックテーブル
