@@ -526,7 +526,7 @@ public class UnitSellListViewController : UIViewController
 			mScrollController.CellArray.Remove(ctrl.gameObject);
 			// Sold cells are taken out of CellArray first so the later sort and OnDestroy no
 			// longer see them.
-			MenuFactory.Instance.DestroyUnitSellView(ctrl.gameObject);
+			DestroyCell(ctrl.gameObject);
 		}
 		selectedUnits.Clear();
 		mScrollController.Sort(Sorter);
