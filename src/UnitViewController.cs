@@ -254,8 +254,8 @@ public class UnitViewController : UITouchController
 	{
 		if(IsTouchOK() && !isLock)
 		{
-			// Touches are ignored while the card's layer bit overlaps the camera's culling mask.
-			if((gameObject.layer & viewCamera.cullingMask) > 0)
+			// Touches are ignored while the card's layer is not in the camera's culling mask.
+			if((viewCamera.cullingMask & (1 << gameObject.layer)) == 0)
 				return;
 			
 			if(Input.GetMouseButtonDown(0) && boxCollider != null && !buttonDown) 
