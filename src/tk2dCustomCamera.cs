@@ -119,7 +119,7 @@ public class tk2dCustomCamera : MonoBehaviour
                 }
 
 				nativeResolutionWidth = (int)fitWidth;
-				nativeResolutionHeight = (int)fitWidth;
+				nativeResolutionHeight = (int)(fitWidth*(forceResolution.y/forceResolution.x));
 			}
 			
 			if (autoScale == tk2dCameraResolutionOverride.AutoScaleMode.FitVisible) {
