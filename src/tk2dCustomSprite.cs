@@ -153,7 +153,8 @@ public class tk2dCustomSprite : tk2dBaseSprite
 		if ( quadVertexColors == null || quadVertexColors.Length < 1 )
 		{
 			ClearQuadVertexColors();
-			Commit();
+			if (meshColors != null)
+				Commit();
 		}
 
 		if (Collection)
@@ -242,10 +243,10 @@ public class tk2dCustomSprite : tk2dBaseSprite
 	
 	protected void UpdateVerticesImpl() {
 		tk2dSpriteDefinition def = collectionInst.spriteDefinitions[spriteId];
-		if (def.normals.Length != meshNormals.Length) {
+		if ((def.normals == null ? 0 : def.normals.Length) != meshNormals.Length) {
 			meshNormals = (def.normals != null && def.normals.Length > 0)?new Vector3[def.normals.Length]:new Vector3[0];
 		}
-		if (def.tangents.Length != meshTangents.Length) {
+		if ((def.tangents == null ? 0 : def.tangents.Length) != meshTangents.Length) {
 			meshTangents = (def.tangents != null && def.tangents.Length > 0)?new Vector4[def.tangents.Length]:new Vector4[0];
 		}
 		SetPositions(meshVertices, meshNormals, meshTangents);
