@@ -18,7 +18,7 @@ public class tk2dFPS : MonoBehaviour
 
 	void Start()
 	{
-		gameObject.SetActive( false );
+		gameObject.SetActive( true );
 		
 		if (!text)
 		{
