@@ -212,6 +212,7 @@ public class BattleRankingListViewController : UIViewController, IContentsHeader
 		
 		mSlideAnimController.SetCell(mScrollController.CellArray);
 		
+		noticeLabelObj.SetActive(false);
 		if (mScrollController.CellArray.Count == 0)
 		{
 			// 0件なら下に説明文を表示する

@@ -125,6 +125,7 @@ public class BattleRewardListViewController : UIViewController, IContentsHeaderV
 		mSlideAnimController.SetCell(mScrollController.CellArray);
 		mSlideAnimController.Hide(0, false, null);
 
+		noticeLabelObj.SetActive(false);
 		if (mScrollController.CellArray.Count == 0)
 		{
 			noticeLabelObj.SetActive(true);
@@ -155,6 +156,7 @@ public class BattleRewardListViewController : UIViewController, IContentsHeaderV
 		// Cells start hidden; RefreshList hides them again and then slides them in from index 0.
 		mSlideAnimController.Hide(0, false, null);
 
+		noticeLabelObj.SetActive(false);
 		if (mScrollController.CellArray.Count == 0)
 		{
 			noticeLabelObj.SetActive(true);

@@ -160,6 +160,7 @@ public class EtcSlateListViewController : UIViewController , IContentsHeaderView
 		mSlideAnimController.SetCell(mScrollController.CellArray);
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex());
 
+		noticeLabelObj.SetActive(false);
 		if(mScrollController.CellArray.Count == 0)
 		{
 			noticeLabelObj.SetActive(true);

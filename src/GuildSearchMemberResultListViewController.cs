@@ -78,6 +78,7 @@ public class GuildSearchMemberResultListViewController : UIViewController, ICont
 
 		// Shows the empty-list notice only once the cells are built, so both an empty server reply
 		// and a page where every player has been invited end here.
+		noticeLabelObj.SetActive(false);
 		if ( this.mScrollController.CellArray.Count == 0 ) {
 			noticeLabelObj.SetActive(true);
 			noticeLabel.Text = StringUtility.GUILD_INVITE_LIST_EMPTY;
