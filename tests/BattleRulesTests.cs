@@ -164,6 +164,21 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 		Assert.Equal(new[] { (0, 1), (1, 1), (3, 0), (3, 1), (3, 2) }, cells);
 	}
 
+	/// <summary>The check a field object's placement rests on (FieldRootController.CanMove): can the unit still step somewhere?</summary>
+	[Fact]
+	public void UnitWalledInByAlliesCannotMoveWhileAPassableObjectLetsItThrough()
+	{
+		var b = new BattleBoard();
+		UnitController u = b.Player(3000001, 0, 0);
+		b.Player(3000001, 0, 1);
+		b.Player(3000001, 1, 0);
+		Assert.False(b.Main.MoveRange.CanMove(u, 0, 0));
+
+		MoveRangeHelper.ObjType[,] map = b.Main.MoveRange.GetFieldMap(u.Uid, u.Stand);
+		map[0, 1] = MoveRangeHelper.ObjType.CanMove;
+		Assert.True(b.Main.MoveRange.CanMove(u, 0, 0, map));
+	}
+
 	[Fact]
 	public void AttackersAreTheLivingFreeNeighboursWhoseRangeReachesTheDefender()
 	{

@@ -27,7 +27,13 @@ public class ResumeTests
 	[Fact]
 	public void RunCutOffInPlayIsRebuiltAfterRestart()
 	{
-		World.SignIn(setUp: u => u.Dungeons[1000001][2000002] = new FloorState());
+		World.SignIn(setUp: u => { u.Dungeons[1000001][2000002] = new FloorState(); u.AvblBPoint = 100; });
+		// In a guild grown in critical, so the team's critical is raised.
+		GuildManager g = GuildManager.Instance;
+		World.Answer<GuildCreateResultModel>((ok, no) => g.RequestGuildCreate("Dawn Hall", ok, no, false));
+		World.Answer<GuildUserResultModel>((ok, no) => g.RequestGuildUser(ok, no, null, true, false));
+		var nurture = new GuildNurtureRequestParams { gid = g.GuildId, type = (int)GameUtility.NurtureType.Crit, point = 100 };
+		World.Answer<GuildNurtureResultModel>((ok, no) => g.RequestGuildNurture(nurture, ok, no, false));
 		DungeonTests.Break(1000001, 2000002);
 		string hash = Play.Hash;
 		int[] enemies = Play.Enemy.Units(1).Select(e => e.Id).ToArray();
@@ -44,9 +50,10 @@ public class ResumeTests
 		DungeonTests.InPlay();
 		leader.FieldItem = null;   // the item used up by the next turn's snapshot
 		DungeonTests.InPlay();
-		// After the snapshot: a pawn picked up and the buff run on; neither is saved.
+		// After the snapshot: a pawn picked up, the buff run on and a skill used; none is saved.
 		Play.AddPawn(2);
 		leader.StatusCnt[0] = 1;
+		Play.Player.SetUsedSkill(Skill.SkillType.Chain);
 		CutOff();
 
 		Restart();
@@ -58,6 +65,8 @@ public class ResumeTests
 		GameUnitModel resumed = Play.Player.Units(0)[0];
 		Assert.Equal((leader.Uid, leader.Hp, true), (resumed.Uid, resumed.Hp, resumed.Leader));
 		Assert.Equal((0, 2, 0), (Play.TotalPawn.Count, resumed.StatusCnt[0], resumed.resumeFieldItemId));
+		Assert.False(Play.Player.IsUsedSkill(Skill.SkillType.Chain));
+		Assert.Equal((1, 1), (leader.Critical, resumed.Critical));
 		Assert.Equal(enemies, Play.Enemy.Units(1).Select(e => e.Id));
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => Play.ClearRequest(d)));
 	}
