@@ -1,4 +1,4 @@
-// Job 19: the account. Name change with its NG-word check, transfer code issued, device move imported.
+// The account. Name change with its NG-word check, transfer code issued, device move imported.
 using Xunit;
 
 public class AccountTests

@@ -1,4 +1,4 @@
-// Job 22: the album: a unit's book status (None, Checked when met, Geted when gained).
+// The album: a unit's book status (None, Checked when met, Geted when gained).
 using System.Linq;
 using Xunit;
 

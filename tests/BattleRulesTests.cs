@@ -1,4 +1,4 @@
-// Job 6: battle rules (move range, attack judge and combos, damage, skills, leader skills, field items).
+// Battle rules (move range, attack judge and combos, damage, skills, leader skills, field items).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Job 3: master and user data downloaded into MasterManager and UserManager, all at once and by type.
+// Master and user data downloaded into MasterManager and UserManager, all at once and by type.
 using System.Linq;
 using System.Text.Json.Nodes;
 using GameServerStandIn;

@@ -1,4 +1,4 @@
-// Job 14: decks, favourites, sort and filter kept by SaveManager, and still there after a restart.
+// Decks, favourites, sort and filter kept by SaveManager, and still there after a restart.
 using System.Linq;
 using GameServerStandIn;
 using Xunit;

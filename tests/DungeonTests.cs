@@ -1,4 +1,4 @@
-// Job 5: a dungeon floor broken, cleared, quit and continued for a stone, and the rules these rest on.
+// A dungeon floor broken, cleared, quit and continued for a stone, and the rules these rest on.
 using System;
 using System.Linq;
 using GameServerStandIn;

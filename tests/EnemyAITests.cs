@@ -1,4 +1,4 @@
-// Job 7: enemy AI, the move each AI type chooses (GameAIController.Build filter chains, StartEnemyAI).
+// Enemy AI, the move each AI type chooses (GameAIController.Build filter chains, StartEnemyAI).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 13: explore — state, go, acquire (SaveManager slots, rewards, the unit's exp and level), and the rules they rest on.
+// Explore — state, go, acquire (SaveManager slots, rewards, the unit's exp and level), and the rules they rest on.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 9: gacha by stones and by points (units added, stones/points from the reply), a draw refused when the box is full, and the prices the draws are checked against.
+// Gacha by stones and by points (units added, stones/points from the reply), a draw refused when the box is full, and the prices the draws are checked against.
 using System;
 using System.Collections.Generic;
 using System.Linq;

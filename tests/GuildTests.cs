@@ -1,4 +1,4 @@
-// Job 18: guild — create, search, request and accept, invite and accept, members, nurture, ranking, rewards, change master and name, dismiss, leave, dissolve, auto request; and the rules they rest on.
+// Guild — create, search, request and accept, invite and accept, members, nurture, ranking, rewards, change master and name, dismiss, leave, dissolve, auto request; and the rules they rest on.
 using System;
 using System.Linq;
 using GameServerStandIn;

@@ -1,4 +1,4 @@
-// Job 16: mail and gift bonuses, and the login bonus on a new login count.
+// Mail and gift bonuses, and the login bonus on a new login count.
 using System;
 using System.Linq;
 using GameServerStandIn;

@@ -1,4 +1,4 @@
-// Job 20: options. BGM, SE and left hand saved from the option view (OptionController) and applied at the next start (Initializer).
+// Options. BGM, SE and left hand saved from the option view (OptionController) and applied at the next start (Initializer).
 using System.Reflection;
 using UnityEngine;
 using Xunit;

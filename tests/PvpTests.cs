@@ -1,4 +1,4 @@
-// Job 8: PvP — opponents, fight (one area of the foe's deck, ticket spent), finish (points, class), ranking, rewards.
+// PvP — opponents, fight (one area of the foe's deck, ticket spent), finish (points, class), ranking, rewards.
 using System.Linq;
 using Xunit;
 using static World;

@@ -1,4 +1,4 @@
-// Job 21: a dungeon run cut off in play and resumed after the program restarts, and the rules it rests on.
+// A dungeon run cut off in play and resumed after the program restarts, and the rules it rests on.
 using System.Linq;
 using GameServerStandIn;
 using UnityEngine;

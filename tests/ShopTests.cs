@@ -1,4 +1,4 @@
-// Job 15: the shop: stamina recovery, box extension, and stone purchases that the billing stand-in answers unpaid.
+// The shop: stamina recovery, box extension, and stone purchases that the billing stand-in answers unpaid.
 using System;
 using System.Collections.Generic;
 using Xunit;

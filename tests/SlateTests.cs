@@ -1,4 +1,4 @@
-// Job 17: slates collected in a dungeon and their rewards claimed.
+// Slates collected in a dungeon and their rewards claimed.
 using System;
 using System.Linq;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 1: the start. The host's first scene boots and SceneManager takes the Title scene to CreateScene.
+// The start. The host's first scene boots and SceneManager takes the Title scene to CreateScene.
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 2: sign-in through the title (TitleController): first start, a returning player, a cut-off run.
+// Sign-in through the title (TitleController): first start, a returning player, a cut-off run.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job 4: the tutorial. A fresh device signs up, sets its user info with the first unit, loads its data and enters the first dungeon; and the tutorial step a returning login takes up (job 2).
+// The tutorial. A fresh device signs up, sets its user info with the first unit, loads its data and enters the first dungeon; and the tutorial step a returning login takes up.
 using System.Linq;
 using Xunit;
 

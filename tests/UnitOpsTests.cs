@@ -1,4 +1,4 @@
-// Jobs 10-12: fusion, evolution and selling through MenuManager, and the rules the unit screens check before asking.
+// Fusion, evolution and selling through MenuManager, and the rules the unit screens check before asking.
 using System.Linq;
 using GameServerStandIn;
 using Xunit;
