@@ -106,7 +106,7 @@ public sealed class LargeUnitController : UnitController
     {
         if (this.model.OptIndex < 0) return false;
 
-        if ((this.Status & (int)(UnitStatus.FORCE_LARGE)) > 0) return false;
+        if ((this.Status & UnitStatus.FORCE_LARGE) > 0) return false;
 
         // Prob is in hundredths of a percent: a value of 2500 fires 25% of the time. A
         // forced-large status blocks the large skill.

@@ -3,5 +3,5 @@
 /// </summary>
 public static class MathUtil
 {
-	public const float Deg2Rad = (float)System.Math.PI / 180f;
+	public const float Deg2Rad = UnityEngine.Mathf.Deg2Rad;
 }
