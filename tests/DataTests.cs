@@ -85,7 +85,7 @@ public class DataTests
 		Assert.Equal(3000010, master.GetSlateReward(3).reType);
 		Assert.Equal(3, master.GetAssetBundleVersion(GameUtility.AssetBundleType.Stage, 1));
 		Assert.NotNull(master.GetBonus(1000002, WWWManager.Instance.Now));
-		Assert.Equal(new[] { 2, 1, 1, 1, 2, 1, 1, 1, 1, 1, 1 }, Enumerable.Range(0, 11).Select(i => master.GetVersion((MasterDataType)i)));
+		Assert.Equal(new[] { 2, 1, 1, 1, 2, 1, 1, 1, 1, 1, 1 }, Enumerable.Range(0, (int)MasterDataType.Num).Select(i => master.GetVersion((MasterDataType)i)));
 
 		UserManager users = UserManager.Instance;
 		users.SetUpUserModel();

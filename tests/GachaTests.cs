@@ -6,13 +6,13 @@ using Xunit;
 
 public class GachaTests
 {
-	const int PointGacha = 12131024, Rare = 22131024, Rare11 = 32131024;
+	const int PointGacha = (int)GameUtility.GachaId.NormalAndroid, Rare = (int)GameUtility.GachaId.RareAndroid, Rare11 = (int)GameUtility.GachaId.Rare11Android;
 
 	/// <summary>The request as GachaTopController.TryStoneGacha / TryPointGacha build it.</summary>
 	static (GachaRunResultModel, WWW_ERROR_CODE) Draw(int gacha, int count = 0)
 	{
 		var user = UserManager.Instance.User;
-		var req = new GachaRunRequestParams { osType = 2, gachaType = gacha, gCnt = count, mstone = user.Mstone, point = user.Point };
+		var req = new GachaRunRequestParams { osType = (int)GameUtility.OSType.Android, gachaType = gacha, gCnt = count, mstone = user.Mstone, point = user.Point };
 		return World.Ask<GachaRunResultModel>((ok, no) => MenuManager.Instance.RequestGachaRun(req, ok, no, false));
 	}
 

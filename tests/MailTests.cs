@@ -25,7 +25,7 @@ public class MailTests
 	{
 		int uid = World.SignIn();
 		MenuManager mm = CheckMail();
-		UserMailModel welcome = Mail(5);
+		UserMailModel welcome = Mail((int)GameUtility.MailType.AllBonus);
 		Assert.Equal((800, 5, 0), (welcome.bonusId, welcome.cnt, welcome.offered));
 
 		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestBonusReceive(welcome.id, r => ok(), fail, false)));
@@ -68,7 +68,7 @@ public class MailTests
 		mm.CheckLoginBonus(null);
 		Assert.Equal(2, SaveManager.Instance.LoadLoginDays());
 
-		UserMailModel bonus = mm.Mails.Values.Select(m => m.mail).Where(m => m.type == 7).OrderBy(m => m.id).Last();
+		UserMailModel bonus = mm.Mails.Values.Select(m => m.mail).Where(m => m.type == (int)GameUtility.MailType.LoginBonus).OrderBy(m => m.id).Last();
 		Assert.Equal((400, 100), (bonus.bonusId, bonus.cnt));
 		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestBonusReceive(bonus.id, r => ok(), fail, false)));
 		Assert.Equal(700, UserManager.Instance.User.Point);
@@ -81,7 +81,7 @@ public class MailTests
 	{
 		int uid = World.SignIn();
 		MenuManager mm = CheckMail();
-		int id = Mail(5).id;
+		int id = Mail((int)GameUtility.MailType.AllBonus).id;
 		OnServer(uid, u => u.Mails.Single(m => m.Id == id).Offered = offered);
 
 		Assert.Equal(refused, Reply((ok, fail) => mm.RequestBonusReceive(id, r => ok(), fail, false)));
@@ -96,7 +96,7 @@ public class MailTests
 	public void AUnitGiftJoinsTheBoxGetedAndNewOnlyIfNotGetedBefore(int mid, bool isNew)
 	{
 		int uid = World.SignIn(GameUtility.Attr.Fire);
-		OnServer(uid, u => u.Mails.Add(new Mail { Id = 900001, Type = 5, BonusId = mid, Cnt = 1, Title = "t", Msg = "m", CreatedAt = DateTime.Now }));
+		OnServer(uid, u => u.Mails.Add(new Mail { Id = 900001, Type = (int)GameUtility.MailType.AllBonus, BonusId = mid, Cnt = 1, Title = "t", Msg = "m", CreatedAt = DateTime.Now }));
 		MenuManager mm = CheckMail();
 
 		BonusReceiveResultModel got = null;
@@ -113,7 +113,7 @@ public class MailTests
 	{
 		World.SignIn();
 		MenuManager mm = CheckMail();
-		int id = Mail(5).id;
+		int id = Mail((int)GameUtility.MailType.AllBonus).id;
 		Assert.Equal(WWW_ERROR_CODE.Normal, Reply((ok, fail) => mm.RequestBonusReceive(id, r => ok(), fail, false)));
 		int[] ids = mm.Mails.Keys.OrderBy(x => x).ToArray();
 
@@ -130,13 +130,13 @@ public class MailTests
 		int uid = World.SignIn();
 		DateTime now = DateTime.Now;
 		// 101 mails sent in the same second: a page that ends where it began is widened to reach the rest.
-		OnServer(uid, u => u.Mails.AddRange(Enumerable.Range(0, 101).Select(i =>
-			new Mail { Id = 900000 + i, Type = 5, BonusId = 500, Cnt = 1, Title = "t", Msg = "m", CreatedAt = now })));
+		OnServer(uid, u => u.Mails.AddRange(Enumerable.Range(0, GameUtility.MAIL_NUM_MAX + 1).Select(i =>
+			new Mail { Id = 900000 + i, Type = (int)GameUtility.MailType.AllBonus, BonusId = 500, Cnt = 1, Title = "t", Msg = "m", CreatedAt = now })));
 		MenuManager mm = CheckMail();
 
 		Assert.Equal(GameUtility.MAIL_NUM_MAX, mm.Mails.Count);
-		Assert.Equal(Enumerable.Range(900001, 100), mm.Mails.Keys.OrderBy(x => x));
-		Assert.Equal(Enumerable.Range(900001, 100), SaveManager.Instance.LoadMailIndex().OrderBy(x => x));
+		Assert.Equal(Enumerable.Range(900001, GameUtility.MAIL_NUM_MAX), mm.Mails.Keys.OrderBy(x => x));
+		Assert.Equal(Enumerable.Range(900001, GameUtility.MAIL_NUM_MAX), SaveManager.Instance.LoadMailIndex().OrderBy(x => x));
 	}
 
 	/// <summary>
@@ -150,7 +150,7 @@ public class MailTests
 		int uid = World.SignIn();
 		UserModel user = UserManager.Instance.User;
 		Assert.Equal((1, 7, 0), (user.LgwCnt, user.LgwItems.Length, user.LgItems.Length));
-		Assert.Contains(CheckMail().Mails.Values, m => m.mail.type == 7 && m.mail.bonusId == user.LgwItems[0].bonusType && m.mail.cnt == user.LgwItems[0].cnt);
+		Assert.Contains(CheckMail().Mails.Values, m => m.mail.type == (int)GameUtility.MailType.LoginBonus && m.mail.bonusId == user.LgwItems[0].bonusType && m.mail.cnt == user.LgwItems[0].cnt);
 
 		OnServer(uid, u => { u.LgCnt = 4; u.LastLogin = u.LastLogin.AddDays(-1); });
 		World.Boot(keepSave: true);
@@ -159,6 +159,6 @@ public class MailTests
 		user = UserManager.Instance.User;
 		Assert.Equal((5, 5), (user.LgCnt, user.LgwCnt));
 		Assert.Equal(new[] { 5, 10 }, user.LgItems.Select(x => x.days));
-		Assert.Contains(CheckMail().Mails.Values, m => m.mail.type == 7 && m.mail.bonusId == user.LgItems[0].bonusType1 && m.mail.cnt == user.LgItems[0].cnt1);
+		Assert.Contains(CheckMail().Mails.Values, m => m.mail.type == (int)GameUtility.MailType.LoginBonus && m.mail.bonusId == user.LgItems[0].bonusType1 && m.mail.cnt == user.LgItems[0].cnt1);
 	}
 }

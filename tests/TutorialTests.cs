@@ -52,7 +52,7 @@ public class TutorialTests
 		World.Boot();
 		Assert.Equal(WWW_ERROR_CODE.Normal, World.Run(d => WWWManager.Instance.StartLogin(d)));
 		int uid = WWWManager.Instance.Uid;
-		World.OnServer(uid, u => u.Tutorial = 400);
+		World.OnServer(uid, u => u.Tutorial = (int)GameUtility.TutorialState.DeckEditStart);
 
 		World.Boot(keepSave: true);
 		Assert.Equal(uid, SaveManager.Instance.LoadUid());
