@@ -4,8 +4,5 @@ namespace tk2dRuntime
 	public class SpriteCollectionSize { }
 }
 
-namespace tk2dRuntime.TileMap
-{
-	// src only imports this namespace; it uses nothing in it.
-	static class TileMapNamespace { }
-}
+// src only imports this namespace; it uses nothing in it.
+namespace tk2dRuntime.TileMap {}
