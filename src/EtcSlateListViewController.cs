@@ -58,8 +58,6 @@ public class EtcSlateListViewController : UIViewController , IContentsHeaderView
 		noticeLabelObj.SetActive(false);
 
 		textBoxTitle.Text = StringUtility.OWNED_SLATE_TITLE;
-		// The owned slate count is set here and refreshed on each Initialize.
-		textBoxNumber.Text = UserManager.Instance.User.Slate.ToString();
 
 		assetHelper = AssetBundleHelper.Create(gameObject);
 	}
@@ -74,6 +72,7 @@ public class EtcSlateListViewController : UIViewController , IContentsHeaderView
 			Init();
 			isInitialized = true;
 		}
+		// The owned slate count is set on each Initialize.
 		textBoxNumber.Text = UserManager.Instance.User.Slate.ToString();
 		headerView.Show(true);
 		mScrollController.OnLock();

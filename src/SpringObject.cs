@@ -41,8 +41,8 @@ public class SpringObject {
 		Vector3 result = Vector3.zero;
 		result.y -= this.mass*gravity;
 		result -= this.velocity*damp;
-		// Force acts along the direction from startPoint to position, scaled by how far the distance from
-		// startPoint differs from length.
+		// Force acts along the direction from startPoint to position, scaled by how far the
+		// distance from startPoint differs from length.
 		result += (position - this.startPoint).normalized * ((length - (this.startPoint - position).magnitude)*k);
 		return result;
 	}

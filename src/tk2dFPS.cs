@@ -18,8 +18,6 @@ public class tk2dFPS : MonoBehaviour
 
 	void Start()
 	{
-		gameObject.SetActive( true );
-		
 		if (!text)
 		{
 			enabled = false;
