@@ -29,18 +29,18 @@ public class GuildTests
 	}
 
 	/// <summary>The guild user and guild, as the guild tab reads them (GuildNewViewController).</summary>
-	static void Refresh()
+	internal static void Refresh()
 	{
 		World.Answer<GuildUserResultModel>((ok, no) => G.RequestGuildUser(ok, no, null, true, false));
 	}
 
-	static long Create(string name)
+	internal static long Create(string name)
 	{
 		return World.Answer<GuildCreateResultModel>((ok, no) => G.RequestGuildCreate(name, ok, no, false)).gid;
 	}
 
 	/// <summary>As GuildGrowViewController builds it.</summary>
-	static GuildNurtureResultModel Nurture(GameUtility.NurtureType type, int point)
+	internal static GuildNurtureResultModel Nurture(GameUtility.NurtureType type, int point)
 	{
 		var param = new GuildNurtureRequestParams { gid = G.GuildId, type = (int)type, point = point };
 		return World.Answer<GuildNurtureResultModel>((ok, no) => G.RequestGuildNurture(param, ok, no, false));

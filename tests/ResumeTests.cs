@@ -29,11 +29,9 @@ public class ResumeTests
 	{
 		World.SignIn(setUp: u => { u.Dungeons[1000001][2000002] = new FloorState(); u.AvblBPoint = 100; });
 		// In a guild grown in critical, so the team's critical is raised.
-		GuildManager g = GuildManager.Instance;
-		World.Answer<GuildCreateResultModel>((ok, no) => g.RequestGuildCreate("Dawn Hall", ok, no, false));
-		World.Answer<GuildUserResultModel>((ok, no) => g.RequestGuildUser(ok, no, null, true, false));
-		var nurture = new GuildNurtureRequestParams { gid = g.GuildId, type = (int)GameUtility.NurtureType.Crit, point = 100 };
-		World.Answer<GuildNurtureResultModel>((ok, no) => g.RequestGuildNurture(nurture, ok, no, false));
+		GuildTests.Create("Dawn Hall");
+		GuildTests.Refresh();
+		GuildTests.Nurture(GameUtility.NurtureType.Crit, 100);
 		DungeonTests.Break(1000001, 2000002);
 		string hash = Play.Hash;
 		int[] enemies = Play.Enemy.Units(1).Select(e => e.Id).ToArray();
