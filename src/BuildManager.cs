@@ -37,10 +37,9 @@ public class BuildManager : MonoBehaviour {
     /// <value></value>
     public string BundleVersion {
     	get {
-    		// In production the Android values are returned on every platform; the iOS fields are
-    		// not read here.
+    		// In production an iOS player reads the iOS values, every other platform the Android ones.
     		if(WWWManager.Instance.environment == WWWManager.ServerEnvironment.Distribution) {
-    			return distAndBundleVersion;
+    			return Application.platform == RuntimePlatform.IPhonePlayer ? distIosBundleVersion : distAndBundleVersion;
     		} else {
     			return devBundleVersion;
     		}
@@ -49,7 +48,7 @@ public class BuildManager : MonoBehaviour {
     public int ClientVersion {
     	get {
     		if(WWWManager.Instance.environment == WWWManager.ServerEnvironment.Distribution) {
-    			return distAndClientVersion;
+    			return Application.platform == RuntimePlatform.IPhonePlayer ? distIosClientVersion : distAndClientVersion;
     		} else {
     			return devClientVersion;
     		}

@@ -64,7 +64,7 @@ public class WWWManager : MonoBehaviour, WWWOperationDelegate
 		get
 		{
 			if (Instance.environment == ServerEnvironment.Distribution) {
-				return BuildManager.Instance.distAndApiVersion;
+				return Application.platform == RuntimePlatform.IPhonePlayer ? BuildManager.Instance.distIosApiVersion : BuildManager.Instance.distAndApiVersion;
 			} else {
 				return BuildManager.Instance.devApiVersion;
 			}

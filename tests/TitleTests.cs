@@ -30,6 +30,24 @@ public class TitleTests
 		Assert.Equal(SaveManager.Instance.LoadUUID(), World.OnServer(uid, u => u.Duid));
 	}
 
+	/// <summary>The versions the client reports to the production server (certify, user agent, API paths).</summary>
+	[Fact]
+	public void AnIosBuildInProductionReportsItsOwnVersions()
+	{
+		World.Boot();
+		BuildManager build = BuildManager.Instance;
+		build.distIosBundleVersion = "2.0.0";
+		build.distIosClientVersion = 2;
+		build.distIosApiVersion = "200";
+		WWWManager.Instance.environment = WWWManager.ServerEnvironment.Distribution;
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		try {
+			Assert.Equal(("2.0.0", 2, "200"), (build.BundleVersion, build.ClientVersion, WWWManager.Instance.ApiVersion));
+		} finally {
+			Application.platform = RuntimePlatform.Android;
+		}
+	}
+
 	[Fact]
 	public void ReturningPlayerLogsInLoadsDataAndGoesToTheMenu()
 	{
