@@ -99,13 +99,14 @@ public class FadeMaskController : MonoBehaviour
 
             if (this.fadeInFinish != null)
             {
-                // The callback runs before the mask deactivates itself, so it may start another
-                // fade.
-                this.fadeInFinish();
+                // The callback may start another fade, which then keeps its own callback and the
+                // mask active.
+                GameMaskHandler finish = this.fadeInFinish;
                 this.fadeInFinish = null;
+                finish();
             }
 
-            this.gameObject.SetActive(false);
+            this.gameObject.SetActive(this.isFadeOut || this.isFadeIn || this.isFlash);
         }
     }
 
@@ -131,14 +132,13 @@ public class FadeMaskController : MonoBehaviour
             }
             else
             {
-                // The flash ends by deactivating the object, which would also hide a fade running
-                // at the same moment.
+                // The flash ends by deactivating the object, unless a fade is still running.
                 this.sprite.color = new Color(1.0f, 1.0f, 1.0f, 0f);
                 this.flashTimer = 0.0f;
                 this.flashCounter = false;
                 this.isFlash = false;
 
-                this.gameObject.SetActive(false);
+                this.gameObject.SetActive(this.isFadeOut || this.isFadeIn);
             }
         }
         else
