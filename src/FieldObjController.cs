@@ -45,10 +45,10 @@ public class FieldObjController : MonoBehaviour
   }
 
   /// <summary>
-  /// Every entry starts false and the static array is shared by all tiles, so every lookup returns
-  /// false; ids must be 0 or 1 to stay in range.
+  /// Indexed by FieldObject, shared by all tiles: None can be walked over, a Rock cannot; ids must
+  /// be 0 or 1 to stay in range.
   /// </summary>
-  private static bool[] canMoves = new bool[2];
+  private static bool[] canMoves = new bool[2] { true, false };
   
   public bool CanMove {
     get { return canMove; }
