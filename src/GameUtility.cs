@@ -2141,7 +2141,8 @@ public static class GameUtility
 		// 現時点での曜日を整数型にして、指定した曜日と一致するかを計算する
 		DayOfWeek curWeek = WWWManager.Instance.Now.DayOfWeek;
 
-		if ((week & (0x1 << (int)curWeek)) > 0)
+		// DayOfWeek counts from Sunday (0) but Week from Monday (bit 0), so Sunday takes bit 6.
+		if ((week & (0x1 << (((int)curWeek + 6) % 7))) > 0)
 		{
 			return true;
 		}

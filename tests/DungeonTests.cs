@@ -169,6 +169,16 @@ public class DungeonTests
 		Assert.Equal(0, Um.MStone);
 	}
 
+	/// <summary>The weekday rule that opens a day-limited dungeon or bonus (UserManager.GetShowSpecialDungeons).</summary>
+	[Fact]
+	public void ADayLimitedDungeonIsOpenOnItsOwnWeekdayOnly()
+	{
+		World.Boot();
+		var today = (GameUtility.Week)Enum.Parse(typeof(GameUtility.Week), WWWManager.Instance.Now.DayOfWeek.ToString().Substring(0, 3));
+		Assert.True(GameUtility.IsTargetWeek(today));
+		Assert.False(GameUtility.IsTargetWeek((GameUtility.Week)(((int)GameUtility.Week.Sun << 1) - 1 - (int)today)));
+	}
+
 	[Theory]
 	[InlineData(2000001, 1000001, 2000002)]
 	[InlineData(2000003, 1000002, 2000004)]
