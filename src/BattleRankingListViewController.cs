@@ -371,9 +371,9 @@ public class BattleRankingListViewController : UIViewController, IContentsHeader
 						// Pages start at 1, so Prev is possible only above page 1. The Self page 0
 						// is replaced by the page the server returns.
 						listView.PrevButton = 1 < currentPage;
-						// A full page, where the count equals res.total, is taken to mean more
+						// A full page, where the count equals res.per, is taken to mean more
 						// pages may follow. A short page ends paging.
-						listView.NextButton = res.ranking.Length == res.total;
+						listView.NextButton = res.ranking.Length == res.per;
 						
 						// リスト更新
 						CreateList(res);

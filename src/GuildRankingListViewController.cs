@@ -422,9 +422,9 @@ public class GuildRankingListViewController : UIViewController, IContentsHeaderV
 					this.currentPage = res.sPage;
 					// ボタンの表示
 					this.listView.PrevButton = (1 < this.currentPage);
-					// Next is offered only when this page came back full, taking total as the page
-					// size reported by the server.
-					this.listView.NextButton = (res.ranking.Length == res.total);
+					// Next is offered only when this page came back full, per being the page size
+					// reported by the server.
+					this.listView.NextButton = (res.ranking.Length == res.per);
 
 					// リスト再生成.
 					this.CreateList(res);
