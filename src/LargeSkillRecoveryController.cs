@@ -82,16 +82,12 @@ public class LargeSkillRecoveryController : SkillController
         if (obj == null)
             return;
         
-        // 大っきい奴は、一回だけ
-        int index = this.unitRoot.GetUnitIndex(col, row);
-        if (index != 0)
-            return;
-        
         UnitController defender = obj.GetComponent<UnitController> ();
         if (defender.Dead || defender.Stand != this.targetStand)
             return;
         
         // 相手に既に与えていたら無視
+        // A large unit is healed once, from whichever of its cells the pattern reaches first.
         if (this.checkTable[defender.Uid] != null)
             return;
         this.checkTable[defender.Uid] = true;

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -5,12 +6,14 @@ using UnityEngine;
 /// </summary>
 public class SkillRecoveryController : SkillController	{
     private float delayTime = 0.3f;
+    private Hashtable checkTable = new Hashtable();
     
     private static string TAG = "SkillRecoveryController";
 
     public override void Play(SkillController.SkillHandler m)
     {
         base.Play(m);
+        checkTable.Clear();
         
         unit.PlaySkillAnimation(false);
         // HP bars stay visible from cast until Finished, 1.3 s later.
@@ -59,13 +62,12 @@ public class SkillRecoveryController : SkillController	{
 		GameObject obj = unitRoot.GetUnit(col, row);
 		if(obj == null)	return;
 		
-		int index = unitRoot.GetUnitIndex(col, row);
-		// Only the unit's index-0 cell triggers a heal, so multi-cell units are healed once.
-		if(index != 0)	return;
-
         UnitController defender = obj.GetComponent<UnitController>();
         // Skipped units still keep their cell marked, so overlapping patterns do not retry it.
         if (defender.Dead || defender.Stand != targetStand) return;
+		// Keyed by Uid, so a unit covering several cells is healed once, from any of them.
+		if (checkTable.ContainsKey(defender.Uid)) return;
+		checkTable[defender.Uid] = true;
 
 		RecoveryExec(defender);
 	}
