@@ -301,8 +301,9 @@ public class SoundManager : MonoBehaviour
         yield return www;
 
         // Add throws on a duplicate name, which would also skip the finish step and leave the
-        // callback waiting.
-        assetBundles.Add(name, www.assetBundle);
+        // callback waiting. A failed download is not cached, so its music is simply not played.
+        if (www.assetBundle != null)
+            assetBundles.Add(name, www.assetBundle);
 
         LoadAssetBundleFinish();
     }
