@@ -229,8 +229,8 @@ public class UnitController : FactoryProductController {
             return model.ReceiveMaxCombo;
         }
         set {
-            // Only ever grows during a turn. EndTurn resets it by setting the model value through
-            // this setter with 0.
+            // Only ever grows during a turn. EndTurn resets it by setting the model value directly
+            // to 0.
             if (model.ReceiveMaxCombo > value) {
                 return;
             }
@@ -2348,7 +2348,7 @@ public class UnitController : FactoryProductController {
     public void EndTurn(GameUtility.UnitStand _stand) {
         if (Stand == _stand) {
             TurnSequence = (int) TurnState.endPlayerTurn;
-            ReceiveMaxCombo = 0;
+            model.ReceiveMaxCombo = 0;
 			usedSkill = false;
             if (IsFirstTurn) IsFirstTurn = false;
         } else {
