@@ -317,9 +317,9 @@ public class UnitFactory : AbstractFactory, WWWOperationDelegate
 		             detailPfbDictionary[id] = request.asset as GameObject;
 	        }
 			
-			// Added even when neither asset exists, so the id counts as cached; Add throws if the
-			// id is already present, which the CachedKey check above prevents.
-			cacheDictionary.Add(id, true);
+			// Set even when neither asset exists, so the id counts as cached; a second download of
+			// the same id that passed the CachedKey check above while this one loaded sets it again.
+			cacheDictionary[id] = true;
 			
 		} else if(type == GameUtility.AssetBundleType.UnitIcon) {
 	        // Icon names use the id padded to two digits, e.g. id 1 gives "ui01".
