@@ -137,8 +137,8 @@ public class BriterenInputManager : MonoBehaviour
 	#region Property
 	public static BriterenInputManager Instance{
 		get {
-			// Once destroyed, never searches again, so late callers during teardown get null
-			// instead of a new lookup.
+			// Once destroyed, never searches again until a new manager wakes, so late callers
+			// during teardown get null instead of a new lookup.
 			if( destroyFlag ){
 				return null;
 			}
@@ -147,7 +147,7 @@ public class BriterenInputManager : MonoBehaviour
                 if (instance == null)
                 {
                     // A failed search is remembered, so later calls return null without repeating
-                    // FindObjectOfType.
+                    // FindObjectOfType, until a new manager wakes.
                     destroyFlag = true;
                 }
 			}
@@ -160,6 +160,7 @@ public class BriterenInputManager : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		destroyFlag = false;
 		// Sized 5 but only fingers 0 and 1 are written by touch handling.
 		downPos = new Vector2[5];
 		downTime = 0;
