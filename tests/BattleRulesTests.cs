@@ -179,6 +179,14 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 		Assert.True(b.Main.MoveRange.CanMove(u, 0, 0, map));
 	}
 
+	/// <summary>The movability each field object gives its cell (FieldObjController.Build, SetFieldObj's placement check).</summary>
+	[Fact]
+	public void FieldObjectNoneLetsUnitsPassWhileARockBlocks()
+	{
+		Assert.True(FieldObjController.ChkCanMove(GameUtility.FieldObject.None));
+		Assert.False(FieldObjController.ChkCanMove(GameUtility.FieldObject.Rock));
+	}
+
 	[Fact]
 	public void AttackersAreTheLivingFreeNeighboursWhoseRangeReachesTheDefender()
 	{
@@ -411,6 +419,71 @@ public class BattleRulesTests : IClassFixture<BattleRulesTests.Floor>
 		}
 		Assert.Equal(new[] { false, false, false, false, true, false }, ready);
 		Assert.Equal(0, u.SkillPoint);
+	}
+
+	/// <summary>A heal whose range (TL and T) meets only the non-anchor cells of a large ally, (1,1) and (1,2),
+	/// still heals it: from a unit (2,2) and from a large unit (2,2)-(3,3).</summary>
+	[Theory]
+	[InlineData(typeof(SkillRecoveryController))]
+	[InlineData(typeof(LargeSkillRecoveryController))]
+	public void HealReachesALargeAllyThroughAnyOfItsCells(Type controller)
+	{
+		var b = new BattleBoard();
+		UnitController healer = b.Player(3000004, -1, 0), big = b.Player(3000001, -1, 0);   // Aqua Pup heals its own side
+		BattleBoard.Set(big.Model, "size", GameUtility.Size.Large);
+		if (controller == typeof(LargeSkillRecoveryController)) BattleBoard.Set(healer.Model, "size", GameUtility.Size.Large);
+		BattleBoard.Call(b.Root, "SetUnitObject", healer, 2, 2);
+		BattleBoard.Call(b.Root, "SetUnitObject", big, 0, 1);
+		big.Hp = 1;
+		var heal = (SkillController)healer.gameObject.AddComponent(controller);
+		heal.Build(new SkillMasterModel { rge = 2 | 4, prm1 = 30, prm2 = 1 });   // 30% of max HP
+		BattleBoard.Call(heal, "Start");
+		BattleBoard.Set(heal, "unitRoot", b.Root);
+		BattleBoard.Set(heal, "checkFlg", new bool[GameUtility.FIELD_COL, GameUtility.FIELD_ROW]);
+
+		// The heal effect's prefab is not shipped: the first heal adds its HP, then stops at the effect.
+		Record.Exception(() => BattleBoard.Call(heal, "PlayAction"));
+
+		Assert.Equal(1 + (int)(big.MaxHp * 0.3f), big.Hp);
+	}
+
+	[Fact]
+	public void ComboReceivedIsForgottenWhenTheUnitsOwnTurnEnds()
+	{
+		UnitController u = new BattleBoard().Enemy(Fire, -1, 0);
+		u.ReceiveMaxCombo = 3;
+		u.EndTurn(GameUtility.UnitStand.Player);
+		Assert.Equal(3, u.ReceiveMaxCombo);
+		u.EndTurn(GameUtility.UnitStand.Enemy);
+		Assert.Equal(0, u.ReceiveMaxCombo);
+	}
+
+	/// <summary>The battle's fade mask: a flash during the fade-in, whose end starts another fade; each fade still ends.</summary>
+	[Fact]
+	public void FadeStartedByAFadesEndAndAFadeOverlappedByAFlashStillFinish()
+	{
+		var go = new GameObject("FadeMask");
+		go.AddComponent<tk2dSlicedSprite>();
+		var mask = go.AddComponent<FadeMaskController>();
+		bool done = false;
+		mask.FadeIn(() => mask.FadeIn(() => done = true));
+		mask.DoFlash(Color.red);
+
+		World.Wait(() => done, 5);
+		Assert.False(go.activeSelf);
+	}
+
+	/// <summary>The touch input manager after a scene change: a new one that wakes is found again.</summary>
+	[Fact]
+	public void InputManagerIsFoundAgainWhenANewOneWakesAfterTheLast()
+	{
+		var old = new GameObject("Input").AddComponent<BriterenInputManager>();
+		UnityEngine.Object.Destroy(old.gameObject);
+		World.Tick(1);
+		Assert.Null(BriterenInputManager.Instance);
+
+		var input = new GameObject("Input").AddComponent<BriterenInputManager>();
+		Assert.Same(input, BriterenInputManager.Instance);
 	}
 
 	/// <summary>A middle area places a living enemy whose drawn block is full in the one cell left free, (3,3).</summary>
