@@ -1,4 +1,4 @@
-// Battle rules (move range, attack judge and combos, damage, skills, leader skills, field items).
+// Battle rules (move range, attack judge and combos, damage, skills, leader skills, field items), the fade mask and touch input.
 using System;
 using System.Collections;
 using System.Collections.Generic;

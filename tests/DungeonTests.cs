@@ -176,7 +176,7 @@ public class DungeonTests
 		World.Boot();
 		var today = (GameUtility.Week)Enum.Parse(typeof(GameUtility.Week), WWWManager.Instance.Now.DayOfWeek.ToString().Substring(0, 3));
 		Assert.True(GameUtility.IsTargetWeek(today));
-		Assert.False(GameUtility.IsTargetWeek((GameUtility.Week)(((int)GameUtility.Week.Sun << 1) - 1 - (int)today)));
+		Assert.False(GameUtility.IsTargetWeek((GameUtility.Week)(0x7F ^ (int)today)));   // every other weekday
 	}
 
 	[Theory]
